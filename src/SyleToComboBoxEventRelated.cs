@@ -1,0 +1,26 @@
+using System;
+
+namespace SyleTo.WebControls
+{
+    public delegate void ComboBoxEventHandler(object source, ComboBoxEventArgs e);
+
+	/// <summary>
+	/// Carries the clicked item's ID, the matching element and the control's ID to OnItemClick
+	/// handlers.
+	/// </summary>
+	public class ComboBoxEventArgs : EventArgs
+	{
+
+        #region FIELDS
+
+        public ComboBoxElement ComboBoxElement;
+
+        public string ItemID = "";
+
+        public string ComponentID = "";
+
+        #endregion
+        	
+	}
+
+}
