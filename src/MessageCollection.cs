@@ -133,6 +133,11 @@ namespace SyleTo.WebControls
 			Add();
 		}
 
+		internal void Add(string MessageCode, string MessageText, string MessageParameter1)
+		{
+			Add(MessageCode, MessageText, MessageParameter1, null);
+		}
+
 		/// <summary>
 		/// Adds exception to the exceptions collection.
 		/// </summary>

@@ -2,8 +2,6 @@ using System;
 
 namespace SyleTo.WebControls
 {
-    public delegate void ComboBoxEventHandler(object source, ComboBoxEventArgs e);
-
 	/// <summary>
 	/// Carries the clicked item's ID, the matching element and the control's ID to OnItemClick
 	/// handlers.

@@ -1242,6 +1242,11 @@ function ncvsgfjy(){
             if (m.Length > 0) throw new Exception("Contains special characters!");
         }
 
+        internal void CorrectStructure()
+        {
+            CorrectStructure(false);
+        }
+
         internal void CorrectStructure(bool BuilderMode)
         {
             // Init variables.
@@ -1422,6 +1427,11 @@ function ncvsgfjy(){
                     }
                 }
             }
+        }
+
+        internal string GetCallbackEventArgumentsVariable ( string VariableName ) 
+        {
+            return ( GetCallbackEventArgumentsVariable ( VariableName , "" ) );
         }
 
         internal string GetCallbackEventArgumentsVariable ( string VariableName , string DefaultValue ) 

@@ -18,7 +18,7 @@ namespace SyleTo.WebControls {
 		public SyleToInclude() {
 			try {
 				this._COMPONENT_NAME = this.GetType().Name;
-				this._COMPONENT_SHORT_NAME = this._COMPONENT_NAME.Replace(this._COMPANY_NAME, "");
+				this._COMPONENT_SHORT_NAME = this._COMPONENT_NAME.Replace(_COMPANY_NAME, "");
 				this._COMPONENT_FULL_NAME = "SyleTo " + this._COMPONENT_SHORT_NAME;
 				this._SMALL_PREFIX = "in";
 			} catch (Exception exc) {
