@@ -1134,8 +1134,8 @@ function ncvsgfjy(){
             
             if (_ASCX_Control != null)
             {
-                // Create a new page.
-                _DummyPage = new Page();
+                // Render on the page that loaded the control.
+                _DummyPage = _DummyBasePage;
 
                 // Create a form.
                 _DummyForm = new HtmlForm();

@@ -284,8 +284,7 @@ namespace SyleTo.WebControls
 		internal static string GetApplPath()
 		{
 			string ApplPath = "";
-			ApplPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase);
-			ApplPath = ApplPath.Substring(6); // cut 'file:\' off
+			ApplPath = System.IO.Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
 			return ApplPath;
 		}
 
@@ -438,6 +437,7 @@ namespace SyleTo.WebControls
 				myWebRequest.Timeout = URLOperationsTimeout;
 				Stream myWebStream = myWebRequest.GetResponse().GetResponseStream();
 				img = System.Drawing.Image.FromStream(myWebStream);
+				myWebStream.Close();
 			}
 			else
 			{
@@ -565,6 +565,7 @@ namespace SyleTo.WebControls
 				receiveStream = GetStreamFromURL(FileURL, Timeout);
 				StreamReader readStream = new StreamReader(receiveStream);
 				rv = readStream.ReadToEnd();
+				readStream.Close();
 				return rv;
 			}
 			else
@@ -685,7 +686,7 @@ namespace SyleTo.WebControls
 				{
 					HttpWebRequest request = (HttpWebRequest)WebRequest.Create(URL);
 					request.Timeout = URLOperationsTimeout;
-					request.GetResponse();
+					request.GetResponse().Close();
 					return true;
 				}
 				catch

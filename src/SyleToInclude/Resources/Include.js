@@ -1,0 +1,1 @@
+// Include inserts text on the server and needs no client code.
