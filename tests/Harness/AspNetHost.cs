@@ -78,7 +78,9 @@ namespace SyleTo.WebControls.Tests
             File.WriteAllText(Path.Combine(dir, "web.config"),
                 "<?xml version=\"1.0\"?>\n<configuration>\n<system.web>\n<compilation debug=\"true\"/>\n<customErrors mode=\"Off\"/>\n" +
                 "<httpHandlers>\n" + handlers + "</httpHandlers>\n</system.web>\n</configuration>\n");
-            AppDomain.CurrentDomain.ProcessExit += delegate { try { Directory.Delete(dir, true); } catch { } };
+            EventHandler remove = delegate { try { Directory.Delete(dir, true); } catch { } };
+            AppDomain.CurrentDomain.DomainUnload += remove;
+            AppDomain.CurrentDomain.ProcessExit += remove;
             return dir;
         }
 

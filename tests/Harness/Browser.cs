@@ -8,7 +8,8 @@ using System.Threading;
 namespace SyleTo.WebControls.Tests
 {
     /// <summary>
-    /// The test site served by xsp4 on 127.0.0.1 and read by headless Chromium: Dom(page) gives
+    /// The test site served by xsp4 (the stand-in in stubs/xsp4) on 127.0.0.1 and read by headless
+    /// Chromium: Dom(page) gives
     /// the DOM after the page's timers and requests (callbacks and postbacks included) have run.
     /// </summary>
     public static class Browser
@@ -35,7 +36,8 @@ namespace SyleTo.WebControls.Tests
             l.Start();
             _port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
-            ProcessStartInfo psi = new ProcessStartInfo("xsp4", "--root \"" + Site.Dir + "\" --address 127.0.0.1 --port " + _port + " --nonstop");
+            string xsp4 = Path.Combine(Path.GetDirectoryName(typeof(Browser).Assembly.Location), "xsp4.exe");
+            ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + xsp4 + "\" --root \"" + Site.Dir + "\" --address 127.0.0.1 --port " + _port + " --nonstop");
             psi.UseShellExecute = false;
             psi.RedirectStandardOutput = true;
             psi.RedirectStandardError = true;
@@ -44,7 +46,9 @@ namespace SyleTo.WebControls.Tests
             _xsp.ErrorDataReceived += delegate { };
             _xsp.BeginOutputReadLine();
             _xsp.BeginErrorReadLine();
-            AppDomain.CurrentDomain.ProcessExit += delegate { try { _xsp.Kill(); } catch { } };
+            EventHandler stop = delegate { try { _xsp.Kill(); } catch { } };
+            AppDomain.CurrentDomain.DomainUnload += stop;
+            AppDomain.CurrentDomain.ProcessExit += stop;
             for (int i = 0; i < 300; i++)
             {
                 try
