@@ -359,7 +359,7 @@ namespace SyleTo.WebControls
 				GridRow _SelectedRow = GetSelectedRow();
 				if (_SelectedRow != null)
 				{
-					vs_SelRowId = _SelectedRow.RowIndex.ToString();
+					vs_SelRowId = _SelectedRow.RowID;
 					if (KeyFieldName != "")
 					{
 						vs_SelRowId = GetRowIDEncoded(_SelectedRow.RowID.ToString());
@@ -664,7 +664,7 @@ namespace SyleTo.WebControls
 					DataGridEventArgs _Args = new DataGridEventArgs();
 					if (KeyFieldName == "")
 					{
-						_Args.GridRow = Rows[int.Parse(_RowID)];
+						_Args.GridRow = Rows[_RowID];
 					}
 					else
 					{
@@ -724,7 +724,7 @@ namespace SyleTo.WebControls
 				DataGridEventArgs _Args = new DataGridEventArgs();
 				if (KeyFieldName == "")
 				{
-					_Args.GridRow = Rows[int.Parse(_RowID)];
+					_Args.GridRow = Rows[_RowID];
 				}
 				else
 				{
@@ -745,7 +745,7 @@ namespace SyleTo.WebControls
 				DataGridEventArgs _Args = new DataGridEventArgs();
 				if (KeyFieldName == "")
 				{
-					_Args.GridRow = Rows[int.Parse(_RowID)];
+					_Args.GridRow = Rows[_RowID];
 				}
 				else
 				{
@@ -803,7 +803,7 @@ namespace SyleTo.WebControls
 					_RowID = Util.DecodeValue(_Arguments.Split(new char[] {';'})[0]);
 					if (KeyFieldName == "")
 					{
-						_Row = Rows[int.Parse(_RowID)];
+						_Row = Rows[_RowID];
 					}
 					else
 					{
@@ -866,7 +866,7 @@ namespace SyleTo.WebControls
 					{
 						if (KeyFieldName == "")
 						{
-							_Row = Rows[int.Parse(_RowID)];
+							_Row = Rows[_RowID];
 						}
 						else
 						{
@@ -1029,7 +1029,7 @@ namespace SyleTo.WebControls
 						GridRow _Row = null;
 						if (KeyFieldName == "")
 						{
-							_Row = Rows[int.Parse(_RowID)];
+							_Row = Rows[_RowID];
 						}
 						else
 						{
@@ -1131,7 +1131,7 @@ namespace SyleTo.WebControls
 					_Args.GridRowKeyValue = "";
 					if (KeyFieldName == "")
 					{
-						_Args.GridRow = Rows[int.Parse(_RowID)];
+						_Args.GridRow = Rows[_RowID];
 						_Args.GridRowKeyValue = _RowID;
 					}
 					else
@@ -1182,7 +1182,7 @@ namespace SyleTo.WebControls
 					DataGridEventArgs _Args = new DataGridEventArgs();
 					if (KeyFieldName == "")
 					{
-						_Args.GridRow = Rows[int.Parse(_RowID)];
+						_Args.GridRow = Rows[_RowID];
 					}
 					else
 					{
@@ -1224,7 +1224,7 @@ namespace SyleTo.WebControls
 						_RowID = Util.DecodeValue(_RowID);
 						if (KeyFieldName == "")
 						{
-							_Row = Rows[int.Parse(_RowID)];
+							_Row = Rows[_RowID];
 						}
 						else
 						{
@@ -1284,7 +1284,7 @@ namespace SyleTo.WebControls
 						GridRow _Row = null;
 						if (KeyFieldName == "")
 						{
-							_Row = Rows[int.Parse(_RowID)];
+							_Row = Rows[_RowID];
 						}
 						else
 						{
@@ -2100,7 +2100,7 @@ namespace SyleTo.WebControls
 
 		private int vs_PageNumber = 1;
 		internal string vs_SortColumnId = "";
-		internal string vs_SelRowId = "";	// RowID OR RowIndex
+		internal string vs_SelRowId = "";	// RowID OR encoded key
 		private string vs_UpdRowId = "";
 		internal string vs_ColumnWidths = ",";
 		private string vs_SortingCalled = "0";
@@ -2527,10 +2527,6 @@ namespace SyleTo.WebControls
 			if (_RowCSSClasses == null)
 			{
 				_RowCSSClasses = new Hashtable();
-			}
-			if (KeyFieldName == "")
-			{
-				_Key = _GridRow.RowIndex;
 			}
 			if (_RowCSSClasses.ContainsKey(_Key))
 			{
@@ -3926,12 +3922,7 @@ namespace SyleTo.WebControls
 				}
 				if (KeyFieldName == "")
 				{
-					int _RowIndex = 0;
-					int.TryParse(vs_SelRowId, out _RowIndex);
-					if (_RowIndex != 0)
-					{
-						_SelectedRow = Rows[_RowIndex];
-					}
+					_SelectedRow = Rows[vs_SelRowId];
 				}
 			}
 			
