@@ -410,7 +410,7 @@ namespace SyleTo.WebControls
 				{
 					vs_RowFilter = RowFilter;
 				}
-				_OutputCode += GetViewStateHiddenField("fltr_", System.Web.HttpContext.Current.Server.HtmlEncode(vs_RowFilter));
+				_OutputCode += GetViewStateHiddenField("fltr_", vs_RowFilter);
 
 				_OutputCode += _GridCode;
 				if (myMessagesHeap.Count > 0)
