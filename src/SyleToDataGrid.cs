@@ -4882,6 +4882,7 @@ namespace SyleTo.WebControls
 					_DataTableSortMethod = "";
 				}
 
+				_DataView.RowFilter = "";
 				_DataView.ApplyDefaultSort = true;
 				_DataView.Sort = _DataTableSortMethod;
 
