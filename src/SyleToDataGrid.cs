@@ -241,11 +241,14 @@ namespace SyleTo.WebControls
 				for (int i = 0; i < FinalOrderIndexes.Length; i++)
 				{
 					int _ColIndex = FinalOrderIndexes[i];
-					if (Columns[_ColIndex].Summary != "")
+					if (Columns[_ColIndex].Visible)
 					{
-						_SummaryExists = true;
+						if (Columns[_ColIndex].Summary != "")
+						{
+							_SummaryExists = true;
+						}
+						_RowSummary = _RowSummary + "<td><div style=\"overflow:hidden;\">" + Columns[_ColIndex].Summary + "</div></td>";
 					}
-					_RowSummary = _RowSummary + "<td><div style=\"overflow:hidden;\">" + Columns[_ColIndex].Summary + "</div></td>";
 				}
 				if (_SummaryExists)
 				{
