@@ -9,6 +9,13 @@
             args.Contents = args.Contents.Replace("$Time$", DateTime.Now.ToString("HH:mm:ss"));
         };
     }
+
+    // A click on a menu item posts back (AutoPostBackOnItemClick) and raises OnItemClick; Home
+    // turns the flag off in Menu.xml and navigates to its href instead.
+    protected void Menu1_ItemClick(object sender, SyleTo.WebControls.MenuEventArgs e)
+    {
+        MenuClicked.Text = "You clicked " + e.MenuElement.title + " (" + e.ItemID + ").";
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -21,6 +28,10 @@
 
         <h2>Include</h2>
         <st:SyleToInclude ID="Include1" runat="server" IncludeFileURL="~/Welcome.htm" />
+
+        <h2>Menu</h2>
+        <st:SyleToMenu ID="Menu1" runat="server" StructureFileURL="~/Menu.xml" AutoPostBackOnItemClick="true" OnOnItemClick="Menu1_ItemClick" />
+        <p><asp:Label ID="MenuClicked" runat="server" /></p>
     </form>
 </body>
 </html>

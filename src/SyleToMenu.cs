@@ -768,13 +768,17 @@ namespace SyleTo.WebControls
                 {
                     // In builder mode the CSS is placed inside a single-quoted script string, so
                     // line breaks and tabs are removed and single quotes are escaped. The skin
-                    // folder path is replaced with the Path argument, so images load from wherever
-                    // the menu is placed.
+                    // folder path, when there is one, is replaced with the Path argument, so images
+                    // load from wherever the menu is placed.
                     _CSSStyleCode = Regex.Replace(_CSSStyleCode, "\r", "");
                     _CSSStyleCode = Regex.Replace(_CSSStyleCode, "\n", "");
                     _CSSStyleCode = Regex.Replace(_CSSStyleCode, "\t", "");
                     _CSSStyleCode = _CSSStyleCode.Replace("'", "\\'");
-                    _CSSStyleCode = "var Css='" + _CSSStyleCode.Replace(this._SkinFolderComplete, "'+Path+'") + "';";
+                    if (this._SkinFolderComplete != "")
+                    {
+                        _CSSStyleCode = _CSSStyleCode.Replace(this._SkinFolderComplete, "'+Path+'");
+                    }
+                    _CSSStyleCode = "var Css='" + _CSSStyleCode + "';";
                     string F = @"
                     function AddCss_$InstanceID$(Path){
                         var stls=document.getElementsByTagName('style');
