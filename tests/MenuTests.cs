@@ -22,12 +22,12 @@ namespace SyleTo.WebControls.Tests
             if (Query("src") == "table")
             {
                 DataTable t = new DataTable();
-                foreach (string c in new string[] { "Type", "id", "pid", "title", "href", "roles" }) t.Columns.Add(c);
-                t.Rows.Add("item", "a", "", "Home", "~/MenuTarget.aspx", "");
-                t.Rows.Add("item", "b", "", "Products", "", "");
-                t.Rows.Add("item", "b1", "b", "Books", "", "Admin");
-                t.Rows.Add("separator", "s1", "b", "", "", "");
-                t.Rows.Add("item", "b2", "b", "Editors", "", "Editor");
+                foreach (string c in new string[] { "Type", "id", "pid", "title", "href", "roles", "AutoPostBackOnItemClick" }) t.Columns.Add(c);
+                t.Rows.Add("item", "a", "", "Home", "~/MenuTarget.aspx", "", "false");
+                t.Rows.Add("item", "b", "", "Products", "", "", "");
+                t.Rows.Add("item", "b1", "b", "Books", "", "Admin", "");
+                t.Rows.Add("separator", "s1", "b", "", "", "", "");
+                t.Rows.Add("item", "b2", "b", "Editors", "", "Editor", "");
                 m.DataSource = t;
             }
             else if (Query("src") != "none")
@@ -37,6 +37,7 @@ namespace SyleTo.WebControls.Tests
             m.Roles = Query("roles", "*");
             m.SEOEnabled = Query("seo") == "1";
             m.LoadOnDemand = Query("lod") == "1";
+            m.AutoPostBackOnItemClick = Query("pb") == "1";
             m.BuilderMode = Query("builder") == "1";
             if (Query("vert") == "1") m.Orientation = SyleToMenu.OrientationValues.Vertical;
             m.OnItemClick += delegate(object s, MenuEventArgs e)
@@ -104,6 +105,14 @@ namespace SyleTo.WebControls.Tests
             return j < 0 ? output.Substring(i) : output.Substring(i, j - i);
         }
 
+        // The start tag of the element with id="<id>".
+        private static string Tag(string output, string id)
+        {
+            Match m = Regex.Match(output, "<[a-z]+ id=\"" + id + "\"[^>]*>");
+            Assert.True(m.Success, id + " missing");
+            return m.Value;
+        }
+
         private static string Res(string dom)
         {
             return System.Web.HttpUtility.HtmlDecode(Regex.Match(dom, "<div id=\"res\">(.*?)</div>").Groups[1].Value);
@@ -138,9 +147,11 @@ namespace SyleTo.WebControls.Tests
         [Fact]
         public void RendersFromDataTableWithNestingAndRoles()
         {
-            string o = Site.Get("MenuPage.aspx", "src=table&roles=Admin&vert=1")["out:m"], c = Crc(o);
+            string o = Site.Get("MenuPage.aspx", "src=table&roles=Admin&vert=1&pb=1")["out:m"], c = Crc(o);
             string bar = Part(o, c), b = Part(o, c + "-s_b");
             Assert.Contains("<tr><td id=\"" + c + "_a\"", bar);
+            Assert.DoesNotContain("data-pb", Tag(bar, c + "_a"));
+            Assert.Contains("data-pb=\"1\"", Tag(b, c + "_b1"));
             Assert.Contains("<tr><td id=\"" + c + "_b\"", bar);
             Assert.Contains("FileName=ArrowRight.gif", bar);
             Assert.Contains(">Books</td>", b);
@@ -170,14 +181,14 @@ namespace SyleTo.WebControls.Tests
         {
             string o = Site.Get("MenuPage.aspx", "lod=1")["out:m"], c = Crc(o);
             Assert.DoesNotContain("-s_", o);
-            Assert.Contains("data-s=\"1\"", Part(o, c + "_b"));
+            Assert.Contains("data-s=\"1\"", Tag(o, c + "_b"));
 
             string body = Site.Callback("MenuPage.aspx", "lod=1", "m", "AJX_CMD=GetSubM&IID=b").Body;
             Assert.StartsWith("0|<div id=\"" + c + "-s_b\"", body);
             Assert.EndsWith("</div>%@6%78**3b", body);
             Assert.Contains(c + "_b1", body);
-            Assert.Contains("<td id=\"" + c + "_b2\" onmouseover=\"dm.ov(this,event)\" onmouseout=\"dm.ou(this,event)\" onclick=\"dm.c(this,event)\" class=\"", body);
-            Assert.Contains("data-s=\"1\"", Part(body, c + "_b2"));
+            Assert.Contains("onmouseover=\"dm.ov(this,event)\" onmouseout=\"dm.ou(this,event)\" onclick=\"dm.c(this,event)\"", Tag(body, c + "_b2"));
+            Assert.Contains("data-s=\"1\"", Tag(body, c + "_b2"));
             Assert.DoesNotContain(c + "_b21", body);
             Assert.DoesNotContain("XRXXVXXSXXHXJXIXO", body);
 

@@ -145,7 +145,7 @@ var dm = {
 		o.opn.push(id);
 		dm.cl(o, el, true);
 		b.style.display = 'block';
-		b.style.zIndex = o.zi + o.opn.length;
+		b.style.zIndex = o.zi;
 		c = b.firstChild;
 		h = parseInt(o.SMH, 10);
 		c.style.height = '';
