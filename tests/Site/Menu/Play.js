@@ -1,5 +1,5 @@
-// Plays the user on MenuPage.aspx: Steps runs one function every 700 ms, L logs into sessionStorage
-// (MenuTarget.aspx shows it after a navigation).
+// Helpers of the played browser steps: Steps runs one function every 700 ms, L logs into
+// sessionStorage (kept across postbacks and navigations), Done writes the log into <div id="res">.
 var crc = window.gbd4Hirq0nTydm, S = sessionStorage;
 function E(id) { return document.getElementById(crc + id); }
 function L(k, v) { S.setItem('log', (S.getItem('log') || '') + k + '=' + v + ';'); }
