@@ -145,6 +145,9 @@ namespace Stubs.Xsp4
 
         public override string GetHttpVerbName() { return _verb; }
         public override string GetUriPath() { return _path; }
+        public override string GetFilePath() { return _path; }
+        public override string GetPathInfo() { return ""; }
+        public override string GetFilePathTranslated() { return Path.Combine(HttpRuntime.AppDomainAppPath, _path.TrimStart('/')); }
         public override string GetQueryString() { return _query; }
         public override string GetRawUrl() { return _query == "" ? _path : _path + "?" + _query; }
         public override string GetRemoteAddress() { return _remote; }
