@@ -922,7 +922,7 @@ private void ChkGoUp(string id, int i)
                 // child with no such attribute (a text node, for example) makes GetNamedItem
                 // return null, and the exception leaves the walk half done.
                 cid = lstn[j].Attributes.GetNamedItem("id").Value;
-                if (Util.XmlGetAttributeValue(ref _XMLData,cid, "checked").ToLower() == "true")
+                if (vs_CheckedNodes.IndexOf(",i" + cid + ",") > -1 || vs_CheckedNodes.IndexOf(",_i" + cid + ",") > -1)
                 {
                     num++;
                     // A single checked child is enough to mark the parent, so the loop leaves at
@@ -1486,7 +1486,7 @@ private string GetSeparatorHTML(XmlNode currentNode, int Level)
 {
     string s = "";
     // Placeholder tokens inside these templates (width and background image) are left as they are
-    // here. Some later step must replace them, or the style values are invalid.
+    // here. ProcessSeparators replaces them with the line width and the vertical line image.
     string bgOn = @"<td style=""width:N5DGF45UGNDB56FSJFVHpx;height:1px;background-image:url(WED738FGW347gSAeFS009873);background-repeat:repeat-y;""><table border=""0"" cellpadding=""0"" cellspacing=""0""><tr><td style=""width:1px;height:1px;"" /></tr></table></td>";
     string bgOff = @"<td style=""width:N5DGF45UGNDB56FSJFVHpx;height:1px;""><table border=""0"" cellpadding=""0"" cellspacing=""0""><tr><td style=""width:1px;height:1px;"" /></tr></table></td>";
     XmlNode xn = currentNode;
@@ -1676,7 +1676,7 @@ private void ProcessSeparators(XmlNodeList nodeList, int Level)
             if (xn.Name == "separator")
             {
                 xa = _XMLData.CreateAttribute("HTMLcode");
-                xa.Value = GetSeparatorHTML(xn, Level);
+                xa.Value = GetSeparatorHTML(xn, Level).Replace("N5DGF45UGNDB56FSJFVH", LineImgWidth.ToString()).Replace("WED738FGW347gSAeFS009873", ShowLines ? GetImagePath("LineVertical.gif", "LnVrt") : "");
                 xn.Attributes.Append(xa);
             }
             if (xn.HasChildNodes)
@@ -1759,9 +1759,8 @@ private void ProcessStructure()
 
 internal void RecheckItems(string ItemID, bool Checked)
 {
-    // Runs upward first and then downward. The upward pass reads the children's current checked
-    // attribute, so the ancestors are recomputed from the states that held before this item's
-    // subtree was cascaded.
+    // Runs upward first and then downward. The upward pass reads the children's entries in the
+    // checked list, which already holds this item's new state.
     ChkGoUp(ItemID,0);
     ChkGoDn(ItemID,0,Checked);
 }
