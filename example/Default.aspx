@@ -9,6 +9,18 @@
             args.Contents = args.Contents.Replace("$Time$", DateTime.Now.ToString("HH:mm:ss"));
         };
     }
+
+    protected void TreeView1_ItemClick(object sender, TreeViewEventArgs e)
+    {
+        // A click on an item posts back (AutoPostBackOnItemClick): show it and the checked items.
+        System.Collections.Generic.List<string> titles = new System.Collections.Generic.List<string>();
+        foreach (TreeViewElement item in TreeView1.GetCheckedItems())
+        {
+            titles.Add(item.title);
+        }
+        TreeView1Info.Text = "Clicked: " + Server.HtmlEncode(e.TreeViewElement.title) +
+            "; checked: " + Server.HtmlEncode(string.Join(", ", titles.ToArray()));
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -21,6 +33,11 @@
 
         <h2>Include</h2>
         <st:SyleToInclude ID="Include1" runat="server" IncludeFileURL="~/Welcome.htm" />
+
+        <h2>TreeView</h2>
+        <st:SyleToTreeView ID="TreeView1" runat="server" CheckBoxes="true" AutoPostBackOnItemClick="true"
+            OnOnItemClick="TreeView1_ItemClick" />
+        <p><asp:Label ID="TreeView1Info" runat="server" /></p>
     </form>
 </body>
 </html>
