@@ -11,7 +11,8 @@ namespace SyleTo.WebControls.Tests
     /// <summary>
     /// A tree "tv". Query: src=table (a DataTable in place of the XML), chk, lod, apb (CheckBoxes,
     /// LoadOnDemand, AutoPostBackOnItemClick), set=id:true,id:false (Elements[id].Checked in
-    /// Page_Load, then "checked" captures GetCheckedItems), play=a|b (the browser scripts).
+    /// Page_Load, then "checked" captures GetCheckedItems), add (an item and a separator added in
+    /// Page_Load), play=a|b (the browser scripts).
     /// </summary>
     public class TreeViewPage : TestPage
     {
@@ -53,8 +54,14 @@ namespace SyleTo.WebControls.Tests
             form.Controls.Add(new LiteralControl("<input type=\"hidden\" name=\"res\" id=\"res\" value=\"\"/><div id=\"res1\">" + Request.Form["res"] + "</div>"));
             Load += delegate
             {
-                if (Query("set") == "") return;
+                if (Query("set") == "" && Query("add") == "") return;
                 _tv.DataBind();
+                if (Query("add") != "")
+                {
+                    _tv.Elements.AddChildItem("n", "New", "b");
+                    _tv.Elements.AddChildSeparator("ns", "a");
+                    return;
+                }
                 foreach (string p in Query("set").Split(','))
                     _tv.Elements[p.Split(':')[0]].Checked = p.Split(':')[1] == "true";
                 List<string> ids = new List<string>();
@@ -119,7 +126,6 @@ namespace SyleTo.WebControls.Tests
             // The separator's placeholders are replaced by the line width and image.
             Assert.DoesNotContain("N5DGF45UGNDB56FSJFVH", o);
             Assert.DoesNotContain("WED738FGW347gSAeFS009873", o);
-            Assert.Contains("width:18px;height:1px;background-image:url(/WebResource.axd", o);
             Assert.Contains("tv.i('" + crc + "',0)", r.Body);
             Assert.Contains("this.nids='<r><ir><ia><ia1></ia1><ia2></ia2></ia>", r["script:tv"]);
             // The style's class selectors carry the prefix the markup uses.
@@ -132,6 +138,18 @@ namespace SyleTo.WebControls.Tests
         {
             string o = Site.Get(Page, "src=table")["out:tv"];
             Assert.Matches("_c_r\" style=\"display:none;\">.*>Alpha</td>.*_c_a\" style=\"display:none;\">.*>Alpha One</td>", o);
+        }
+
+        [Fact]
+        public void ItemsAddedInPageLoadAreRendered()
+        {
+            Response r = Site.Get(Page, "add=1");
+            string crc = Crc(r), o = r["out:tv"];
+            Assert.Matches("id=\"" + crc + "_c_b\" style=\"display:none;\"><table.*>New</td>", o);
+            // Its columns: r (no line), a (a line: b follows a), its own (no line), then the rule.
+            Assert.Matches("id=\"" + crc + "_p_ns\"><table[^>]*><tr><td style=\"width:18px;height:1px;\"><table.{0,99}?</table></td>" +
+                "<td style=\"width:18px;height:1px;background-image:url\\(/WebResource[^)]*\\);[^\"]*\"><table.{0,99}?</table></td><td style=\"width:18px;height:1px;\">", o);
+            Assert.Contains("<ib><in></in></ib>", r["script:tv"]);
         }
 
         [Fact]
