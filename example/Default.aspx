@@ -16,6 +16,18 @@
     {
         MenuClicked.Text = "You clicked " + e.MenuElement.title + " (" + e.ItemID + ").";
     }
+
+    protected void TreeView1_ItemClick(object sender, TreeViewEventArgs e)
+    {
+        // A click on an item posts back (AutoPostBackOnItemClick): show it and the checked items.
+        System.Collections.Generic.List<string> titles = new System.Collections.Generic.List<string>();
+        foreach (TreeViewElement item in TreeView1.GetCheckedItems())
+        {
+            titles.Add(item.title);
+        }
+        TreeView1Info.Text = "Clicked: " + Server.HtmlEncode(e.TreeViewElement.title) +
+            "; checked: " + Server.HtmlEncode(string.Join(", ", titles.ToArray()));
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -32,6 +44,11 @@
         <h2>Menu</h2>
         <st:SyleToMenu ID="Menu1" runat="server" StructureFileURL="~/Menu.xml" AutoPostBackOnItemClick="true" OnOnItemClick="Menu1_ItemClick" />
         <p><asp:Label ID="MenuClicked" runat="server" /></p>
+
+        <h2>TreeView</h2>
+        <st:SyleToTreeView ID="TreeView1" runat="server" CheckBoxes="true" AutoPostBackOnItemClick="true"
+            OnOnItemClick="TreeView1_ItemClick" />
+        <p><asp:Label ID="TreeView1Info" runat="server" /></p>
     </form>
 </body>
 </html>
