@@ -9,6 +9,12 @@
             args.Contents = args.Contents.Replace("$Time$", DateTime.Now.ToString("HH:mm:ss"));
         };
     }
+
+    // Raised by the postback of a ComboBox item (AutoPostBackOnItemClick="true").
+    protected void ComboBox1_ItemClick(object sender, ComboBoxEventArgs e)
+    {
+        ComboBoxResult.Text = "You chose " + e.ComboBoxElement.title + " (" + e.ItemID + ").";
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -21,6 +27,10 @@
 
         <h2>Include</h2>
         <st:SyleToInclude ID="Include1" runat="server" IncludeFileURL="~/Welcome.htm" />
+
+        <h2>ComboBox</h2>
+        <st:SyleToComboBox ID="ComboBox1" runat="server" AutoPostBackOnItemClick="true" OnOnItemClick="ComboBox1_ItemClick" />
+        <p><asp:Label ID="ComboBoxResult" runat="server" /></p>
     </form>
 </body>
 </html>
