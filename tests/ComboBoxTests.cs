@@ -38,6 +38,7 @@ namespace SyleTo.WebControls.Tests
                 _cb.DataSource = t;
             }
             if (Query("src") == "code") _cb.DataSource = new XmlDocument();
+            if (Query("src") == "file") _cb.StructureFileURL = "~/ComboBox/Items.xml";
             _cb.DefaultText = Query("text", _cb.DefaultText);
             _cb.DefaultIcon = Query("icon");
             _cb.AutoPostBackOnItemClick = Query("pb") == "1";
@@ -91,7 +92,7 @@ namespace SyleTo.WebControls.Tests
         // choosing an item shows it in the box, fills the fields and posts back.
         private const string Click = "[" +
             "function(){cbLog('start:'+vis());ev($(crc+'t'),'click');}," +
-            "function(){cbLog('open:'+vis()+','+$('cbcv').style.opacity+','+($('cbcvt').contains($(crc+'c')))+',slider:'+$(crc+'s').style.display+','+$(crc+'c').offsetHeight);" +
+            "function(){cbLog('open:'+vis()+','+$('cbcv').style.opacity+','+($('cbcvt').contains($(crc+'c')))+',slider:'+$(crc+'s').style.display+','+$(crc+'c').offsetHeight+',under:'+(Math.abs($('cbcv').getBoundingClientRect().top-$(crc).getBoundingClientRect().bottom)<1));" +
             "ev($(crc+'sd'),'mousedown');ev(document,'mouseup');cbLog('down:'+($(crc+'c').scrollTop>0));ev($(crc+'t'),'click');cbLog('again:'+vis());ev($(crc+'t'),'click');}," +
             "function(){ev($(crc+'c'),'mouseover');ev($(crc+'_d'),'mouseover');cbLog('over:'+$(crc+'_d').className);ev($(crc+'_d'),'click');" +
             "cbLog('box:'+$(crc+'t').textContent+',si:'+$('si_'+crc+'_vs').value+',h:'+$(crc+'h').value+',after:'+vis());end();}]";
@@ -118,7 +119,7 @@ namespace SyleTo.WebControls.Tests
         [Fact]
         public void RendersFromXmlWithTheSelectedItemInTheBox()
         {
-            Response r = Site.Get("ComboBoxPage.aspx", "src=xml");
+            Response r = Site.Get("ComboBoxPage.aspx", "src=xml&pb=1");
             string o = r["out:cb1"];
             Assert.Contains("<span>Beta</span>", Box(o));
             Assert.Contains("value=\"" + C + "_b\"", Regex.Match(o, "<input[^>]*name=\"" + C + "h\"[^>]*>").Value);
@@ -126,7 +127,7 @@ namespace SyleTo.WebControls.Tests
             Assert.Equal(6, Regex.Matches(o, "class=\"p_Item[ \"]").Count);
             Assert.Contains("class=\"p_Separator\"", o);
             // Per item: the postback flag (control-level or its own), client code, href with ~ resolved, target.
-            Assert.Contains("data-i=\"a\" class=\"p_Item\" data-pb=\"false\" data-href=\"/Land.aspx\" data-tgt=\"_blank\"", o);
+            Assert.Contains("data-i=\"a\" class=\"p_Item\" data-pb=\"true\" data-href=\"/Land.aspx\" data-tgt=\"_blank\"", o);
             Assert.Contains("data-i=\"b\" class=\"p_Item p_ItemSelected\" data-pb=\"false\" data-clk=\"own()\"", o);
             Assert.Contains("title=\"Third\"><img class=\"p_Icon\" src=\"g.gif\"", o);
             // The embedded CSS gets the prefix, and the slider background its resource URL.
@@ -148,11 +149,16 @@ namespace SyleTo.WebControls.Tests
         }
 
         [Fact]
-        public void RendersItemsBuiltInCodeAndTheDefaultStructure()
+        public void RendersItemsBuiltInCodeFromAFileAndTheDefaultStructure()
         {
             string o = Site.Get("ComboBoxPage.aspx", "src=code")["out:cb1"];
             Assert.Contains("<span>Built two</span>", Box(o));
             Assert.Contains("data-i=\"x1\"", o);
+            // A file with another root and case variants of the names: Item, Title, url, Separator, True.
+            o = Site.Get("ComboBoxPage.aspx", "src=file")["out:cb1"];
+            Assert.Contains("<span>Second from file</span>", Box(o));
+            Assert.Contains("data-i=\"f1\" class=\"p_Item\" data-pb=\"false\" data-href=\"/Next.aspx\"><span>From file</span>", o);
+            Assert.Contains("class=\"p_Separator\"", o);
             Assert.Contains("<span>First item</span>", Box(Site.Get("ComboBoxPage.aspx", "")["out:cb1"]));
         }
 
@@ -178,7 +184,7 @@ namespace SyleTo.WebControls.Tests
         {
             string dom = Browser.Dom("ComboBoxPage.aspx", "src=xml&pb=1&lh=60&play=click");
             string res = Regex.Match(dom, "<div id=\"res\">(.*?)</div>", RegexOptions.Singleline).Value;
-            Assert.Contains("start:hidden open:visible,1,true,slider:,60 down:true again:hidden", res);
+            Assert.Contains("start:hidden open:visible,1,true,slider:,60,under:true down:true again:hidden", res);
             Assert.Contains("ovr:d over:p_Item p_ItemOver clk:d box:Delta,si:d,h:" + C + "_d,after:hidden", res);
             Assert.Contains("sel:d event:d", res);
             Assert.Contains("<span>Delta</span>", Box(dom));
