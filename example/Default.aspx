@@ -28,6 +28,12 @@
         TreeView1Info.Text = "Clicked: " + Server.HtmlEncode(e.TreeViewElement.title) +
             "; checked: " + Server.HtmlEncode(string.Join(", ", titles.ToArray()));
     }
+
+    // Raised by the postback of a ComboBox item (AutoPostBackOnItemClick="true").
+    protected void ComboBox1_ItemClick(object sender, ComboBoxEventArgs e)
+    {
+        ComboBoxResult.Text = "You chose " + e.ComboBoxElement.title + " (" + e.ItemID + ").";
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -49,6 +55,10 @@
         <st:SyleToTreeView ID="TreeView1" runat="server" CheckBoxes="true" AutoPostBackOnItemClick="true"
             OnOnItemClick="TreeView1_ItemClick" />
         <p><asp:Label ID="TreeView1Info" runat="server" /></p>
+
+        <h2>ComboBox</h2>
+        <st:SyleToComboBox ID="ComboBox1" runat="server" AutoPostBackOnItemClick="true" OnOnItemClick="ComboBox1_ItemClick" />
+        <p><asp:Label ID="ComboBoxResult" runat="server" /></p>
     </form>
 </body>
 </html>
