@@ -70,7 +70,7 @@ namespace SyleTo.WebControls
                 {
                     _rating.vs_SelSegmentId = _id;
                     // Selecting a segment replaces any value set through SetValue.
-                    _rating._DefaultValue = int.MinValue;
+                    _rating._DefaultValue = double.MinValue;
                 }
                 else
                 {
