@@ -9,6 +9,12 @@
             args.Contents = args.Contents.Replace("$Time$", DateTime.Now.ToString("HH:mm:ss"));
         };
     }
+
+    // A click on a segment posts back and raises OnSegmentClick with the segment's value.
+    protected void Rating1_SegmentClick(object sender, RatingEventArgs e)
+    {
+        RatingLabel.Text = "You rated " + e.SegmentValue + " of 5.";
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -21,6 +27,10 @@
 
         <h2>Include</h2>
         <st:SyleToInclude ID="Include1" runat="server" IncludeFileURL="~/Welcome.htm" />
+
+        <h2>Rating</h2>
+        <st:SyleToRating ID="Rating1" runat="server" AutoPostBackOnSegmentClick="true" OnOnSegmentClick="Rating1_SegmentClick" />
+        <asp:Label ID="RatingLabel" runat="server" />
     </form>
 </body>
 </html>
