@@ -34,6 +34,12 @@
     {
         ComboBoxResult.Text = "You chose " + e.ComboBoxElement.title + " (" + e.ItemID + ").";
     }
+
+    // A click on a segment posts back and raises OnSegmentClick with the segment's value.
+    protected void Rating1_SegmentClick(object sender, RatingEventArgs e)
+    {
+        RatingLabel.Text = "You rated " + e.SegmentValue + " of 5.";
+    }
 </script>
 <!DOCTYPE html>
 <html>
@@ -59,6 +65,10 @@
         <h2>ComboBox</h2>
         <st:SyleToComboBox ID="ComboBox1" runat="server" AutoPostBackOnItemClick="true" OnOnItemClick="ComboBox1_ItemClick" />
         <p><asp:Label ID="ComboBoxResult" runat="server" /></p>
+
+        <h2>Rating</h2>
+        <st:SyleToRating ID="Rating1" runat="server" AutoPostBackOnSegmentClick="true" OnOnSegmentClick="Rating1_SegmentClick" />
+        <asp:Label ID="RatingLabel" runat="server" />
     </form>
 </body>
 </html>
