@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -14,11 +13,10 @@ namespace SyleTo.WebControls.Tests
     public class RatingPage : TestPage
     {
         private Literal _srv = new Literal();
-        private SyleToRating _r1, _r2;
 
         protected override void Build(HtmlForm form)
         {
-            SyleToRating r = _r1 = Rating("r1", form);
+            SyleToRating r = Rating("r1", form);
             if (Query("n") != "") r.SegmentsInTotal = int.Parse(Query("n"));
             r.Orientation = Query("v") == "1" ? SyleToRating.OrientationValues.Vertical : SyleToRating.OrientationValues.Horizontal;
             r.ReadOnly = Query("ro") == "1";
@@ -37,7 +35,7 @@ namespace SyleTo.WebControls.Tests
                 r.AutoCallBackOnSegmentClick = true;
                 r.ClientSideOnSegmentClick = "lg('clk '+rt.SegmentID+' '+rt.SegmentValue+' '+rt.SELSEGMENT_ID_LAST+' '+rt.SELSEGMENT_VALUE_LAST);";
                 r.ClientSideAfterCallBack = "after();";
-                SyleToRating r2 = _r2 = Rating("r2", form);
+                SyleToRating r2 = Rating("r2", form);
                 r2.Direction = SyleToRating.DirectionValues.Reversed;
                 r2.AutoPostBackOnSegmentClick = true;
                 form.Controls.Add(new LiteralControl("<input type=\"hidden\" name=\"log\" id=\"log\" value=\"" +
@@ -64,18 +62,6 @@ namespace SyleTo.WebControls.Tests
             };
             form.Controls.Add(r);
             return r;
-        }
-
-        // Both unlicensed ratings show the same exterior box, so TestPage put r1's markup in
-        // place of both: the second copy gets r2's markup back.
-        protected override void Render(HtmlTextWriter writer)
-        {
-            StringWriter sw = new StringWriter();
-            base.Render(new HtmlTextWriter(sw));
-            string html = sw.ToString(), a = _r1._OutputCode;
-            int at = _r2 == null ? -1 : html.IndexOf(a, html.IndexOf(a) + a.Length);
-            if (at >= 0) html = html.Substring(0, at) + _r2._OutputCode + html.Substring(at + a.Length);
-            writer.Write(html);
         }
 
         protected override string ClientScript_()

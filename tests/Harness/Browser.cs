@@ -79,9 +79,10 @@ namespace SyleTo.WebControls.Tests
                 {
                     p.ErrorDataReceived += delegate { };
                     p.BeginErrorReadLine();
-                    string dom = p.StandardOutput.ReadToEnd();
+                    System.Threading.Tasks.Task<string> dom = p.StandardOutput.ReadToEndAsync();
+                    // A page left waiting (an alert, say) would keep Chromium open for good.
                     if (!p.WaitForExit(120000)) p.Kill();
-                    return dom;
+                    return dom.Result;
                 }
             }
             finally

@@ -61,7 +61,9 @@ namespace SyleTo.WebControls.Tests
                 Capture("out:" + c.ID, c._OutputCode);
                 Capture("script:" + c.ID, c._InstanceScript == null ? "" : c._InstanceScript.ToString());
                 string box = c.GetComponentExterior();
-                if (c._OutputCode != "" && c._OutputCode != box) html = html.Replace(box, c._OutputCode);
+                // Unlicensed controls of one kind show the same box: each takes the first one left.
+                int at = c._OutputCode != "" && c._OutputCode != box ? html.IndexOf(box) : -1;
+                if (at >= 0) html = html.Substring(0, at) + c._OutputCode + html.Substring(at + box.Length);
             }
             writer.Write(html);
         }
