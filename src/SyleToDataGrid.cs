@@ -241,11 +241,14 @@ namespace SyleTo.WebControls
 				for (int i = 0; i < FinalOrderIndexes.Length; i++)
 				{
 					int _ColIndex = FinalOrderIndexes[i];
-					if (Columns[_ColIndex].Summary != "")
+					if (Columns[_ColIndex].Visible)
 					{
-						_SummaryExists = true;
+						if (Columns[_ColIndex].Summary != "")
+						{
+							_SummaryExists = true;
+						}
+						_RowSummary = _RowSummary + "<td><div style=\"overflow:hidden;\">" + Columns[_ColIndex].Summary + "</div></td>";
 					}
-					_RowSummary = _RowSummary + "<td><div style=\"overflow:hidden;\">" + Columns[_ColIndex].Summary + "</div></td>";
 				}
 				if (_SummaryExists)
 				{
@@ -359,7 +362,7 @@ namespace SyleTo.WebControls
 				GridRow _SelectedRow = GetSelectedRow();
 				if (_SelectedRow != null)
 				{
-					vs_SelRowId = _SelectedRow.RowIndex.ToString();
+					vs_SelRowId = _SelectedRow.RowID;
 					if (KeyFieldName != "")
 					{
 						vs_SelRowId = GetRowIDEncoded(_SelectedRow.RowID.ToString());
@@ -410,7 +413,7 @@ namespace SyleTo.WebControls
 				{
 					vs_RowFilter = RowFilter;
 				}
-				_OutputCode += GetViewStateHiddenField("fltr_", System.Web.HttpContext.Current.Server.HtmlEncode(vs_RowFilter));
+				_OutputCode += GetViewStateHiddenField("fltr_", vs_RowFilter);
 
 				_OutputCode += _GridCode;
 				if (myMessagesHeap.Count > 0)
@@ -664,7 +667,7 @@ namespace SyleTo.WebControls
 					DataGridEventArgs _Args = new DataGridEventArgs();
 					if (KeyFieldName == "")
 					{
-						_Args.GridRow = Rows[int.Parse(_RowID)];
+						_Args.GridRow = Rows[_RowID];
 					}
 					else
 					{
@@ -724,7 +727,7 @@ namespace SyleTo.WebControls
 				DataGridEventArgs _Args = new DataGridEventArgs();
 				if (KeyFieldName == "")
 				{
-					_Args.GridRow = Rows[int.Parse(_RowID)];
+					_Args.GridRow = Rows[_RowID];
 				}
 				else
 				{
@@ -745,7 +748,7 @@ namespace SyleTo.WebControls
 				DataGridEventArgs _Args = new DataGridEventArgs();
 				if (KeyFieldName == "")
 				{
-					_Args.GridRow = Rows[int.Parse(_RowID)];
+					_Args.GridRow = Rows[_RowID];
 				}
 				else
 				{
@@ -803,7 +806,7 @@ namespace SyleTo.WebControls
 					_RowID = Util.DecodeValue(_Arguments.Split(new char[] {';'})[0]);
 					if (KeyFieldName == "")
 					{
-						_Row = Rows[int.Parse(_RowID)];
+						_Row = Rows[_RowID];
 					}
 					else
 					{
@@ -866,7 +869,7 @@ namespace SyleTo.WebControls
 					{
 						if (KeyFieldName == "")
 						{
-							_Row = Rows[int.Parse(_RowID)];
+							_Row = Rows[_RowID];
 						}
 						else
 						{
@@ -1029,7 +1032,7 @@ namespace SyleTo.WebControls
 						GridRow _Row = null;
 						if (KeyFieldName == "")
 						{
-							_Row = Rows[int.Parse(_RowID)];
+							_Row = Rows[_RowID];
 						}
 						else
 						{
@@ -1131,7 +1134,7 @@ namespace SyleTo.WebControls
 					_Args.GridRowKeyValue = "";
 					if (KeyFieldName == "")
 					{
-						_Args.GridRow = Rows[int.Parse(_RowID)];
+						_Args.GridRow = Rows[_RowID];
 						_Args.GridRowKeyValue = _RowID;
 					}
 					else
@@ -1182,7 +1185,7 @@ namespace SyleTo.WebControls
 					DataGridEventArgs _Args = new DataGridEventArgs();
 					if (KeyFieldName == "")
 					{
-						_Args.GridRow = Rows[int.Parse(_RowID)];
+						_Args.GridRow = Rows[_RowID];
 					}
 					else
 					{
@@ -1224,7 +1227,7 @@ namespace SyleTo.WebControls
 						_RowID = Util.DecodeValue(_RowID);
 						if (KeyFieldName == "")
 						{
-							_Row = Rows[int.Parse(_RowID)];
+							_Row = Rows[_RowID];
 						}
 						else
 						{
@@ -1284,7 +1287,7 @@ namespace SyleTo.WebControls
 						GridRow _Row = null;
 						if (KeyFieldName == "")
 						{
-							_Row = Rows[int.Parse(_RowID)];
+							_Row = Rows[_RowID];
 						}
 						else
 						{
@@ -2100,7 +2103,7 @@ namespace SyleTo.WebControls
 
 		private int vs_PageNumber = 1;
 		internal string vs_SortColumnId = "";
-		internal string vs_SelRowId = "";	// RowID OR RowIndex
+		internal string vs_SelRowId = "";	// RowID OR encoded key
 		private string vs_UpdRowId = "";
 		internal string vs_ColumnWidths = ",";
 		private string vs_SortingCalled = "0";
@@ -2527,10 +2530,6 @@ namespace SyleTo.WebControls
 			if (_RowCSSClasses == null)
 			{
 				_RowCSSClasses = new Hashtable();
-			}
-			if (KeyFieldName == "")
-			{
-				_Key = _GridRow.RowIndex;
 			}
 			if (_RowCSSClasses.ContainsKey(_Key))
 			{
@@ -3926,12 +3925,7 @@ namespace SyleTo.WebControls
 				}
 				if (KeyFieldName == "")
 				{
-					int _RowIndex = 0;
-					int.TryParse(vs_SelRowId, out _RowIndex);
-					if (_RowIndex != 0)
-					{
-						_SelectedRow = Rows[_RowIndex];
-					}
+					_SelectedRow = Rows[vs_SelRowId];
 				}
 			}
 			
@@ -4891,6 +4885,7 @@ namespace SyleTo.WebControls
 					_DataTableSortMethod = "";
 				}
 
+				_DataView.RowFilter = "";
 				_DataView.ApplyDefaultSort = true;
 				_DataView.Sort = _DataTableSortMethod;
 
