@@ -125,6 +125,11 @@ var dg = {
 			r.cells[k].style.boxSizing = 'border-box';
 			r.cells[k].style.width = (k < w.length ? w[k] : x) + 'px';
 		}
+		if (!x && t.offsetWidth > s) {
+			k = t.offsetWidth - s;
+			r.cells[r.cells.length - 1].style.width = (w[w.length - 1] - k) + 'px';
+			t.style.width = (s - k) + 'px';
+		}
 	},
 	Wd: function (o) {
 		dg.SetW(dg.E(o, 'HdTb'), o.W, 100);
