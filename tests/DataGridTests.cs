@@ -288,8 +288,10 @@ namespace SyleTo.WebControls.Tests
 			string xls = Site.Get("DataGridPage.aspx", "G88F2414E152CE04F=GetXLS&CID=" + C + "&Prm=").Body;
 			Assert.Contains("N\0a\0m\0e\0\t\0", xls);
 			Assert.Contains("Name\tCity\tAmount\n\"Anna\"\t\"Berlin\"\t\"10\"\n\"Kim\"", xls.Replace("\0", ""));
+			Assert.DoesNotContain("id=\"form1\"", xls);
 			string html = Site.PostBack("DataGridPage.aspx", "", "dg", "HTMxcrdw2870nmfgr_x").Body.Replace("\0", "");
 			Assert.Contains("<tr id=\"row_2\"><td>Max</td><td>Berlin</td><td>30</td></tr>", html);
+			Assert.DoesNotContain("id=\"form1\"", html);
 		}
 
 		[Fact]

@@ -172,7 +172,11 @@ namespace Stubs.Xsp4
         public override void SendStatus(int statusCode, string statusDescription) { Status = statusCode; }
         public override void SendKnownResponseHeader(int index, string value) { ResponseHeaders.Add(GetKnownResponseHeaderName(index)); ResponseHeaders.Add(value); }
         public override void SendUnknownResponseHeader(string name, string value) { ResponseHeaders.Add(name); ResponseHeaders.Add(value); }
-        public override void SendResponseFromMemory(byte[] data, int length) { Output.Write(data, 0, length); }
+        public override void SendResponseFromMemory(byte[] data, int length) { if (!_closed) Output.Write(data, 0, length); }
+
+        // Response.Close(): what the page writes afterwards never reaches the client.
+        private bool _closed;
+        public override void CloseConnection() { _closed = true; }
 
         public override void SendResponseFromFile(string filename, long offset, long length)
         {

@@ -193,6 +193,15 @@ namespace SyleTo.WebControls.Tests
                 base.SendStatus(statusCode, statusDescription);
             }
 
+            // Response.Close(): what the page writes afterwards never reaches the client.
+            private bool _closed;
+            public override void CloseConnection() { _closed = true; }
+
+            public override void SendResponseFromMemory(byte[] data, int length)
+            {
+                if (!_closed) base.SendResponseFromMemory(data, length);
+            }
+
             public override void EndOfRequest()
             {
                 base.EndOfRequest();
