@@ -10,7 +10,8 @@ namespace SyleTo.WebControls.Tests
 {
     /// <summary>
     /// A menu "m" from tests/Site/Menu/Menu.xml (src=table: a DataTable, src=none: nothing set) with
-    /// the options in the query; a click on the server is captured and written into the page.
+    /// the options in the query (skin=~/Menu/Skin/: a bordered submenu, shadows, an active down arrow);
+    /// a click on the server is captured and written into the page.
     /// play=... adds the script that plays the user in the browser.
     /// </summary>
     public class MenuPage : TestPage
@@ -39,6 +40,9 @@ namespace SyleTo.WebControls.Tests
             m.LoadOnDemand = Query("lod") == "1";
             m.AutoPostBackOnItemClick = Query("pb") == "1";
             m.BuilderMode = Query("builder") == "1";
+            m.SkinFolder = Query("skin");
+            if (Query("smo") == "click") m.SubMenusOpen = SyleToMenu.SubMenusOpenValues.OnMouseClick;
+            m.SubmenusHideOnItemClick = Query("hide") == "1";
             if (Query("vert") == "1") m.Orientation = SyleToMenu.OrientationValues.Vertical;
             m.OnItemClick += delegate(object s, MenuEventArgs e)
             {
@@ -199,10 +203,10 @@ namespace SyleTo.WebControls.Tests
         [Fact]
         public void BrowserHoverOpensSubmenusClickPostsBackThenNavigates()
         {
-            string res = Res(Browser.Dom("MenuPage.aspx", "play=open", 15000));
-            Assert.Contains("b=true,4,0,ItemHoveredTD;", res);
-            Assert.Contains("b2=true,true,1,0;", res);
-            Assert.Contains("closed=true;", res);
+            string res = Res(Browser.Dom("MenuPage.aspx", "play=open&skin=~/Menu/Skin/", 15000));
+            Assert.Contains("b=true,4,0,ItemHoveredTD;shd=0,0;", res);
+            Assert.Contains("b2=true,true,1,0;arrow=ArrowDownActive.gif;", res);
+            Assert.Contains("closed=true,ArrowDown.gif;", res);
             Assert.Contains("tip=block,<b>Start</b>;", res);
             Assert.Contains("clicked=b1|Book's page|b1;", res);
             Assert.Contains("sel=ItemSelectedTD;", res);
@@ -219,12 +223,12 @@ namespace SyleTo.WebControls.Tests
         [Fact]
         public void BuilderModeScriptDrawsTheMenuIntoAnyPage()
         {
-            string o = Site.Get("MenuPage.aspx", "builder=1")["out:m"];
+            string o = Site.Get("MenuPage.aspx", "builder=1&vert=1&smo=click&hide=1")["out:m"];
             Match m = Regex.Match(o, "^<!--Builder_JS_Begin-->(.*)<!--Builder_JS_End-->$", RegexOptions.Singleline);
             Assert.True(m.Success, o);
             Assert.Contains("function PutMenu_m(Path,Dest){", o);
             File.WriteAllText(Path.Combine(Site.Dir, "Menu", "builder.js"), m.Groups[1].Value);
-            Assert.Equal("b=true,ItemHoveredTD,Book's page;", Res(Browser.Dom("MenuBuilderHost.aspx")));
+            Assert.Equal("sep=true;over=false;b=true,ItemHoveredTD,Book's page;", Res(Browser.Dom("MenuBuilderHost.aspx")));
         }
     }
 }

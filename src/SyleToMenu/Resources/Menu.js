@@ -43,13 +43,14 @@ var dm = {
 	inn: function (el, ev) {
 		return ev && ev.relatedTarget && el.contains(ev.relatedTarget);
 	},
-	// Normal, hovered (also while its submenu is open) or selected class of an item.
+	// Normal, hovered (also while its submenu is open) or selected class of an item, with its images.
 	cl: function (o, el, hov) {
-		var id = dm.d(el);
+		var id = dm.d(el), on = hov || o.opn.indexOf(id) > -1;
 		if (el.nc == null) el.nc = el.className;
-		if (hov || o.opn.indexOf(id) > -1) el.className = o.ccp + (o['MIHTD_' + id] || 'ItemHoveredTD');
+		if (on) el.className = o.ccp + (o['MIHTD_' + id] || 'ItemHoveredTD');
 		else if (o.SelIts.indexOf(id) > -1) el.className = o.ccp + (o['MISTD_' + id] || 'ItemSelectedTD');
 		else el.className = o['MITD_' + id] ? o.ccp + o['MITD_' + id] : el.nc;
+		dm.rl(o, el, id, on ? 'O' : '');
 	},
 	// Icon, image and arrow rollover; s is 'O' for the hovered images, '' for the normal ones.
 	rl: function (o, el, id, s) {
@@ -88,7 +89,6 @@ var dm = {
 		clearTimeout(o.to);
 		o.HovIts = el;
 		dm.cl(o, el, true);
-		dm.rl(o, el, id, 'O');
 		dm.tt(o, el, o['ttt_' + o.crc + '_' + id]);
 		if (o.smo == '1' || o.opn.length > 0) {
 			o.to = setTimeout(function () { dm.op(o, el); }, dm.pa(o, el) == null && o.o == 1 ? o.ocDth : o.ocDt);
@@ -100,7 +100,6 @@ var dm = {
 		clearTimeout(o.to);
 		o.HovIts = null;
 		dm.cl(o, el, false);
-		dm.rl(o, el, dm.d(el), '');
 		dm.tt(o, null);
 	},
 	// Mouse over and out of the bar or a submenu: leaving them closes the submenus (SubMenusClose Auto).
@@ -189,9 +188,9 @@ var dm = {
 			}, 20);
 		}
 	},
-	// PNG shadows of a submenu (PngShdCnt 2: right, bottom, corner; 3: also left).
+	// PNG shadows along the outer (border) edges of a submenu (PngShdCnt 2: right, bottom, corner; 3: also left).
 	sh: function (o, b, w, h) {
-		var n = ['ShdRgt', 'ShdBtm', 'ShdCrn', 'ShdLft'], s = b.shd, i, d;
+		var n = ['ShdRgt', 'ShdBtm', 'ShdCrn', 'ShdLft'], s = b.shd, i, d, l = b.clientLeft, t = b.clientTop;
 		if (o.PngShdCnt < 2) return;
 		if (!s) {
 			s = b.shd = [];
@@ -202,10 +201,10 @@ var dm = {
 				s.push(d);
 			}
 		}
-		s[0].style.cssText = 'left:' + w + 'px;top:0px;height:' + h + 'px;';
-		s[1].style.cssText = 'left:0px;top:' + h + 'px;width:' + w + 'px;';
-		s[2].style.cssText = 'left:' + w + 'px;top:' + h + 'px;';
-		if (s[3]) s[3].style.cssText = 'left:-' + s[3].offsetWidth + 'px;top:0px;height:' + h + 'px;';
+		s[0].style.cssText = 'left:' + (w - l) + 'px;top:' + (-t) + 'px;height:' + h + 'px;';
+		s[1].style.cssText = 'left:' + (-l) + 'px;top:' + (h - t) + 'px;width:' + w + 'px;';
+		s[2].style.cssText = 'left:' + (w - l) + 'px;top:' + (h - t) + 'px;';
+		if (s[3]) s[3].style.cssText = 'left:' + (-l - s[3].offsetWidth) + 'px;top:' + (-t) + 'px;height:' + h + 'px;';
 	},
 	// Fetches the submenu of id by the GetSubM callback, showing LoadingText meanwhile.
 	ld: function (o, el, id) {
@@ -241,7 +240,8 @@ var dm = {
 		for (i = 0; i < old.length; i++) if ((el = dm.E(o, '_', old[i]))) dm.cl(o, el, el == o.HovIts);
 		for (i = 0; i < o.SelIts.length; i++) if ((el = dm.E(o, '_', o.SelIts[i]))) dm.cl(o, el, el == o.HovIts);
 	},
-	// Item click: open by click, select, client code, then postback or navigation.
+	// Item click: with SubMenusOpen OnMouseClick a parent only opens or closes its submenu; otherwise
+	// select, client code, then postback or navigation.
 	c: function (el, ev) {
 		var o = dm.o(el), id = dm.d(el), h = el.getAttribute('data-h'), t = el.getAttribute('data-t');
 		if (!o) return;
@@ -250,6 +250,7 @@ var dm = {
 			clearTimeout(o.to);
 			if (o.opn.indexOf(id) > -1) dm.cls(o, o.opn.indexOf(id));
 			else dm.op(o, el);
+			return;
 		}
 		dm.sl(o, id);
 		if (cmn.Run(o, el.getAttribute('data-cl') || o.ClClk, el) === false) return;
