@@ -28,6 +28,8 @@ namespace SyleTo.WebControls.Tests
             g.DataSource = t;
             g.EditForm.Path = "~/DataGridClient/EditForm.ascx";
             g.ClientSideAfterCallBack = "document.getElementById('res').innerHTML+=this.CbCmd+'='+this.CbPrm+';';";
+            g.ClientSideOnRowDblClick = "log('dbl '+this.cells[0].textContent);";
+            g.AutoResize = SyleToDataGrid.AutoResizeValues.WidthAndHeight;
             if (Query("mode") == "pb")
             {
                 g.Mode = SyleToDataGrid.ModeValues.PostBack;
@@ -75,7 +77,13 @@ run([
    row(0).click(); var c = row(0).parentNode.cells[1]; c.click(); var i = c.firstChild; i.value = 'Paris';
    i.dispatchEvent(new KeyboardEvent('keydown', { keyCode: 13 })); }],
  [function () { return cbs('UpdCell') == 1; }, function () { log('edited ' + row(0).parentNode.cells[1].textContent); dg.DeleteRow('grid'); }],
- [function () { return cbs('GetPage') == 4; }, function () { log('after ' + rows()); }]
+ [function () { return cbs('GetPage') == 4; }, function () {
+   log('after ' + rows()); var c = row(1).parentNode.cells[1], h = E('HdTb').rows[0].cells[0], x = h.getBoundingClientRect().right - 2;
+   var m = function (t, e, d, x) { e.dispatchEvent(new MouseEvent(t, { bubbles: true, detail: d, clientX: x })); };
+   m('click', c, 1); m('click', c, 2); m('dblclick', c, 2); log('editor ' + (c.firstChild.tagName == 'INPUT'));
+   m('mousemove', h, 0, x); m('mousedown', h, 0, x); m('mouseup', document, 0, x + 300);
+   log('resized ' + document.getElementById('cws_' + C + '_vs').value + ' gap ' + (E('RwCnDv').clientHeight - E('RwTb').offsetHeight) +
+     ' sep ' + document.querySelector('[class$=BottomBarSeparatorTD]').offsetWidth); }]
 ]);") + @"
 </script>
 ";
@@ -99,7 +107,8 @@ run([
             Assert.Contains("p2 Eve,Tom,Lea,Sam,Ida Page 2 of 3.|", log);
             Assert.Contains("sorted Ann,Ben,Bob,Eve,Ida Page 1 of 3.|", log);
             Assert.Contains("edited Paris|", log);
-            Assert.Contains("after Ann,Ben,Bob,Eve,Ida|", log);
+            // a double-click is the row's, not a cell edit; a wider column keeps the grid fitted (AutoResize)
+            Assert.Contains("after Ann,Ben,Bob,Eve,Ida|dbl Ben|editor false|resized '509','211' gap 0 sep 1|", log);
             Assert.Equal("GetPage=;GetPage=;GetEdFrm=;InsRow=ins Neo Rome;GetPage=;UpdCell=cell Ann City Paris;DelRow=del Ann;GetPage=;", Text(dom, "res"));
         }
 

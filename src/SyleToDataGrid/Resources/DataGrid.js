@@ -167,21 +167,22 @@ var dg = {
 		}
 	},
 
-	// Sizes the rows area from the grid size (grws_, grht_) or, with AutoResize, from the rows.
+	// Sizes the rows area from the grid size (grws_, grht_) or, with AutoResize, from the rows
+	// (room for a scrollbar only in the direction that is not resized: with both, none is left).
 	Size: function (o) {
 		var g = dg.E(o, 'GrDv'), rd = dg.E(o, 'GrRwDv'), hd = dg.E(o, 'HdDv'), cn = dg.E(o, 'RwCnDv'), bb = dg.E(o, 'BtmBr'), sm = dg.E(o, 'RwSumDv'), t = dg.E(o, 'RwTb');
 		var H = parseInt(dg.V(o, 'grht_'), 10) || g.offsetHeight, W = parseInt(dg.V(o, 'grws_'), 10) || g.offsetWidth;
 		var a = o.aursz || '', bh = bb ? bb.offsetHeight : 0, sh = sm ? sm.offsetHeight : 0, hh = hd.offsetHeight, ch, k, s = 0;
 		ch = H - bh - hh - sh - 2;
 		if (a.indexOf('h') > -1) {
-			ch = t.offsetHeight + cn.offsetHeight - cn.clientHeight;
+			ch = t.offsetHeight + (a == 'wh' ? 0 : cn.offsetHeight - cn.clientHeight);
 			H = ch + bh + hh + sh + 2;
 		}
 		if (ch < 10) ch = 10;
 		cn.style.height = ch + 'px';
 		if (a.indexOf('w') > -1) {
 			for (k = 0; k < o.W.length; k++) s += o.W[k];
-			W = s + cn.offsetWidth - cn.clientWidth + 2;
+			W = s + (a == 'wh' ? 0 : cn.offsetWidth - cn.clientWidth) + 2;
 		}
 		g.style.width = W + 'px';
 		g.style.height = H + 'px';
@@ -433,7 +434,7 @@ var dg = {
 			return;
 		}
 		if (t == 'click') {
-			if (td && td.tagName == 'TD' && tr.id.indexOf('fx_') != 0 && dg.V(o, 'sri_') === rid && o.Edt[td.cellIndex]) {
+			if (td && td.tagName == 'TD' && tr.id.indexOf('fx_') != 0 && dg.V(o, 'sri_') === rid && o.Edt[td.cellIndex] && ev.detail < 2) {
 				dg.EdCl(o, td, rid);
 				return;
 			}
@@ -626,8 +627,9 @@ var dg = {
 		}, o.MsgDel);
 	},
 
-	// In-place editing: a click on an editable cell of the selected row opens an input; Enter or
-	// leaving it saves (UpdCell, after ClientSideBeforeCellUpdate), Esc cancels.
+	// In-place editing: a click on an editable cell of the selected row opens an input (the second
+	// click of a double-click does not: that is the row's dblclick); Enter or leaving it saves
+	// (UpdCell, after ClientSideBeforeCellUpdate), Esc cancels.
 	EdCl: function (o, td, rid) {
 		var n = document.createElement('input');
 		o.EdC = { td: td, rid: rid, old: td.innerHTML, v: td.textContent, col: o.Nms[td.cellIndex] };
