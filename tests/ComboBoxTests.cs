@@ -88,23 +88,24 @@ namespace SyleTo.WebControls.Tests
                 "setTimeout(function(){run(0);},300);</script>";
         }
 
-        // Click opens, the slider appears past ListHeight and scrolls, a second click closes,
-        // choosing an item shows it in the box, fills the fields and posts back.
+        // Click opens the list right under the box, the slider appears past ListHeight and scrolls, a
+        // second click closes, choosing an item shows it in the box, fills the fields and posts back.
         private const string Click = "[" +
             "function(){cbLog('start:'+vis());ev($(crc+'t'),'click');}," +
-            "function(){cbLog('open:'+vis()+','+$('cbcv').style.opacity+','+($('cbcvt').contains($(crc+'c')))+',slider:'+$(crc+'s').style.display+','+$(crc+'c').offsetHeight+',under:'+(Math.abs($('cbcv').getBoundingClientRect().top-$(crc).getBoundingClientRect().bottom)<1));" +
+            "function(){cbLog('open:'+vis()+','+$('cbcv').style.opacity+','+($('cbcvt').contains($(crc+'c')))+',slider:'+$(crc+'s').style.display+','+$(crc+'c').offsetHeight+',under:'+($(crc+'l').getBoundingClientRect().top+','+$(crc+'l').getBoundingClientRect().left==$(crc).getBoundingClientRect().bottom+','+$(crc).getBoundingClientRect().left));" +
             "ev($(crc+'sd'),'mousedown');ev(document,'mouseup');cbLog('down:'+($(crc+'c').scrollTop>0));ev($(crc+'t'),'click');cbLog('again:'+vis());ev($(crc+'t'),'click');}," +
             "function(){ev($(crc+'c'),'mouseover');ev($(crc+'_d'),'mouseover');cbLog('over:'+$(crc+'_d').className);ev($(crc+'_d'),'click');" +
             "cbLog('box:'+$(crc+'t').textContent+',si:'+$('si_'+crc+'_vs').value+',h:'+$(crc+'h').value+',after:'+vis());end();}]";
 
-        // Hover opens, leaving closes, auto scroll follows the mouse, an item's own code runs
-        // instead of the control's, and an item with href navigates.
+        // Hover opens, leaving closes, auto scroll follows the mouse, an item's own code runs instead of
+        // the control's, an item with href navigates, and near the window's bottom the list opens above.
         private const string Hover = "[" +
             "function(){ev($(crc+'t'),'mouseover');cbLog('hover:'+vis());ev($('cbcv'),'mouseout');}," +
             "function(){cbLog('left:'+vis());ev($(crc+'t'),'mouseover');var c=$(crc+'c'),q=c.getBoundingClientRect();" +
             "c.dispatchEvent(new MouseEvent('mousemove',{bubbles:true,clientY:q.bottom-1}));cbLog('auto:'+(c.scrollTop>0));" +
             "window.own=function(){cbLog('own');};ev($(crc+'_b'),'click');cbLog('box:'+$(crc+'t').textContent);" +
-            "window.open=function(h,t){cbLog('open:'+h+','+t);};ev($(crc+'t'),'mouseover');ev($(crc+'_a'),'click');end();}]";
+            "window.open=function(h,t){cbLog('open:'+h+','+t);};ev($(crc+'t'),'mouseover');ev($(crc+'_a'),'click');" +
+            "$(crc).style.marginTop=(innerHeight-50)+'px';ev($(crc+'t'),'mouseover');cbLog('above:'+(Math.abs($(crc+'l').getBoundingClientRect().bottom-$(crc).getBoundingClientRect().top)<1));end();}]";
     }
 
     public class ComboBoxTests
@@ -196,7 +197,7 @@ namespace SyleTo.WebControls.Tests
             string dom = Browser.Dom("ComboBoxPage.aspx", "src=xml&lh=60&play=hover");
             string res = Regex.Match(dom, "<div id=\"res\">(.*?)</div>", RegexOptions.Singleline).Value;
             Assert.Contains("hover:visible left:hidden auto:true own box:Beta", res);
-            Assert.Contains("clk:a open:/Land.aspx,_blank", res);
+            Assert.Contains("clk:a open:/Land.aspx,_blank above:true", res);
         }
     }
 }

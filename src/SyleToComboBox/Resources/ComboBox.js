@@ -1,7 +1,7 @@
 // Client script of SyleToComboBox. Box <crc> (text <crc>t, arrow <crc>a) has its list <crc>l (content
 // <crc>c, items <crc>_<id>, slider <crc>s with arrows <crc>su/sd, bar <crc>sb, ruler <crc>sr); opening moves the list into
-// the page's shared container cbcv (table cbcvt), placed under the box. The instance object is
-// window[crc+'L']. Every statement ends with a semicolon.
+// the page's shared container cbcv (table cbcvt), placed under the box, or above it when the window
+// has no room below. The instance object is window[crc+'L']. Every statement ends with a semicolon.
 var cb = {
 	o: null,
 	t: null,
@@ -73,6 +73,7 @@ var cb = {
 		cb.Cls();
 		var v = cb.$('cbcv'), td = cb.$('cbcvt').rows[0].cells[0], s = cb.$(o.crc + 's'), k;
 		for (k = 0; k < td.childNodes.length; k++) if (td.childNodes[k].style) td.childNodes[k].style.display = 'none';
+		td.style.padding = '0px';
 		td.appendChild(o.l);
 		o.l.style.display = '';
 		var q = o.b.getBoundingClientRect();
@@ -89,6 +90,7 @@ var cb = {
 		}
 		cb.o = o;
 		cb.Scr(o, o.c.scrollTop);
+		if (q.bottom + v.offsetHeight > document.documentElement.clientHeight && q.top >= v.offsetHeight) v.style.top = (q.top + window.pageYOffset - v.offsetHeight) + 'px';
 		v.style.visibility = 'visible';
 		v.style.opacity = 1;
 		if (o.TrEff) {
