@@ -32,12 +32,6 @@ var cmn = {
 	Clb: function (o, cmd, args, ok, context) {
 		WebForm_DoCallback(o.uid, 'AJX_CMD=' + cmd + (args || ''), ok, context, function (m) { if (o.wen == 'true') alert(m); }, true);
 	},
-	// The element's position on the page.
-	Pos: function (e) {
-		var x = 0, y = 0;
-		while (e) { x += e.offsetLeft; y += e.offsetTop; e = e.offsetParent; }
-		return { x: x, y: y };
-	},
 	AddEv: function (e, name, f) {
 		if (e.addEventListener) e.addEventListener(name, f, false); else e.attachEvent('on' + name, f);
 	},
