@@ -80,9 +80,10 @@ namespace SyleTo.WebControls.Tests
         [Fact]
         public void SiteMapXmlDocumentAndDataSetGiveNestedItems()
         {
-            string o = Site.Get("BasePage.aspx", "src=sitemap")["out:m"];
+            Response r = Site.Get("BasePage.aspx", "src=sitemap");
+            string o = r["out:m"];
             Assert.Matches("_itm1\"[^>]*>.*Start.*-s_itm1\".*Alpha", o);
-            Assert.Contains("The start page", Site.Get("BasePage.aspx", "src=sitemap")["script:m"]);
+            Assert.Contains("The start page", r["script:m"]);
             foreach (string src in new[] { "xmldoc", "dataset" })
             {
                 o = Site.Get("BasePage.aspx", "src=" + src)["out:m"];
