@@ -32,7 +32,7 @@ namespace SyleTo.WebControls
             if (this.cTb == null)
             {
                 this.cTb = CreatecTb(aPolynomial);
-                cachedcTbs.Add(aPolynomial, this.cTb);
+                cachedcTbs[aPolynomial] = this.cTb;
             } // if
             this.Initialize();
         }

@@ -964,7 +964,7 @@ function ncvsgfjy(){
             {
                 // Class selectors are prefixed at line start, at text start and after a space.
                 // With prefix "x", ".menu a" becomes ".xmenu a".
-                _tempCode = Regex.Replace(_tempCode, @"\r\n\.", "\r\n." + CSSClassesPrefix);
+                _tempCode = Regex.Replace(_tempCode, @"\n\.", "\n." + CSSClassesPrefix);
                 _tempCode = Regex.Replace(_tempCode, @"^[.]", "." + CSSClassesPrefix);
                 _tempCode = Regex.Replace(_tempCode, @" [.]", " ." + CSSClassesPrefix);
             }
@@ -1792,7 +1792,7 @@ function ncvsgfjy(){
 
             _TemplateCode = Regex.Replace(_TemplateCode, @"\$ComponentID\$", ComponentID);
             _TemplateCode = Regex.Replace(_TemplateCode, @"\$ItemID\$", ItemID);
-            _TemplateCode = Regex.Replace(_TemplateCode, @"\$Title\$", Title);
+            _TemplateCode = _TemplateCode.Replace("$Title$", Title);
             // Every "~" in the rendered template becomes the application path, not only a leading
             // one.
             _TemplateCode = Regex.Replace(_TemplateCode, @"\~", _ApplicationPath);

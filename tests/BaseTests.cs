@@ -9,8 +9,8 @@ namespace SyleTo.WebControls.Tests
 {
     /// <summary>
     /// A menu "m" that shows what the base class does for every control: skinning (skin=folder,
-    /// css=text), data (src=sitemap|xmldoc|dataset), an .ascx item template (tpl=1), and
-    /// ScriptManager with UpdatePanel (up=1).
+    /// css=text), data (src=sitemap|xmldoc|dataset), an .ascx item template (tpl=1), an .htm one
+    /// (tpl=htm), and ScriptManager with UpdatePanel (up=1).
     /// </summary>
     public class BasePage : TestPage
     {
@@ -44,6 +44,8 @@ namespace SyleTo.WebControls.Tests
             }
             if (Query("tpl") == "1")
                 m.DataSource = "<?xml version=\"1.0\"?><Menu><item id=\"a\" title=\"Alpha\" Template=\"~/Base/Item.ascx\" /></Menu>";
+            if (Query("tpl") == "htm")
+                m.DataSource = "<?xml version=\"1.0\"?><Menu><item id=\"a\" title=\"Bait $$5 and $0\" Template=\"~/Menu/Item.htm\" /></Menu>";
             if (Query("up") == "1")
             {
                 ScriptManager sm = new ScriptManager();
@@ -78,6 +80,13 @@ namespace SyleTo.WebControls.Tests
         }
 
         [Fact]
+        public void CssWithLfLineEndingsPrefixesEveryClass()
+        {
+            string o = Site.Get("BasePage.aspx", "css=" + System.Uri.EscapeDataString(".MainDIV {color:red;}\n.MainTABLE {color:blue;}"))["out:m"];
+            Assert.Contains("\n.myMainTABLE {color:blue;}", o);
+        }
+
+        [Fact]
         public void SiteMapXmlDocumentAndDataSetGiveNestedItems()
         {
             Response r = Site.Get("BasePage.aspx", "src=sitemap");
@@ -97,6 +106,12 @@ namespace SyleTo.WebControls.Tests
             string o = Site.Get("BasePage.aspx", "tpl=1")["out:m"];
             Assert.Matches("<input[^>]*type=\"text\"[^>]*value=\"Alpha\"", o);
             Assert.Matches("<input[^>]*type=\"submit\"[^>]*value=\"Go\"", o);
+        }
+
+        [Fact]
+        public void DollarSignsInATitleStandAsTheyAreInItsTemplate()
+        {
+            Assert.Contains("<b class=\"tpl\">Bait $$5 and $0 of a</b>", Site.Get("BasePage.aspx", "tpl=htm")["out:m"]);
         }
 
         [Fact]
