@@ -130,6 +130,7 @@ namespace SyleTo.WebControls
 				{
 					return false;
 				}
+				SetPage(vs_PageNumber);
 
 				if (vs_SortingCalled == "1")
 				{
@@ -409,7 +410,7 @@ namespace SyleTo.WebControls
 				}
 				_OutputCode += GetViewStateHiddenField("grht_", _HeightVS.ToString());
 
-				if (RowFilter != "")
+				if (vs_RowFilter == "")
 				{
 					vs_RowFilter = RowFilter;
 				}
@@ -2909,12 +2910,12 @@ namespace SyleTo.WebControls
 					else 
 					if ((object) this.DataSource is DataTable)
 					{
-						this._DataView = ((DataTable) this.DataSource).DefaultView;
+						this._DataView = new DataView((DataTable) this.DataSource);
 					}
 					else 
 					if ((object) this.DataSource is DataSet)
 					{
-						this._DataView = ((DataSet) this.DataSource).Tables[0].DefaultView;
+						this._DataView = new DataView(((DataSet) this.DataSource).Tables[0]);
 					}
 					else
 					{

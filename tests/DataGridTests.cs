@@ -15,10 +15,12 @@ namespace SyleTo.WebControls.Tests
 	/// <summary>
 	/// A grid over five people (RowIDs 0-4 in table order) or over DataGrid/people.db through a
 	/// SqlDataSource (src=sql). Options: hide (a column), sum, size (PageSize), order (a sort given
-	/// to the bound DataView), filter (RowFilter on the first GET). Every event is captured.
+	/// to the bound DataView), filter (RowFilter on the first GET), markup (RowFilter on every request,
+	/// as the markup sets it), keep (one table kept across requests). Every event is captured.
 	/// </summary>
 	public class DataGridPage : TestPage
 	{
+		private static DataTable kept;
 		private SyleToDataGrid dg;
 
 		protected override void Build(HtmlForm form)
@@ -26,6 +28,7 @@ namespace SyleTo.WebControls.Tests
 			dg = new SyleToDataGrid();
 			dg.ID = "dg";
 			dg.EditForm.Path = "~/DataGrid/EditForm.ascx";
+			if (Query("markup") != "") dg.RowFilter = Query("markup");
 			if (Query("bar") != "")
 			{
 				dg.BottomBar.Template = "~/DataGrid/FullBar.xml";
@@ -79,7 +82,8 @@ namespace SyleTo.WebControls.Tests
 				t.Rows.Add("Zoe", "Rome", 40);
 				t.Rows.Add("Lee", "Berlin", 50);
 				t.DefaultView.Sort = Query("order");
-				dg.DataSource = t;
+				if (Query("keep") == "1") t = kept = kept ?? t;
+				dg.DataSource = Query("order") == "" ? (object)t : t.DefaultView;
 			}
 			dg.DataBind();
 			dg.PageSize = int.Parse(Query("size", "20"));
@@ -303,6 +307,30 @@ namespace SyleTo.WebControls.Tests
 			Assert.Equal("City='Berlin'", r.HiddenFields()[F("fltr_")]);
 			Assert.Matches("this.Pg\\[1\\]='<tr id=\"" + C + "_rw0\">[^']*_rw2\">[^']*_rw4\">[^']*';", r["script:dg"]);
 			Assert.DoesNotContain("Kim", r["script:dg"]);
+		}
+
+		[Fact]
+		public void PageNumberPastTheLastPageShowsTheLastPage()
+		{
+			Response r = Site.PostBack("DataGridPage.aspx", "size=2", "dg", "PgNm6vbvwoghers6df_9", Fields(F("pn_"), "9"));
+			Assert.Equal("3", r.HiddenFields()[F("pn_")]);
+			Assert.Contains("this.Pg[3]='<tr id=\"" + C + "_rw4\">{{Lee}", r["script:dg"]);
+		}
+
+		[Fact]
+		public void FilterTurnedOffStaysOffOnTheNextPostBack()
+		{
+			Assert.Equal("City='Berlin'", Site.Get("DataGridPage.aspx", "markup=City%3D'Berlin'").HiddenFields()[F("fltr_")]);
+			Response r = Site.PostBack("DataGridPage.aspx", "markup=City%3D'Berlin'", "dg", "PgNm6vbvwoghers6df_1", Fields(F("fltr_"), "-City='Berlin'"));
+			Assert.Equal("-City='Berlin'", r.HiddenFields()[F("fltr_")]);
+			Assert.Contains("Kim", r["script:dg"]);
+		}
+
+		[Fact]
+		public void FilterIsNotLeftOnAKeptTable()
+		{
+			Site.Get("DataGridPage.aspx", "keep=1&filter=City%3D'Berlin'");
+			Assert.Contains("Kim", Site.Get("DataGridPage.aspx", "keep=1")["script:dg"]);
 		}
 	}
 }
