@@ -133,20 +133,23 @@ namespace SyleTo.WebControls
 			
 				// Store the SelRowId in session 
 				// for internal posting and maintaining selected row item
-				_datagrid.vs_SelRowId = "";
+				string aux = RowID;
+
+				if (_datagrid.KeyFieldName != "")
+				{
+					// With a key field the id is stored encoded. The check when rebuilding the
+					// rows must use the same encoding or the selection is lost.
+					aux = SyleToDataGrid.GetRowIDEncoded(RowID);
+				}
 
 				if (_Selected)
 				{
-					string aux = RowID;
-
-					if (_datagrid.KeyFieldName != "")
-					{
-						// With a key field the id is stored encoded. The check when rebuilding the
-						// rows must use the same encoding or the selection is lost.
-						aux = SyleToDataGrid.GetRowIDEncoded(RowID);
-					}
-					
 					_datagrid.vs_SelRowId = aux;
+				}
+				else if (_datagrid.vs_SelRowId == aux)
+				{
+					// Unselecting another row leaves the selected one as it is.
+					_datagrid.vs_SelRowId = "";
 				}
 			}
 		}

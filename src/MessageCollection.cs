@@ -256,7 +256,7 @@ namespace SyleTo.WebControls
 			string _exceptions = GetAll();
 			// Line breaks become CRLF before the tags are stripped; the non-greedy pattern removes
 			// each tag separately, leaving only the text between them.
-			_exceptions = _exceptions.Replace("<br/>", "\r\n");
+			_exceptions = System.Text.RegularExpressions.Regex.Replace(_exceptions, "<br ?/?>", "\r\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 			string _rem = "<.*?>";
 			_exceptions = System.Text.RegularExpressions.Regex.Replace(_exceptions, _rem, "");
 			return _exceptions;

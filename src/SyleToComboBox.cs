@@ -290,7 +290,7 @@ namespace SyleTo.WebControls
             {
                 // Only the numeric part of the Unit is kept and stored as pixels. A negative value
                 // falls back to the default, so -5 becomes 140.
-                int tempVal = int.Parse(value.Value.ToString());
+                int tempVal = (int)value.Value;
                 if (tempVal < 0)
                 {
                     tempVal = int.Parse(def_ListHeight);

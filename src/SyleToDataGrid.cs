@@ -2095,8 +2095,21 @@ namespace SyleTo.WebControls
 		private GridColumn SortedColumn;
 
 		internal static string COLUMN_NAME_ROW_ID = "Expr001:RowID";
-		private static EditFormMethodValues _EditFormMethod = EditFormMethodValues.Undefined;
-		private static GridRow _EditFormRow = null;
+		// Kept per request, so a request that opens an edit form never sees another request's row.
+		private static EditFormMethodValues _EditFormMethod
+		{
+			get
+			{
+				object _Method = HttpContext.Current.Items["SyleToDataGrid.EditFormMethod"];
+				return _Method == null ? EditFormMethodValues.Undefined : (EditFormMethodValues) _Method;
+			}
+			set { HttpContext.Current.Items["SyleToDataGrid.EditFormMethod"] = value; }
+		}
+		private static GridRow _EditFormRow
+		{
+			get { return (GridRow) HttpContext.Current.Items["SyleToDataGrid.EditFormRow"]; }
+			set { HttpContext.Current.Items["SyleToDataGrid.EditFormRow"] = value; }
+		}
 
 		#endregion
 			
@@ -2340,7 +2353,7 @@ namespace SyleTo.WebControls
 					try
 					{
 						_PageData = GetPageData(i, false);
-						if (SEOEnabled && _PageNumV2 != 0)
+						if (SEOEnabled && _PageNumV2 > 0)
 						{
 							_NoScript.Length = 0;
 							GetPageData(_PageNumV2, false);
@@ -2814,6 +2827,12 @@ namespace SyleTo.WebControls
 			if (CellValue != null)
 			{
 				_CellData = CellValue.ToString();
+				// A plain value is encoded like a formatted one. Template output, which comes first
+				// in the Template_FormatString order, is markup and stays as it is.
+				if (Column.Template == "" || Column.FormatOrder == SyleTo.WebControls.GridColumn.FormatOrderValues.FormatString_Template)
+				{
+					_CellData = System.Web.HttpContext.Current.Server.HtmlEncode(_CellData);
+				}
 			}
 			
 			if (Column.FormatString != "")
@@ -3013,7 +3032,9 @@ namespace SyleTo.WebControls
 								{
 									XmlNode _Col = _Row.ChildNodes[j];
 									string _ColValue = _Col.InnerText;
-									_ArrayRow[j] = _ColValue;
+									// The cell holds the rendered HTML of the value; the grid encodes it
+									// again when it shows it, so the value itself is kept.
+									_ArrayRow[j] = HttpUtility.HtmlDecode(_ColValue);
 								}
 								_DataTable.Rows.Add(_ArrayRow);
 							}	
@@ -3848,8 +3869,7 @@ namespace SyleTo.WebControls
 
 								GridCell BBB_Cell = Rows[_RowIndex].Cells[_ColIndex];
 								Type BBB_CT = BBB_Cell.Value.GetType();
-								BBB_Cell.Value = _Data;
-								object BBB_ReconvertedValue = System.Convert.ChangeType(BBB_Cell.Value, BBB_CT);
+								object BBB_ReconvertedValue = System.Convert.ChangeType(_Data, BBB_CT);
 								_Data = CellFormatData(BBB_ReconvertedValue, Columns[_ColIndex]);
 							}							
 						}

@@ -585,7 +585,7 @@ namespace SyleTo.WebControls
             {
                 // The roles are normalised into a comma list with spaces and empty entries
                 // removed; for example, " a, ,b " becomes "a,b". An empty value leaves Roles
-                // empty, and no filtering is done.
+                // empty, and only items without roles are shown.
                 string NewRoles = "";
                 string[] SS = value.Trim().Split(',');
                 string Role = "";
@@ -1785,9 +1785,9 @@ setTimeout('$UniqueID$i()',10);
             {
                 return;
             }
-            // Role filtering runs only when Roles is neither "*" nor empty; an empty Roles list
-            // therefore shows every item, the same as "*".
-            if (Roles != "*" && Roles.Length > 0)
+            // Role filtering runs whenever Roles is not "*"; an empty Roles list (a user with no
+            // roles) sees only the items that have no roles.
+            if (Roles != "*")
             {
                 ProcessUserRoles();
                 if (myMessagesHeap.Count > 0)

@@ -58,11 +58,11 @@ namespace SyleTo.WebControls
 				{
 					oNodeList = oNode.ChildNodes;
 					oAttr = null;
-					// Only direct children are listed, not deeper descendants, and only those that
-					// carry an "id" attribute. Children without one are skipped.
+					// Only direct children are listed, not deeper descendants, and only elements that
+					// carry an "id" attribute. Other children (comments, text) are skipped.
 					foreach (XmlNode oChildNode in oNodeList)
 					{
-						oAttr = oChildNode.Attributes.GetNamedItem("id");
+						oAttr = oChildNode.Attributes == null ? null : oChildNode.Attributes.GetNamedItem("id");
 						if (oAttr != null)
 						{
 							this._ChildElements.Add(new MenuElement(this._menu, oAttr.Value));

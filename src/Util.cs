@@ -95,16 +95,10 @@ namespace SyleTo.WebControls
 
 		internal static void CreateTextFile(string Text, string Path)
 		{
-			try
-			{
-				StreamWriter s;
-				s = System.IO.File.CreateText(Path);
-				s.Write(Text);
-				s.Close();
-			}
-			catch
-			{
-			}
+			StreamWriter s;
+			s = System.IO.File.CreateText(Path);
+			s.Write(Text);
+			s.Close();
 
 		}
 
@@ -431,7 +425,7 @@ namespace SyleTo.WebControls
 
 			System.Drawing.Image img = null;
 
-			if (URL.ToLower().IndexOf("http://") == 0)
+			if (URL.ToLower().IndexOf("http://") == 0 || URL.ToLower().IndexOf("https://") == 0)
 			{
 				WebRequest myWebRequest = WebRequest.Create(URL);
 				myWebRequest.Timeout = URLOperationsTimeout;
@@ -448,6 +442,7 @@ namespace SyleTo.WebControls
 
 			Width = img.Width;
 			Height = img.Height;
+			img.Dispose();
 		}
 
 
@@ -739,7 +734,7 @@ namespace SyleTo.WebControls
 
 		internal static string Encrypt(string Source, string Password)
 		{
-			byte[] bytIn = System.Text.Encoding.ASCII.GetBytes(Source);
+			byte[] bytIn = System.Text.Encoding.UTF8.GetBytes(Source);
 			MemoryStream ms = new MemoryStream();
 			myCryptService.Key = FormatKey(Password);
 			myCryptService.IV = FormatV(myCryptService.IV.Length);

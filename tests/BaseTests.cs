@@ -87,6 +87,14 @@ namespace SyleTo.WebControls.Tests
         }
 
         [Fact]
+        public void StoredTemplateTextKeepsCharactersOutsideAscii()
+        {
+            // the form tools/StoreXsl writes a Parser.xsl in, and the control reads it back
+            string key = Util.GetCRC32("SyleToMenu");
+            Assert.Equal("Gr\u00fc\u00dfe \u00bb", Util.Decrypt(Util.Encrypt("Gr\u00fc\u00dfe \u00bb", key), key));
+        }
+
+        [Fact]
         public void SiteMapXmlDocumentAndDataSetGiveNestedItems()
         {
             Response r = Site.Get("BasePage.aspx", "src=sitemap");

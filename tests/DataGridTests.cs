@@ -16,7 +16,9 @@ namespace SyleTo.WebControls.Tests
 	/// A grid over five people (RowIDs 0-4 in table order) or over DataGrid/people.db through a
 	/// SqlDataSource (src=sql). Options: hide (a column), sum, size (PageSize), order (a sort given
 	/// to the bound DataView), filter (RowFilter on the first GET), markup (RowFilter on every request,
-	/// as the markup sets it), keep (one table kept across requests). Every event is captured.
+	/// as the markup sets it), keep (one table kept across requests), mark (markup in the first row's Name),
+	/// tpl (City through DataGrid/Bold.htm, template before format; City of the first row is
+	/// captured after rendering). Every event is captured.
 	/// </summary>
 	public class DataGridPage : TestPage
 	{
@@ -81,6 +83,7 @@ namespace SyleTo.WebControls.Tests
 				t.Rows.Add("Max", "Berlin", 30);
 				t.Rows.Add("Zoe", "Rome", 40);
 				t.Rows.Add("Lee", "Berlin", 50);
+				if (Query("mark") != "") t.Rows[0]["Name"] = "<i>Anna</i>";
 				t.DefaultView.Sort = Query("order");
 				if (Query("keep") == "1") t = kept = kept ?? t;
 				dg.DataSource = Query("order") == "" ? (object)t : t.DefaultView;
@@ -88,6 +91,11 @@ namespace SyleTo.WebControls.Tests
 			dg.DataBind();
 			dg.PageSize = int.Parse(Query("size", "20"));
 			if (Query("bar") != "") dg.Columns["Name"].Fixed = true;
+			if (Query("tpl") != "")
+			{
+				dg.Columns["City"].Template = "~/DataGrid/Bold.htm";
+				dg.Columns["City"].FormatOrder = GridColumn.FormatOrderValues.Template_FormatString;
+			}
 			if (Query("hide") != "") dg.Columns[Query("hide")].Visible = false;
 			if (Query("sum") != "")
 			{
@@ -95,6 +103,12 @@ namespace SyleTo.WebControls.Tests
 				dg.Columns["Amount"].Summary = "Sum " + dg.Columns["Amount"].Sum();
 			}
 			if (Query("filter") != "" && !IsPostBack) dg.RowFilter = Query("filter");
+		}
+
+		protected override void Render(System.Web.UI.HtmlTextWriter writer)
+		{
+			base.Render(writer);
+			if (Query("tpl") != "") Capture("city0", dg.Rows[0].Cells["City"].Value.ToString());
 		}
 
 		private static string Name(GridRow row)
@@ -162,6 +176,10 @@ namespace SyleTo.WebControls.Tests
 			foreach (string id in new[] { "_BtmBr", "_PgF", "_PgP", "_PgrPgsTd", "_PgN", "_PgL", "_PgrStBrTd", "_PgrItsTd" })
 				Assert.Contains("id=\"" + C + id + "\"", html);
 			Assert.Contains("this.ppgps='Page <b>$PageNumber$</b> of <b>$PagesInTotal$</b>.';", script);
+			// a value's markup is shown as text; a template's markup stays and leaves the value as it was
+			r = Site.Get("DataGridPage.aspx", "mark=1&tpl=1");
+			Assert.Contains("{{&lt;i&gt;Anna&lt;/i&gt;}{<b>Berlin</b>}{10}}", r["script:dg"]);
+			Assert.Equal("Berlin", r["city0"]);
 		}
 
 		[Fact]

@@ -161,6 +161,10 @@ namespace SyleTo.WebControls.Tests
             Assert.Contains(">Books</td>", b);
             Assert.Contains(c + "_s1", b);
             Assert.DoesNotContain("Editors", o);
+            // A user with no roles sees only the items that have none.
+            o = Site.Get("MenuPage.aspx", "src=table&roles=")["out:m"];
+            Assert.Contains(">Products</td>", o);
+            Assert.DoesNotContain("Books", o);
         }
 
         [Fact]

@@ -13,14 +13,6 @@ namespace SyleTo.WebControls
         private static int Main(string[] args)
         {
             string _xsl = File.ReadAllText(args[0]);
-            foreach (char c in _xsl)
-            {
-                if (c > 127)
-                {
-                    Console.Error.WriteLine(args[0] + ": non-ASCII character; write it as &#NNN;");
-                    return 1;
-                }
-            }
             File.WriteAllText(args[1], Util.Encrypt(_xsl, Util.GetCRC32(args[2])), Encoding.ASCII);
             return 0;
         }
