@@ -1058,10 +1058,10 @@ function ncvsgfjy(){
         internal void AddSEOLinks()
         {
           
-            XmlAttribute _xpaOld;
+            XmlAttribute _xpaId;
             XmlNode _xpnOld;
-            XmlAttribute _xpaOld2;
-            XmlAttribute _xpaOld3;
+            XmlAttribute _xpaTitle;
+            XmlAttribute _xpaHref;
             string _href = "";
 
             XmlNodeList _xnlElements = _XMLData.GetElementsByTagName("*");
@@ -1071,26 +1071,26 @@ function ncvsgfjy(){
                 // A noscript link is written only for items that have both href and title.
                 if (_xpnOld.NodeType == XmlNodeType.Element && _xpnOld.Name=="item")
                 {
-                    _xpaOld3 = (XmlAttribute)_xpnOld.Attributes.GetNamedItem("href");
-                    if (_xpaOld3 != null)
+                    _xpaHref = (XmlAttribute)_xpnOld.Attributes.GetNamedItem("href");
+                    if (_xpaHref != null)
                     {
-                        _xpaOld2 = (XmlAttribute)_xpnOld.Attributes.GetNamedItem("title");
-                        if (_xpaOld2 != null)
+                        _xpaTitle = (XmlAttribute)_xpnOld.Attributes.GetNamedItem("title");
+                        if (_xpaTitle != null)
                         {
-                            _href = _xpaOld3.Value;
+                            _href = _xpaHref.Value;
                             // "~" is replaced by the application path, which is "" at the site
                             // root, so "~/a.aspx" becomes "/a.aspx".
                             _href = _href.Replace("~", _ApplicationPath);
-                            _xpaOld = (XmlAttribute)_xpnOld.Attributes.GetNamedItem("id");
-                            if (_xpaOld != null)
+                            _xpaId = (XmlAttribute)_xpnOld.Attributes.GetNamedItem("id");
+                            if (_xpaId != null)
                             {
-                                _href = _href.Replace("$ItemID$", _xpaOld.Value);
+                                _href = _href.Replace("$ItemID$", _xpaId.Value);
                             }
                             _href = _href.Replace("$Rnd$", _Rnd.ToString());
                             _href = _href.Replace("$ComponentID$", _InstanceID);
                             // The href and title are written into the noscript markup as they
                             // stand.
-                            _NoScript.Append("<a href=\"" + _href + "\">" + _xpaOld2.Value + "</a>");
+                            _NoScript.Append("<a href=\"" + _href + "\">" + _xpaTitle.Value + "</a>");
                         }
                     }
                 }
@@ -1177,10 +1177,8 @@ function ncvsgfjy(){
 
         internal string ASCX_Render()
         {
-            string _OutputData = "";
             ControlCollection ControlControls = null;
-            _OutputData = ASCX_Render(out ControlControls);
-            return _OutputData;
+            return ASCX_Render(out ControlControls);
         }
 
         internal void ASCX_Unload()
@@ -1235,8 +1233,8 @@ function ncvsgfjy(){
             if (Value == "") return;
             // This is a character class, so the commas are matched too. Any comma, space or listed
             // symbol rejects the value.
-            string _preffix = @"[',\,,\<,>,\\,/,!,@,#,%,\^,\&,*,(,),\-,+,=,|,\{,\},\[,\],;,:,$, ]";
-            Match m = Regex.Match(Value, _preffix);
+            string _pattern = @"[',\,,\<,>,\\,/,!,@,#,%,\^,\&,*,(,),\-,+,=,|,\{,\},\[,\],;,:,$, ]";
+            Match m = Regex.Match(Value, _pattern);
             // The method signals failure by throwing. Callers catch the exception and turn it into
             // a message.
             if (m.Length > 0) throw new Exception("Contains special characters!");
@@ -1591,8 +1589,7 @@ function ncvsgfjy(){
 
         internal string GetImagePath(string FileName)
         {
-            string _path = GetImagePath(FileName, "");
-            return _path;
+            return GetImagePath(FileName, "");
         }
 
         internal string GetImagePath(string FileName, string AddParameter)
@@ -1777,7 +1774,7 @@ function ncvsgfjy(){
                 // If the user control declares a public field named after the short name plus
                 // "Element", it receives the current element.
                 fieldInfo = controlControlType.GetField(_COMPONENT_SHORT_NAME + "Element");
-                if (fieldInfo != (FieldInfo)null)
+                if (fieldInfo != null)
                 {
                     fieldInfo.SetValue(_ASCX_Control, Element);
                 }
@@ -2120,16 +2117,16 @@ function ncvsgfjy(){
             // of 100000 stops the loop.
             for (int i = 0; i < 100000; i++)
             {
-                if ((oSType != (Type)null) && oSType.FullName.Equals("System.Web.UI.ScriptManager")) break;
+                if ((oSType != null) && oSType.FullName.Equals("System.Web.UI.ScriptManager")) break;
                 oSType = oSType.BaseType;
-                if (oSType == (Type)null) break;
+                if (oSType == null) break;
             }
 
-            if (oSType == (Type)null) return;
+            if (oSType == null) return;
 
             bool _IsInAsyncPostBack = false;
             PropertyInfo pInfo = oSType.GetProperty("IsInAsyncPostBack");
-            if (pInfo != (PropertyInfo)null) _IsInAsyncPostBack = (bool)pInfo.GetValue(objScriptManager, null);
+            if (pInfo != null) _IsInAsyncPostBack = (bool)pInfo.GetValue(objScriptManager, null);
             // Only an async postback from inside an UpdatePanel needs the script re-sent through
             // ScriptManager, because a partial response does not carry page startup scripts.
             if (!_IsInAsyncPostBack) return;
@@ -2178,8 +2175,8 @@ function ncvsgfjy(){
             XmlNodeList _xnlRootNode = _XMLData.GetElementsByTagName(RootNodeText);
             if (_xnlRootNode.Count > 0)
             {
-                XmlNode _xnRootdNode = _xnlRootNode[0];
-                XmlNode _xnTemp = _xnRootdNode.FirstChild;
+                XmlNode _xnRootNode = _xnlRootNode[0];
+                XmlNode _xnTemp = _xnRootNode.FirstChild;
                 if (_xnTemp != null)
                 {
                     // The document is rebuilt from the first child's inner XML under a fresh root
