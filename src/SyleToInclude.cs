@@ -1,6 +1,6 @@
 namespace SyleTo.WebControls {
 	//--------------------------
-	// SyleTo Inclide Class
+	// SyleTo Include Class
 	//--------------------------
 	using System;
 	using System.ComponentModel;

@@ -174,29 +174,29 @@ namespace SyleTo.WebControls
 				return null;
 			}
 
-			bool serchForManager;
+			bool isScriptManager;
 			Type t;
 			Object savedObject;
 
-			foreach(Control child1 in _Parent.Controls )
+			foreach(Control child in _Parent.Controls )
 			{
-				serchForManager = false;
+				isScriptManager = false;
 
-				for(t = child1.GetType(); t != null; t = t.BaseType)
+				for(t = child.GetType(); t != null; t = t.BaseType)
 				{
 					if (t.FullName.Equals("System.Web.UI.ScriptManager"))
 					{
-						serchForManager = true;
+						isScriptManager = true;
 						break;
 					}
 				}
 
-				if (serchForManager)
+				if (isScriptManager)
 				{
-					return child1;
+					return child;
 				}
 
-				savedObject = FindScriptManager(child1);
+				savedObject = FindScriptManager(child);
 				if (savedObject != null)
 				{
 					return savedObject;
@@ -218,9 +218,9 @@ namespace SyleTo.WebControls
 				}
 
 				System.Web.UI.Control tempControl;
-				foreach (System.Web.UI.Control child2 in Root.Controls) 
+				foreach (System.Web.UI.Control child in Root.Controls) 
 				{
-					tempControl = FindControl(child2,Id);
+					tempControl = FindControl(child,Id);
 					if (tempControl != null)
 					{
 						return tempControl;
@@ -490,16 +490,16 @@ namespace SyleTo.WebControls
 		internal static string GetRootPath(string Path)
 		{
 			string RealPath = Path;
-			string tmp = "";
-			string temp = System.Web.HttpContext.Current.Server.MapPath(RealPath);
+			string relativePath = "";
+			string mappedPath = System.Web.HttpContext.Current.Server.MapPath(RealPath);
 			string appPath = System.Web.HttpContext.Current.Request.MapPath("~");
 	
-			string pp = Util.CorrectDosPath(temp);
-			tmp = pp.Replace(appPath,@"\");
-			string tmpTest = tmp.Replace(@"\", "/");
-			if (tmpTest.Substring(0,1) == "/")
+			string dosPath = Util.CorrectDosPath(mappedPath);
+			relativePath = dosPath.Replace(appPath,@"\");
+			string relativeUrl = relativePath.Replace(@"\", "/");
+			if (relativeUrl.Substring(0,1) == "/")
 			{
-				RealPath = "~" + tmpTest;
+				RealPath = "~" + relativeUrl;
 			}
 
 			return RealPath;
