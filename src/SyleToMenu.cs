@@ -921,7 +921,7 @@ setTimeout('$UniqueID$i()',10);
         {
             try
             {
-                string O = "";
+                string CallbackResult = "";
                 _AjaxRequest = true;
                 _CallbackEventArguments = eventArgument;
                 _AJAXCommand = GetCallbackEventArgumentsVariable("AJX_CMD", "");
@@ -937,12 +937,12 @@ setTimeout('$UniqueID$i()',10);
                 if (_AJAXCommand == "GetSubM")
                 {
                     string ID = GetCallbackEventArgumentsVariable("IID", "");
-                    O = GetOneMenuLevelDataAsHTML(ID, true);
+                    CallbackResult = GetOneMenuLevelDataAsHTML(ID, true);
                     // The callback result has three parts: the submenu HTML, this fixed separator,
                     // then the parent id, so the client script can tell which item the markup
                     // belongs to.
-                    O = O + "%@6%78**3" + ID;
-                    _AJAXCode = O;
+                    CallbackResult = CallbackResult + "%@6%78**3" + ID;
+                    _AJAXCode = CallbackResult;
                     return;
                 }
                 throw new Exception("Unknown command '" + _AJAXCommand + "'.");
@@ -1116,19 +1116,19 @@ setTimeout('$UniqueID$i()',10);
                         XmlAttribute attrib = (XmlAttribute)nd.Attributes.GetNamedItem("tooltip");
                         if (attrib != null)
                         {
-                            string TTT = attrib.Value.Trim();
-                            if (TTT != "")
+                            string Tooltip = attrib.Value.Trim();
+                            if (Tooltip != "")
                             {
                                 // In tooltips, "[" and "]" stand for "<" and ">", and a doubled
                                 // bracket gives a literal bracket. For example, "[b]Hi[/b]"
                                 // becomes "<b>Hi</b>" and "[[x]]" becomes "[x]". Single quotes are
                                 // then escaped for the script string.
-                                TTT = Regex.Replace(TTT, "\\[", "<");
-                                TTT = Regex.Replace(TTT, "<<", "[");
-                                TTT = Regex.Replace(TTT, "\\]", ">");
-                                TTT = Regex.Replace(TTT, ">>", "]");
-                                TTT = Regex.Replace(TTT, "'", "\\'");
-                                _InstanceScript.Append("this.ttt_" + _InstanceUniqueIDCRC + "_" + IID + "='" + TTT + "';\r\n");
+                                Tooltip = Regex.Replace(Tooltip, "\\[", "<");
+                                Tooltip = Regex.Replace(Tooltip, "<<", "[");
+                                Tooltip = Regex.Replace(Tooltip, "\\]", ">");
+                                Tooltip = Regex.Replace(Tooltip, ">>", "]");
+                                Tooltip = Regex.Replace(Tooltip, "'", "\\'");
+                                _InstanceScript.Append("this.ttt_" + _InstanceUniqueIDCRC + "_" + IID + "='" + Tooltip + "';\r\n");
                             }
                         }
                         if (SkinFolder != "")
@@ -1246,25 +1246,25 @@ setTimeout('$UniqueID$i()',10);
                 string XMLString = "";
                 if (DataSource is string)
                 {
-                    String ST;
-                    ST = (string)DataSource;
-                    ST = ST.Trim();
-                    if (ST == "")
+                    String SourceString;
+                    SourceString = (string)DataSource;
+                    SourceString = SourceString.Trim();
+                    if (SourceString == "")
                     {
                         myMessagesHeap.Add("ER:CM015");
                         return;
                     }
                     // A string holding one of these markers is treated as inline XML; any other
                     // string is read as a URL or path to a structure file.
-                    if ((ST.IndexOf("<Menu") > -1) || (ST.IndexOf("<site") > -1) || (ST.IndexOf("<?xml") > -1))
+                    if ((SourceString.IndexOf("<Menu") > -1) || (SourceString.IndexOf("<site") > -1) || (SourceString.IndexOf("<?xml") > -1))
                     {
-                        XMLString = ST;
+                        XMLString = SourceString;
                     }
                     else
                     {
                         try
                         {
-                            XMLString = Util.GetTextFileFromURL(ST);
+                            XMLString = Util.GetTextFileFromURL(SourceString);
                         }
                         catch (Exception Ex)
                         {
@@ -1274,7 +1274,7 @@ setTimeout('$UniqueID$i()',10);
                             {
                                 myMessagesHeap.Add("ER:CM0121", null, "StructureFileURL", null);
                             }
-                            myMessagesHeap.Add("ER:CM0081", null, ST, Ex.Message);
+                            myMessagesHeap.Add("ER:CM0081", null, SourceString, Ex.Message);
                             return;
                         }
                     }
@@ -1546,8 +1546,7 @@ setTimeout('$UniqueID$i()',10);
 
         private string GetOneMenuLevelDataAsHTML(string ParentID, bool AjaxReq)
         {
-            string O = "";
-            XmlDocument X = new XmlDocument();
+            XmlDocument LevelDoc = new XmlDocument();
             XmlNode xn, xn1;
             XmlElement ce;
             XmlNode nd;
@@ -1575,7 +1574,7 @@ setTimeout('$UniqueID$i()',10);
             {
                 _CSSSubMenuDIV = nd.Value;
             }
-            X.LoadXml("<Menu />");
+            LevelDoc.LoadXml("<Menu />");
             for (int i = 0; i < xn1.ChildNodes.Count; i++)
             {
                 if ((xn1.ChildNodes[i].Name == "item") || (xn1.ChildNodes[i].Name == "separator"))
@@ -1603,33 +1602,32 @@ setTimeout('$UniqueID$i()',10);
                     // A shallow import copies only the child item or separator with its
                     // attributes, not its descendants. Deeper levels are loaded by later
                     // callbacks.
-                    xn = X.ImportNode(xn1.ChildNodes[i], false);
-                    X.DocumentElement.AppendChild(xn);
+                    xn = LevelDoc.ImportNode(xn1.ChildNodes[i], false);
+                    LevelDoc.DocumentElement.AppendChild(xn);
                 }
             }
-            xn1 = X.DocumentElement;
-            ce = X.CreateElement("ParentID");
+            xn1 = LevelDoc.DocumentElement;
+            ce = LevelDoc.CreateElement("ParentID");
             ce.InnerText = ParentID;
             xn1.AppendChild(ce);
             // The submenu level is the parent's level plus one. For example, the children of a
             // level-1 item are rendered as level 2.
             byte mL = Util.XmlGetNodeLevel(ref _XMLData, ParentID);
             mL++;
-            ce = X.CreateElement("Level");
+            ce = LevelDoc.CreateElement("Level");
             ce.InnerText = mL.ToString();
             xn1.AppendChild(ce);
             if (_CSSSubMenuDIV != "")
             {
-                xn1 = X.DocumentElement;
-                ce = X.CreateElement("CSS_SubMenuDIV");
+                xn1 = LevelDoc.DocumentElement;
+                ce = LevelDoc.CreateElement("CSS_SubMenuDIV");
                 ce.InnerText = _CSSSubMenuDIV;
                 xn1.AppendChild(ce);
             }
             // The markup is returned through _HTMLData, so this call replaces whatever
             // GenerateHTML stored there before.
-            GenerateHTML(ref X, AjaxReq);
-            O = _HTMLData;
-            return O;
+            GenerateHTML(ref LevelDoc, AjaxReq);
+            return _HTMLData;
         }
 
         public string GetSelectedItemID()
