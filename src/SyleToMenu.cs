@@ -506,20 +506,20 @@ namespace SyleTo.WebControls
             }
             set
             {
-                int H;
+                int MaxHeight;
                 // Only the numeric part of the Unit is used, and the unit type is dropped; for
                 // example, 50px becomes 100 and 20000px becomes 10000. A fractional value makes
                 // int.Parse throw.
-                H = int.Parse(((Unit)value).Value.ToString());
-                if (H > 10000)
+                MaxHeight = int.Parse(((Unit)value).Value.ToString());
+                if (MaxHeight > 10000)
                 {
-                    H = 10000;
+                    MaxHeight = 10000;
                 }
-                if (H < 100)
+                if (MaxHeight < 100)
                 {
-                    H = 100;
+                    MaxHeight = 100;
                 }
-                _SubMenusHeight = H;
+                _SubMenusHeight = MaxHeight;
             }
         }
 
@@ -587,11 +587,11 @@ namespace SyleTo.WebControls
                 // removed; for example, " a, ,b " becomes "a,b". An empty value leaves Roles
                 // empty, and only items without roles are shown.
                 string NewRoles = "";
-                string[] SS = value.Trim().Split(',');
+                string[] RoleEntries = value.Trim().Split(',');
                 string Role = "";
-                for (int i = 0; i < SS.Length; i++)
+                for (int i = 0; i < RoleEntries.Length; i++)
                 {
-                    Role = SS[i].Trim();
+                    Role = RoleEntries[i].Trim();
                     if (Role != "")
                     {
                         if (NewRoles == "")
@@ -779,7 +779,7 @@ namespace SyleTo.WebControls
                         _CSSStyleCode = _CSSStyleCode.Replace(this._SkinFolderComplete, "'+Path+'");
                     }
                     _CSSStyleCode = "var Css='" + _CSSStyleCode + "';";
-                    string F = @"
+                    string AddCssScript = @"
                     function AddCss_$InstanceID$(Path){
                         var stls=document.getElementsByTagName('style');
                         var Hd=document.getElementsByTagName('head')[0];
@@ -804,10 +804,10 @@ namespace SyleTo.WebControls
                         Hd.appendChild(stl);
                     };
                     ";
-                    F = F.Replace("$InstanceID$", this._InstanceID);
-                    F = F.Replace("$StyleMenuID$", "Style_Menu_" + this._InstanceID);
-                    F = F.Replace("$CSSStyleCode$", _CSSStyleCode);
-                    ComponentCode += F;
+                    AddCssScript = AddCssScript.Replace("$InstanceID$", this._InstanceID);
+                    AddCssScript = AddCssScript.Replace("$StyleMenuID$", "Style_Menu_" + this._InstanceID);
+                    AddCssScript = AddCssScript.Replace("$CSSStyleCode$", _CSSStyleCode);
+                    ComponentCode += AddCssScript;
                 }
                 _OutputCode += _CSSStyleCode;
                 string VSState = "<div>" + GetViewStateHiddenField("sit_", vs_SelItemId) + "</div>";
@@ -832,10 +832,10 @@ var $UniqueID$i=function(){dm.i('$UniqueID$',0);};
 setTimeout('$UniqueID$i()',10);
 -->
 </script>";
-                string LS = "rs_IntScr" + _InstanceUniqueIDCRC;
+                string ScriptKey = "rs_IntScr" + _InstanceUniqueIDCRC;
                 DocumentReady = Regex.Replace(DocumentReady, @"\$ID\$", _InstanceID);
                 DocumentReady = Regex.Replace(DocumentReady, @"\$UniqueID\$", _InstanceUniqueIDCRC);
-                RegisterJavaScript(DocumentReady, LS);
+                RegisterJavaScript(DocumentReady, ScriptKey);
                 if (this.BuilderMode == true)
                 {
                     ComponentCode += "\r\nvar gbd4Hirq0nTyd" + _InstanceID + "='" + _InstanceUniqueIDCRC + "';";
@@ -898,14 +898,14 @@ setTimeout('$UniqueID$i()',10);
             InDesignMode();
         }
 
-        public void RaisePostBackEvent(string s)
+        public void RaisePostBackEvent(string eventArgument)
         {
             // With no handler attached, the postback is ignored.
             if (OnItemClick != null)
             {
                 MenuEventArgs e = new MenuEventArgs();
                 e.ComponentID = this.ID;
-                e.ItemID = s;
+                e.ItemID = eventArgument;
                 // The item id posted back by the client is used to look up the clicked element.
                 e.MenuElement = this._Elements[e.ItemID];
                 OnItemClick(this, e);
@@ -928,20 +928,20 @@ setTimeout('$UniqueID$i()',10);
                 // A callback skips the normal load cycle, so the selected item is read from the
                 // request here before the submenu is rendered.
                 LoadViewState();
-                System.Web.HttpResponse R = System.Web.HttpContext.Current.Response;
+                System.Web.HttpResponse Response = System.Web.HttpContext.Current.Response;
                 // Buffering is turned off and the response is cleared so no page output is mixed
                 // into the callback result.
-                R.Buffer = false;
-                R.Clear();
-                R.ClearContent();
+                Response.Buffer = false;
+                Response.Clear();
+                Response.ClearContent();
                 if (_AJAXCommand == "GetSubM")
                 {
-                    string ID = GetCallbackEventArgumentsVariable("IID", "");
-                    CallbackResult = GetOneMenuLevelDataAsHTML(ID, true);
+                    string ParentID = GetCallbackEventArgumentsVariable("IID", "");
+                    CallbackResult = GetOneMenuLevelDataAsHTML(ParentID, true);
                     // The callback result has three parts: the submenu HTML, this fixed separator,
                     // then the parent id, so the client script can tell which item the markup
                     // belongs to.
-                    CallbackResult = CallbackResult + "%@6%78**3" + ID;
+                    CallbackResult = CallbackResult + "%@6%78**3" + ParentID;
                     _AJAXCode = CallbackResult;
                     return;
                 }
@@ -969,15 +969,15 @@ setTimeout('$UniqueID$i()',10);
                 _InstanceScript.Append("this.ClClk='" + ClientSideOnItemClick.Replace("'", "\\'") + "';\r\n");
             }
             // Arrows
-            string CM1 = "";
+            string SrcCode = "";
             if (this.ArrowRight)
             {
-                CM1 = ".src='" + GetImagePath("ArrowRight.gif") + "'";
+                SrcCode = ".src='" + GetImagePath("ArrowRight.gif") + "'";
                 if (BuilderMode == true)
                 {
-                    CM1 = ".src=Path+'ArrowRight.gif'";
+                    SrcCode = ".src=Path+'ArrowRight.gif'";
                 }
-                _InstanceScript.Append("this.arrR=new Image();this.arrR" + CM1 + ";\r\n");
+                _InstanceScript.Append("this.arrR=new Image();this.arrR" + SrcCode + ";\r\n");
                 if (this.ArrowRightActive)
                 {
                     _InstanceScript.Append("this.arrRO=new Image();this.arrRO.src=this.sfu+'ArrowRightActive.gif';\r\n");
@@ -989,12 +989,12 @@ setTimeout('$UniqueID$i()',10);
                 {
                     if (this.ArrowDown)
                     {
-                        CM1 = ".src='" + GetImagePath("ArrowDown.gif") + "'";
+                        SrcCode = ".src='" + GetImagePath("ArrowDown.gif") + "'";
                         if (BuilderMode == true)
                         {
-                            CM1 = ".src=Path+'ArrowDown.gif'";
+                            SrcCode = ".src=Path+'ArrowDown.gif'";
                         }
-                        _InstanceScript.Append("this.arrD=new Image();this.arrD" + CM1 + ";\r\n");
+                        _InstanceScript.Append("this.arrD=new Image();this.arrD" + SrcCode + ";\r\n");
                         if (this.ArrowDownActive)
                         {
                             _InstanceScript.Append("this.arrDO=new Image();this.arrDO.src=this.sfu+'ArrowDownActive.gif';\r\n");
@@ -1005,12 +1005,12 @@ setTimeout('$UniqueID$i()',10);
                 {
                     if (this.ArrowUp)
                     {
-                        CM1 = ".src='" + GetImagePath("ArrowUp.gif") + "'";
+                        SrcCode = ".src='" + GetImagePath("ArrowUp.gif") + "'";
                         if (BuilderMode == true)
                         {
-                            CM1 = ".src=Path+'ArrowUp.gif'";
+                            SrcCode = ".src=Path+'ArrowUp.gif'";
                         }
-                        _InstanceScript.Append("this.arrU=new Image();this.arrU" + CM1 + ";\r\n");
+                        _InstanceScript.Append("this.arrU=new Image();this.arrU" + SrcCode + ";\r\n");
                         if (this.ArrowUpActive)
                         {
                             _InstanceScript.Append("this.arrUO=new Image();this.arrUO.src=this.sfu+'ArrowUpActive.gif';\r\n");
@@ -1133,28 +1133,28 @@ setTimeout('$UniqueID$i()',10);
                         }
                         if (SkinFolder != "")
                         {
-                            XmlAttribute attTD1 = (XmlAttribute)nd.Attributes.GetNamedItem("icon");
-                            XmlAttribute attTD2 = (XmlAttribute)nd.Attributes.GetNamedItem("iconOver");
-                            if (attTD1 != null)
+                            XmlAttribute attIc1 = (XmlAttribute)nd.Attributes.GetNamedItem("icon");
+                            XmlAttribute attIc2 = (XmlAttribute)nd.Attributes.GetNamedItem("iconOver");
+                            if (attIc1 != null)
                             {
-                                if (attTD1.Value.Trim() == "")
+                                if (attIc1.Value.Trim() == "")
                                 {
-                                    attTD1 = null;
+                                    attIc1 = null;
                                 }
                             }
-                            if (attTD2 != null)
+                            if (attIc2 != null)
                             {
-                                if (attTD2.Value.Trim() == "")
+                                if (attIc2.Value.Trim() == "")
                                 {
-                                    attTD2 = null;
+                                    attIc2 = null;
                                 }
                             }
                             // Rollover icons are preloaded only when both the normal and the hover
                             // value are present and non-blank; a single one is ignored here.
-                            if (attTD2 != null && attTD1 != null)
+                            if (attIc2 != null && attIc1 != null)
                             {
-                                _InstanceScript.Append("this.i" + IID + "Ic=new Image();this.i" + IID + "Ic.src=this.sfu+'" + attTD1.Value.Trim() + "';\r\n");
-                                _InstanceScript.Append("this.i" + IID + "IcO=new Image();this.i" + IID + "IcO.src=this.sfu+'" + attTD2.Value.Trim() + "';\r\n");
+                                _InstanceScript.Append("this.i" + IID + "Ic=new Image();this.i" + IID + "Ic.src=this.sfu+'" + attIc1.Value.Trim() + "';\r\n");
+                                _InstanceScript.Append("this.i" + IID + "IcO=new Image();this.i" + IID + "IcO.src=this.sfu+'" + attIc2.Value.Trim() + "';\r\n");
                             }
 
                             XmlAttribute attIm1 = (XmlAttribute)nd.Attributes.GetNamedItem("image");
@@ -1400,7 +1400,7 @@ setTimeout('$UniqueID$i()',10);
                 Util.XmlSetInnerText(ref XmlDoc, "Orientation", this.Orientation.ToString());
                 Util.XmlSetInnerText(ref XmlDoc, "SkinFolderComplete", _SkinFolderComplete);
 
-                string GBHTML = "";
+                string ArrowHTML = "";
                 string IMGPath = "";
                 // The plain arrow image is preferred and the active image is used only when the
                 // plain one is missing. With neither image, an empty string is written and no
@@ -1428,13 +1428,13 @@ setTimeout('$UniqueID$i()',10);
                 }
                 if (IMGPath != "")
                 {
-                    GBHTML = "<img id=\"imgID\" src=\"" + IMGPath + "\" width=\"" + ArrowLeftRightWidth.ToString() + "\" height=\"" + ArrowLeftRightHeight.ToString() + "\" alt=\"\" />";
+                    ArrowHTML = "<img id=\"imgID\" src=\"" + IMGPath + "\" width=\"" + ArrowLeftRightWidth.ToString() + "\" height=\"" + ArrowLeftRightHeight.ToString() + "\" alt=\"\" />";
                 }
                 else
                 {
-                    GBHTML = "";
+                    ArrowHTML = "";
                 }
-                Util.XmlSetInnerText(ref XmlDoc, "ArrowRight", GBHTML);
+                Util.XmlSetInnerText(ref XmlDoc, "ArrowRight", ArrowHTML);
 
                 // The down or up arrow is needed only by a horizontal menu, whose first level
                 // expands vertically.
@@ -1487,13 +1487,13 @@ setTimeout('$UniqueID$i()',10);
                     }
                     if (IMGPath != "")
                     {
-                        GBHTML = "<img id=\"imgID\" src=\"" + IMGPath + "\" width=\"" + ArrowUpDownWidth.ToString() + "\" height=\"" + ArrowUpDownHeight.ToString() + "\" alt=\"\" />";
+                        ArrowHTML = "<img id=\"imgID\" src=\"" + IMGPath + "\" width=\"" + ArrowUpDownWidth.ToString() + "\" height=\"" + ArrowUpDownHeight.ToString() + "\" alt=\"\" />";
                     }
                     else
                     {
-                        GBHTML = "";
+                        ArrowHTML = "";
                     }
-                    Util.XmlSetInnerText(ref XmlDoc, "ArrowDown", GBHTML);
+                    Util.XmlSetInnerText(ref XmlDoc, "ArrowDown", ArrowHTML);
                 }
 
                 Util.XmlSetInnerText(ref XmlDoc, "AutoPostBackOnItemClick", AutoPostBackOnItemClick.ToString().ToLower());
@@ -1528,13 +1528,13 @@ setTimeout('$UniqueID$i()',10);
                     // marker is missing or at position 0, _HTMLData stays empty and only the
                     // placeholder div is output.
                     string splitter = "XRXXVXXSXXHXJXIXO";
-                    int i0 = HTMLString.IndexOf(splitter);
+                    int splitIndex = HTMLString.IndexOf(splitter);
                     _HTMLData = "";
                     _HTMLAddData = "<div id=\"" + _InstanceUniqueIDCRC + "ifc\"></div>";
-                    if (i0 > 0)
+                    if (splitIndex > 0)
                     {
-                        _HTMLData = HTMLString.Substring(0, i0);
-                        _HTMLAddData = _HTMLAddData + HTMLString.Substring(i0 + splitter.Length);
+                        _HTMLData = HTMLString.Substring(0, splitIndex);
+                        _HTMLAddData = _HTMLAddData + HTMLString.Substring(splitIndex + splitter.Length);
                     }
                 }
             }
@@ -1550,7 +1550,7 @@ setTimeout('$UniqueID$i()',10);
             XmlNode xn, xn1;
             XmlElement ce;
             XmlNode nd;
-            string _CSSSubMenuDIV = "";
+            string CSSSubMenuDIV = "";
             xn1 = null;
             // The parent item is found by its id attribute, which the callback supplies. An
             // unknown id throws, and RaiseCallbackEvent returns that error as the callback text.
@@ -1572,7 +1572,7 @@ setTimeout('$UniqueID$i()',10);
             nd = xn1.Attributes.GetNamedItem("CSS_SubMenuDIV");
             if (nd != null)
             {
-                _CSSSubMenuDIV = nd.Value;
+                CSSSubMenuDIV = nd.Value;
             }
             LevelDoc.LoadXml("<Menu />");
             for (int i = 0; i < xn1.ChildNodes.Count; i++)
@@ -1617,11 +1617,11 @@ setTimeout('$UniqueID$i()',10);
             ce = LevelDoc.CreateElement("Level");
             ce.InnerText = mL.ToString();
             xn1.AppendChild(ce);
-            if (_CSSSubMenuDIV != "")
+            if (CSSSubMenuDIV != "")
             {
                 xn1 = LevelDoc.DocumentElement;
                 ce = LevelDoc.CreateElement("CSS_SubMenuDIV");
-                ce.InnerText = _CSSSubMenuDIV;
+                ce.InnerText = CSSSubMenuDIV;
                 xn1.AppendChild(ce);
             }
             // The markup is returned through _HTMLData, so this call replaces whatever
@@ -1632,20 +1632,20 @@ setTimeout('$UniqueID$i()',10);
 
         public string GetSelectedItemID()
         {
-            string O = "";
-            object vn0_W = null;
+            string SelectedItemID = "";
+            object PostedValue = null;
             try
             {
                 // The selection is read directly from the posted hidden field for this instance.
                 // It returns an empty string when the field is absent or no request is available.
-                vn0_W = System.Web.HttpContext.Current.Request["sit_" + _InstanceUniqueIDCRC + "_vs"];
-                if (vn0_W != null)
+                PostedValue = System.Web.HttpContext.Current.Request["sit_" + _InstanceUniqueIDCRC + "_vs"];
+                if (PostedValue != null)
                 {
-                    O = vn0_W.ToString();
+                    SelectedItemID = PostedValue.ToString();
                 }
             }
             catch { }
-            return O;
+            return SelectedItemID;
         }
 
         private void LoadViewState()
@@ -1856,15 +1856,15 @@ setTimeout('$UniqueID$i()',10);
                     // in the control's Roles list.
                     if (elRoles != "" && elRoles.IndexOf("*") < 0)
                     {
-                        string[] Goupes = elRoles.Split(',');
+                        string[] elRoleNames = elRoles.Split(',');
                         bool Hide = true;
-                        for (int j = 0; j < Goupes.Length; j++)
+                        for (int j = 0; j < elRoleNames.Length; j++)
                         {
                             // Each role is wrapped in commas and repeated commas are collapsed, so
                             // "Admin" matches ",Admin," inside ",Editor,Admin," but never part of
                             // a longer name such as ",SuperAdmin,". An empty entry collapses to
                             // "," and is skipped.
-                            string Role = "," + Goupes[j].Trim() + ",";
+                            string Role = "," + elRoleNames[j].Trim() + ",";
                             Role = Regex.Replace(Role, @",+", ",");
                             if (Role != ",")
                             {
