@@ -510,7 +510,7 @@ namespace SyleTo.WebControls
                 // Only the numeric part of the Unit is used, and the unit type is dropped; for
                 // example, 50px becomes 100 and 20000px becomes 10000. A fractional value makes
                 // int.Parse throw.
-                MaxHeight = int.Parse(((Unit)value).Value.ToString());
+                MaxHeight = int.Parse(value.Value.ToString());
                 if (MaxHeight > 10000)
                 {
                     MaxHeight = 10000;
@@ -949,8 +949,7 @@ setTimeout('$UniqueID$i()',10);
             }
             catch (Exception Ex)
             {
-                string ExceptionDetails = "Error! " + _COMPONENT_FULL_NAME + " cannot process CallBack request. \r\nException Details: " + Ex.Message;
-                _AJAXCode = ExceptionDetails;
+                _AJAXCode = "Error! " + _COMPONENT_FULL_NAME + " cannot process CallBack request. \r\nException Details: " + Ex.Message;
             }
         }
 
@@ -1053,8 +1052,7 @@ setTimeout('$UniqueID$i()',10);
             _InstanceScript.Append("this.ho=" + _OverlapHorizontal.Value.ToString() + ";\r\n");
             _InstanceScript.Append("this.vo=" + _OverlapVertical.Value.ToString() + ";\r\n");
             // The client uses a z-index one below the control's own zIndex.
-            int i = zIndex - 1;
-            _InstanceScript.Append("this.zi=" + i.ToString() + ";\r\n");
+            _InstanceScript.Append("this.zi=" + (zIndex - 1).ToString() + ";\r\n");
 
             if (SubMenusOpen == SubMenusOpenValues.OnMouseOver)
             {
@@ -1566,8 +1564,7 @@ setTimeout('$UniqueID$i()',10);
             if (xn1 == null)
             {
                 // 031:The ID '__ID__' of item is non-existent.
-                string MS = myMessagesHeap.GetMessageText("ER:CM0311");
-                throw new Exception(MS);
+                throw new Exception(myMessagesHeap.GetMessageText("ER:CM0311"));
             }
             nd = xn1.Attributes.GetNamedItem("CSS_SubMenuDIV");
             if (nd != null)
@@ -1816,7 +1813,7 @@ setTimeout('$UniqueID$i()',10);
         {
             for (int i0 = 0; i0 < Elements.Count; i0++)
             {
-                MenuElement MEl = (MenuElement)Elements[i0];
+                MenuElement MEl = Elements[i0];
                 if (MEl.Type == SyleToElement.Types.Item)
                 {
                     // A non-empty template replaces the item's title with the template's output; a
@@ -1826,8 +1823,7 @@ setTimeout('$UniqueID$i()',10);
                     {
                         try
                         {
-                            string TemplateCode = GetTemplateFinalCode(TemplateSrcCode, this.ID, MEl.id, MEl.title, "MenuItem", MEl);
-                            MEl.title = TemplateCode;
+                            MEl.title = GetTemplateFinalCode(TemplateSrcCode, this.ID, MEl.id, MEl.title, "MenuItem", MEl);
                         }
                         catch (Exception Ex)
                         {
@@ -1850,7 +1846,7 @@ setTimeout('$UniqueID$i()',10);
                 }
                 for (int i0 = 0; i0 < Elements.Count; i0++)
                 {
-                    string elRoles = ((MenuElement)Elements[i0]).roles.Trim();
+                    string elRoles = Elements[i0].roles.Trim();
                     // An element with no roles, or whose roles contain "*", stays visible to
                     // everyone. Otherwise it is removed unless at least one of its roles appears
                     // in the control's Roles list.
@@ -1878,7 +1874,7 @@ setTimeout('$UniqueID$i()',10);
                         }
                         if (Hide == true)
                         {
-                            ((MenuElement)Elements[i0]).Remove();
+                            Elements[i0].Remove();
                             // Removing an element can shift or drop later entries in Elements, so
                             // the scan restarts from the first element; the loop's increment turns
                             // -1 into 0.
