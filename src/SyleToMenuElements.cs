@@ -30,9 +30,9 @@ namespace SyleTo.WebControls
 		
 		private ArrayList _ChildElements;
 		
-		internal MenuElement(SyleToMenu _menu, string id) : base(ref _menu._XMLData)
+		internal MenuElement(SyleToMenu menu, string id) : base(ref menu._XMLData)
 		{
-			this._menu = _menu;
+			this._menu = menu;
 			this._id = id;
 		}
 		
@@ -710,9 +710,9 @@ namespace SyleTo.WebControls
 	{
 		private SyleToMenu _menu = null;
 
-		internal MenuElementCollection(SyleToMenu _menu) : base(ref _menu._XMLData, _menu._COMPONENT_SHORT_NAME)
+		internal MenuElementCollection(SyleToMenu menu) : base(ref menu._XMLData, menu._COMPONENT_SHORT_NAME)
 		{
-			this._menu = _menu;
+			this._menu = menu;
 		}
 		
 		/// <summary>
