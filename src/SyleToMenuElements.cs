@@ -78,9 +78,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_ItemTD");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_ItemTD");
 			}
 			set
 			{
@@ -96,9 +94,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_ItemHoveredTD");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_ItemHoveredTD");
 			}
 			set
 			{
@@ -112,9 +108,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_ItemSelectedTD");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_ItemSelectedTD");
 			}
 			set
 			{
@@ -128,9 +122,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_SubMenuDIV");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_SubMenuDIV");
 			}
 			set
 			{
@@ -144,9 +136,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_SeparatorTD");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "CSS_SeparatorTD");
 			}
 			set
 			{
@@ -183,8 +173,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				bool bRet = this.HasSibling(true);
-				return bRet;
+				return this.HasSibling(true);
 			}
 		}
 		
@@ -193,8 +182,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				bool bRet = this.HasSibling(false);
-				return bRet;
+				return this.HasSibling(false);
 			}
 		}
 		
@@ -227,9 +215,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "iconOver");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "iconOver");
 			}
 			set
 			{
@@ -243,9 +229,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "image");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "image");
 			}
 			set
 			{
@@ -259,9 +243,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "imageOver");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "imageOver");
 			}
 			set
 			{
@@ -388,9 +370,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "roles");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "roles");
 			}
 			set
 			{
@@ -499,9 +479,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "tooltip");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "tooltip");
 			}
 			set
 			{
@@ -515,9 +493,7 @@ namespace SyleTo.WebControls
 		{
 			get
 			{
-				string s_Value;
-				s_Value = Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "Template");
-				return s_Value;
+				return Util.XmlGetAttributeValue(ref this._menu._XMLData, this._id, "Template");
 			}
 			set
 			{
