@@ -504,9 +504,7 @@ namespace SyleTo.WebControls
 		
 		public MenuElement AddChild(Types Type)
 		{
-			MenuElement oElement;
-			oElement = this.AddChild("", Type);
-			return oElement;
+			return this.AddChild("", Type);
 		}
 		
 		/// <summary>
@@ -516,99 +514,75 @@ namespace SyleTo.WebControls
 		public MenuElement AddChild(string NewID, Types Type)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			s_NewID = this.Add(NewID, "", Type, this._id);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement AddChildItem(string Title)
 		{
-			MenuElement oElement;
-			oElement = this.AddChildItem("", Title);
-			return oElement;
+			return this.AddChildItem("", Title);
 		}
 		
 		public MenuElement AddChildItem(string NewID, string Title)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			s_NewID = this.Add(NewID, Title, Types.Item, this._id);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement AddChildSeparator()
 		{
-			MenuElement oElement;
-			oElement = this.AddChildSeparator("");
-			return oElement;
+			return this.AddChildSeparator("");
 		}
 		
 		public MenuElement AddChildSeparator(string NewID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			s_NewID = this.Add(NewID, "", Types.Separator, this._id);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 
 		public MenuElement AddSibling(Types Type)
 		{
-			MenuElement oElement;
-			oElement = this.AddSibling("", Type);
-			return oElement;
+			return this.AddSibling("", Type);
 		}
 		
 		public MenuElement AddSibling(string NewID, Types Type)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			// The final false is the positional flag given to the base AddSibling. The new node's
 			// placement follows from the base class.
 			s_NewID = this.AddSibling(NewID, "", Type, false);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement AddSiblingItem(string Title)
 		{
-			MenuElement oElement;
-			oElement = this.AddSiblingItem("", Title);
-			return oElement;
+			return this.AddSiblingItem("", Title);
 		}
 		
 		public MenuElement AddSiblingItem(string NewID, string Title)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			s_NewID = this.AddSibling(NewID, Title, Types.Item, false);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement AddSiblingSeparator()
 		{
-			MenuElement oElement;
-			oElement = this.AddSiblingSeparator("");
-			return oElement;
+			return this.AddSiblingSeparator("");
 		}
 		
 		public MenuElement AddSiblingSeparator(string NewID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			s_NewID = this.AddSibling(NewID, "", Types.Separator, false);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement Clone()
 		{
-			MenuElement oElement;
-			oElement = this.Clone("");
-			return oElement;
+			return this.Clone("");
 		}
 
 		/// <summary>
@@ -618,44 +592,34 @@ namespace SyleTo.WebControls
 		public MenuElement Clone(string NewID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			s_NewID = this.Clone(NewID, "", true);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}		
 		
 		public MenuElement CloneToParent(string ParentID)
 		{
-			MenuElement oElement;
-			oElement = this.CloneToParent("", ParentID);
-			return oElement;
+			return this.CloneToParent("", ParentID);
 		}
 		
 		public MenuElement CloneToParent(string NewID, string ParentID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			// Clones into the entry with id ParentID. The returned handle refers to the copy, not
 			// to this entry.
 			s_NewID = this.Clone(NewID, ParentID, false);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement CloneToRoot()
 		{
-			MenuElement oElement;
-			oElement = this.CloneToRoot("");
-			return oElement;
+			return this.CloneToRoot("");
 		}
 		
 		public MenuElement CloneToRoot(string NewID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			s_NewID = this.Clone(NewID, "", false);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		/// <summary>
@@ -778,107 +742,83 @@ namespace SyleTo.WebControls
 		
 		public MenuElement AddChild(SyleToElement.Types Type, string ParentID)
 		{
-			MenuElement oElement;
-			oElement = this.AddChild("", Type, ParentID);
-			return oElement;
+			return this.AddChild("", Type, ParentID);
 		}
 		
 		public MenuElement AddChild(string NewID, SyleToElement.Types Type, string ParentID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			// A temporary base element over the same document performs the insert. Only the
 			// returned id is kept.
 			SyleToElement oBase = new SyleToElement(ref this._menu._XMLData);
 			s_NewID = oBase.Add(NewID, "", Type, ParentID);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 
 		public MenuElement AddRootItem(string Title)
 		{
-			MenuElement oElement;
-			oElement = this.AddRootItem("", Title);
-			return oElement;
+			return this.AddRootItem("", Title);
 		}
 		
 		public MenuElement AddRootItem(string NewID, string Title)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			SyleToElement oBase = new SyleToElement(ref this._menu._XMLData);
 			// An empty ParentID places the new entry at the root.
 			s_NewID = oBase.Add(NewID, Title, SyleToElement.Types.Item, "");
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement AddChildItem(string Title, string ParentID)
 		{
-			MenuElement oElement;
-			oElement = this.AddChildItem("", Title, ParentID);
-			return oElement;
+			return this.AddChildItem("", Title, ParentID);
 		}
 		
 		public MenuElement AddChildItem(string NewID, string Title, string ParentID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			SyleToElement oBase = new SyleToElement(ref this._menu._XMLData);
 			s_NewID = oBase.Add(NewID, Title, SyleToElement.Types.Item, ParentID);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 
 		public MenuElement AddRootSeparator()
 		{
-			MenuElement oElement;
-			oElement = this.AddRootSeparator("");
-			return oElement;
+			return this.AddRootSeparator("");
 		}
 		
 		public MenuElement AddRootSeparator(string NewID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			SyleToElement oBase = new SyleToElement(ref this._menu._XMLData);
 			s_NewID = oBase.Add(NewID, "", SyleToElement.Types.Separator, "");
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement AddChildSeparator(string ParentID)
 		{
-			MenuElement oElement;
-			oElement = this.AddChildSeparator("", ParentID);
-			return oElement;
+			return this.AddChildSeparator("", ParentID);
 		}
 		
 		public MenuElement AddChildSeparator(string NewID, string ParentID)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			SyleToElement oBase = new SyleToElement(ref this._menu._XMLData);
 			s_NewID = oBase.Add(NewID, "", SyleToElement.Types.Separator, ParentID);
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 		
 		public MenuElement AddToRoot(SyleToElement.Types Type)
 		{
-			MenuElement oElement;
-			oElement = this.AddToRoot("", Type);
-			return oElement;
+			return this.AddToRoot("", Type);
 		}
 		
 		public MenuElement AddToRoot(string NewID, SyleToElement.Types Type)
 		{
 			string s_NewID;
-			MenuElement oElement;
 			SyleToElement oBase = new SyleToElement(ref this._menu._XMLData);
 			s_NewID = oBase.Add(NewID, "", Type, "");
-			oElement = new MenuElement(this._menu, s_NewID);
-			return oElement;
+			return new MenuElement(this._menu, s_NewID);
 		}
 	}
 }
