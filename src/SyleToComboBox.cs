@@ -463,13 +463,13 @@ namespace SyleTo.WebControls
             // A CRC32 of the current XML is compared with the hash saved at the end of
             // ProcessStructure. The structure is only reprocessed when the XML changed or was
             // never processed. With no XML the hash is "".
-            string vsHash = "";
+            string XMLDataCRC = "";
             if (_XMLData != null)
             {
-                vsHash = Util.GetCRC32(_XMLData.OuterXml);
+                XMLDataCRC = Util.GetCRC32(_XMLData.OuterXml);
             }
 
-            if (vsHash != _XMLDataHash)
+            if (XMLDataCRC != _XMLDataHash)
             {
                 ProcessStructure();
             }
@@ -513,15 +513,15 @@ namespace SyleTo.WebControls
                         tmpCSSStyleName = CSSStyleName;
                     }
 
-                    bool hasSlider;
-                    _CSSStyleCode = GetStyle(tmpCSSStyleName, out hasSlider, true);
+                    bool fromResource;
+                    _CSSStyleCode = GetStyle(tmpCSSStyleName, out fromResource, true);
 
                     if (myMessagesHeap.Count <= 0)
                     {
 
-                        // Only styles that contain a slider have the $SkinFolder$ placeholder
+                        // Only styles taken from the resources have the $SkinFolder$ placeholder
                         // replaced with the slider background image path.
-                        if (hasSlider)
+                        if (fromResource)
                         {
                             string tmpScrollURL = GetImagePath("SliderBackground.gif") + "&r43vcdg56twgvf=";
                             _CSSStyleCode = System.Text.RegularExpressions.Regex.Replace(_CSSStyleCode, @"\$SkinFolder\$", tmpScrollURL);
@@ -619,7 +619,7 @@ namespace SyleTo.WebControls
         /// The event argument is the clicked item ID. The element is looked up in _Elements by that
         /// ID, and nothing happens when no handler is attached.
         /// </summary>
-        public void RaisePostBackEvent(string s)
+        public void RaisePostBackEvent(string eventArgument)
         {
 
             if (OnItemClick != null)
@@ -629,7 +629,7 @@ namespace SyleTo.WebControls
                 
                 //Invoke the custom event
                 myComboBoxEventArgs.ComponentID = this.ID;
-                myComboBoxEventArgs.ItemID = s;
+                myComboBoxEventArgs.ItemID = eventArgument;
                 myComboBoxEventArgs.ComboBoxElement = this._Elements[myComboBoxEventArgs.ItemID];                
 
                 OnItemClick(this, myComboBoxEventArgs);
