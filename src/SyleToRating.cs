@@ -392,24 +392,24 @@ namespace SyleTo.WebControls
             {
                 AddInstanceJavaScript();
 
-                string subName = "Style.CSS";
-                if (CSSStyleName != "") { subName = CSSStyleName; }
+                string styleName = "Style.CSS";
+                if (CSSStyleName != "") { styleName = CSSStyleName; }
 
-                bool PreProcessed = false;
+                bool FromResource = false;
 
-                _CSSStyleCode = GetStyle(subName, out PreProcessed, true);
+                _CSSStyleCode = GetStyle(styleName, out FromResource, true);
                 if (myMessagesHeap.Count > 0)
                 {
                     _OutputCode = GetComponentExterior();
                     return;
                 }
 
-                // A preprocessed style holds $SkinFolder$ placeholders that must be replaced with
+                // A resource style holds $SkinFolder$ placeholders that must be replaced with
                 // a real path.
-                if (PreProcessed)
+                if (FromResource)
                 {
-                    string rndstr = GetImagePath("SliderBackground.gif") + "&r43vcdg56twgvf=";
-                    _CSSStyleCode = Regex.Replace(_CSSStyleCode, @"\$SkinFolder\$", rndstr);
+                    string sliderURL = GetImagePath("SliderBackground.gif") + "&r43vcdg56twgvf=";
+                    _CSSStyleCode = Regex.Replace(_CSSStyleCode, @"\$SkinFolder\$", sliderURL);
                 }
 
                 // Each instance gets its own hidden field, keyed by the instance CRC, so several
@@ -435,10 +435,10 @@ namespace SyleTo.WebControls
                     "var $UniqueID$i=function(){rt.i('$UniqueID$',0);};\r\nsetTimeout('$UniqueID$i()',10);\r\n" +
                     "-->\r\n</script>";
 
-                string instanceName = "rs_IntScr" + _InstanceUniqueIDCRC;
+                string scriptKey = "rs_IntScr" + _InstanceUniqueIDCRC;
                 js = Regex.Replace(js, @"\$ID\$", _InstanceID);
                 js = Regex.Replace(js, @"\$UniqueID\$", _InstanceUniqueIDCRC);
-                RegisterJavaScript(js, instanceName);
+                RegisterJavaScript(js, scriptKey);
 
                 // Registers the client callback reference that AutoCallBackOnSegmentClick and
                 // rt.CallTheServer depend on.
@@ -475,16 +475,16 @@ namespace SyleTo.WebControls
         /// <summary>
         /// Handles postback events.
         /// </summary>
-        /// <param name="s"></param>
-        public void RaisePostBackEvent(string s)
+        /// <param name="eventArgument"></param>
+        public void RaisePostBackEvent(string eventArgument)
         {
-            // With no subscriber, a postback does nothing. Otherwise s must be an existing segment
-            // id.
+            // With no subscriber, a postback does nothing. Otherwise eventArgument must be an existing
+            // segment id.
             if (OnSegmentClick != null)
             {
                 RatingEventArgs EventArgs = new RatingEventArgs();
                 EventArgs.ComponentID = this.ID;
-                EventArgs.SegmentID = s;
+                EventArgs.SegmentID = eventArgument;
                 EventArgs.SegmentValue = _Segments[EventArgs.SegmentID].value;
                 EventArgs.RatingSegment = _Segments[EventArgs.SegmentID];
                 OnSegmentClick(this, EventArgs);
@@ -539,17 +539,17 @@ namespace SyleTo.WebControls
                     // segment. SegmentValue then stays 0 and RatingSegment stays null.
                     if (SegmentID != "")
                     {
-                        RatingSegment _SELSEGMENT = Segments[SegmentID];
-                        if (_SELSEGMENT == null)
+                        RatingSegment Segment = Segments[SegmentID];
+                        if (Segment == null)
                         {
                             // An unknown id ends the request through the catch below, which sends
                             // the message back as the result.
                             throw new Exception(
                                  "The Segment [" + SegmentID + "] is not found.");
                         }
-                        EventArgs.RatingSegment = _SELSEGMENT;
+                        EventArgs.RatingSegment = Segment;
                         EventArgs.SegmentID = SegmentID;
-                        EventArgs.SegmentValue = _SELSEGMENT.value;
+                        EventArgs.SegmentValue = Segment.value;
                     }
                     Parameter = Util.DecodeValue(Parameter);
                     EventArgs.Parameter = Parameter;
@@ -645,33 +645,33 @@ namespace SyleTo.WebControls
             {
                 _InstanceScript.Append("this.sgmDA=new Image();this.sgmDA.src='" + GetImagePath("SegmentDisabledActive.gif") + "';\r\n");
             }
-            string it = "";
-            string ssip = "";
+            string SegmentImage = "";
+            string SegmentID = "";
             for (int i = 0; i < Segments.Count; i++ )
             {
                 
-                ssip = Segments[i].id;
-                it = Segments[i].image;
-                if (it != "")
+                SegmentID = Segments[i].id;
+                SegmentImage = Segments[i].image;
+                if (SegmentImage != "")
                 {
                     // Per-segment images are named with the segment id, e.g. this.sgm_sgm2.
                     // Segment ids must therefore be valid in a JavaScript name.
-                    _InstanceScript.Append( "this.sgm_" + ssip + "=new Image();this.sgm_" + ssip + ".src='" + _SkinFolderComplete + it + "';\r\n");
+                    _InstanceScript.Append( "this.sgm_" + SegmentID + "=new Image();this.sgm_" + SegmentID + ".src='" + _SkinFolderComplete + SegmentImage + "';\r\n");
                 }
-                it = Segments[i].imageActive;
-                if (it != "")
+                SegmentImage = Segments[i].imageActive;
+                if (SegmentImage != "")
                 {
-                    _InstanceScript.Append( "this.sgmA_" + ssip + "=new Image();this.sgmA_" + ssip + ".src='" + _SkinFolderComplete + it + "';\r\n");
+                    _InstanceScript.Append( "this.sgmA_" + SegmentID + "=new Image();this.sgmA_" + SegmentID + ".src='" + _SkinFolderComplete + SegmentImage + "';\r\n");
                 }
-                it = Segments[i].imageDisabled;
-                if (it != "")
+                SegmentImage = Segments[i].imageDisabled;
+                if (SegmentImage != "")
                 {
-                    _InstanceScript.Append( "this.sgmD_" + ssip + "=new Image();this.sgmD_" + ssip + ".src='" + _SkinFolderComplete + it + "';\r\n");
+                    _InstanceScript.Append( "this.sgmD_" + SegmentID + "=new Image();this.sgmD_" + SegmentID + ".src='" + _SkinFolderComplete + SegmentImage + "';\r\n");
                 }
-                it = Segments[i].imageDisabledActive;
-                if (it != "")
+                SegmentImage = Segments[i].imageDisabledActive;
+                if (SegmentImage != "")
                 {
-                    _InstanceScript.Append( "this.sgmDA_" + ssip + "=new Image();this.sgmDA_" + ssip + ".src='" + _SkinFolderComplete + it + "';\r\n");
+                    _InstanceScript.Append( "this.sgmDA_" + SegmentID + "=new Image();this.sgmDA_" + SegmentID + ".src='" + _SkinFolderComplete + SegmentImage + "';\r\n");
                 }
             }
             // S, R and N stand for Standard, Reversed and None.
@@ -692,14 +692,14 @@ namespace SyleTo.WebControls
             {
                 _InstanceScript.Append("this.ClAfCB='" + ClientSideAfterCallBack.Replace("'", "\\'") + "';\r\n");
             }
-            int ssimv = 0;
+            int SegmentValue = 0;
             int MinValue = 0;
             int MaxValue = 0;
             for (int i = 0; i < Segments.Count; i++)
             {
-                ssimv = Segments[i].value;
-                if (ssimv < MinValue) { MinValue = ssimv; }
-                if (ssimv > MaxValue) { MaxValue = ssimv; }
+                SegmentValue = Segments[i].value;
+                if (SegmentValue < MinValue) { MinValue = SegmentValue; }
+                if (SegmentValue > MaxValue) { MaxValue = SegmentValue; }
             }
             _InstanceScript.Append("this.MnVl=" + MinValue.ToString() + ";\r\n");
             _InstanceScript.Append("this.MxVl=" + MaxValue.ToString() + ";\r\n");
@@ -812,8 +812,8 @@ namespace SyleTo.WebControls
         {
             string OutputText = "";
             string tmpHtml = "";
-            string DataItem = "";
-            string DataFields = "";
+            string SegmentCode = "";
+            string Placeholder = "";
 
             if (Template != "")
             {
@@ -829,19 +829,19 @@ namespace SyleTo.WebControls
 
                     for (int i = 0; i < _Segments.Count; i++)
                     {
-                        DataItem = GetSegmentCode(i);
+                        SegmentCode = GetSegmentCode(i);
 
                         // A segment can be placed either by its id or by its index. Both
                         // placeholders get the same markup.
-                        DataFields = @"\$SegmentID_" + Segments[i].id + @"\$";
-                        if (Regex.IsMatch(tmpHtml, DataFields))
+                        Placeholder = @"\$SegmentID_" + Segments[i].id + @"\$";
+                        if (Regex.IsMatch(tmpHtml, Placeholder))
                         {
-                            tmpHtml = Regex.Replace(tmpHtml, DataFields, DataItem);
+                            tmpHtml = Regex.Replace(tmpHtml, Placeholder, SegmentCode);
                         }
-                        DataFields = @"\$SegmentIndex_" + i.ToString() + @"\$";
-                        if (Regex.IsMatch(tmpHtml, DataFields))
+                        Placeholder = @"\$SegmentIndex_" + i.ToString() + @"\$";
+                        if (Regex.IsMatch(tmpHtml, Placeholder))
                         {
-                            tmpHtml = Regex.Replace(tmpHtml, DataFields, DataItem);
+                            tmpHtml = Regex.Replace(tmpHtml, Placeholder, SegmentCode);
                         }
                     }
                     // Template output is wrapped in the same main div as the default layout,
