@@ -606,9 +606,8 @@ namespace SyleTo.WebControls
             {
                 // Errors are never thrown to the caller. The text goes back as the callback
                 // result.
-                string exMsg = "Error! " + _COMPONENT_FULL_NAME + " cannot process CallBack request. " +
+                _AJAXCode = "Error! " + _COMPONENT_FULL_NAME + " cannot process CallBack request. " +
                     "\r\nException Details: " + ex.Message;
-                _AJAXCode = exMsg;
                 return;
             }
         }
@@ -739,8 +738,6 @@ namespace SyleTo.WebControls
 
             try
             {
-                string TempData = "";
-
                 if (DataSource is string)
                 {
                     string DSource = (string)DataSource;
@@ -751,12 +748,11 @@ namespace SyleTo.WebControls
                         myMessagesHeap.Add("ER:CM015");
                         return;
                     }
-                    TempData = DSource;
 
                     try
                     {
                         if (_XMLData == null) { _XMLData = new XmlDocument(); }
-                        _XMLData.LoadXml(TempData);
+                        _XMLData.LoadXml(DSource);
                     }
                     catch (Exception ex)
                     {
@@ -873,8 +869,7 @@ namespace SyleTo.WebControls
         {
             // The div id is the instance CRC plus "_md". Its onmouseout lets rt reset hover state
             // for the whole control.
-            string OutputText = "<div class=\"" + CSSClassesPrefix + "RatingDIV\" id=\"" + _InstanceUniqueIDCRC + "_md\" onmouseout=\"rt.uM(this);\">";
-            return OutputText;
+            return "<div class=\"" + CSSClassesPrefix + "RatingDIV\" id=\"" + _InstanceUniqueIDCRC + "_md\" onmouseout=\"rt.uM(this);\">";
         }
 
         private string GetRatingCode()
@@ -920,7 +915,6 @@ namespace SyleTo.WebControls
         /// </summary>
         private string GetSegmentCode(int Index)
         {
-            string PartTemp = "";
             int ImageWidth = _SegmentWidth;
             int ImageHeight = _SegmentHeight;
 
@@ -965,11 +959,10 @@ namespace SyleTo.WebControls
 
             // Segments start with the disabled image. The img id is the instance CRC plus "_" plus
             // the segment id, which the client uses to find it.
-            PartTemp = "<img id=\"" + _InstanceUniqueIDCRC + "_" + _Segments[Index].id +
+            return "<img id=\"" + _InstanceUniqueIDCRC + "_" + _Segments[Index].id +
                                 "\" class=\"" + CSSClassesPrefix + "SegmentIMG\" src=\"" + GetImagePath(sDisabled) + "\"" +
                                 " width=\"" + ImageWidth.ToString() + "\" height=\"" + ImageHeight.ToString() + 
                                 "\" border=\"0\" alt=\"\"" + pJavaScript + pToolTip + " />";
-            return PartTemp;
         }
 
         /// <summary>
