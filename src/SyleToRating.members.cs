@@ -31,8 +31,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                bool back = base.HasSibling(true);
-                return back;
+                return base.HasSibling(true);
             }
         }
         /// <summary>
@@ -42,8 +41,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                bool back = base.HasSibling(false);
-                return back;
+                return base.HasSibling(false);
             }
         }
         /// <summary>
@@ -65,8 +63,7 @@ namespace SyleTo.WebControls
             }
             set
             {
-                bool newValue = value;
-                if (newValue)
+                if (value)
                 {
                     _rating.vs_SelSegmentId = _id;
                     // Selecting a segment replaces any value set through SetValue.
@@ -87,8 +84,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                string back = Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "image");
-                return back;
+                return Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "image");
             }
             set
             {
@@ -106,8 +102,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                string back = Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "imageActive");
-                return back;
+                return Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "imageActive");
             }
             set
             {
@@ -124,8 +119,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                string back = Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "imageDisabled");
-                return back;
+                return Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "imageDisabled");
             }
             set
             {
@@ -142,8 +136,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                string back = Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "imageDisabledActive");
-                return back;
+                return Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "imageDisabledActive");
             }
             set
             {
@@ -161,13 +154,11 @@ namespace SyleTo.WebControls
             get
             {
                 // int.Parse throws if the value attribute is missing or not an integer.
-                int back = int.Parse(Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "value"));
-                return back;
+                return int.Parse(Util.XmlGetAttributeValue(ref _rating._XMLData, _id, "value"));
             }
             set
             {
-                string Val = value.ToString();
-                Util.XmlSetAttribute(ref _rating._XMLData, _id, "value", Val);
+                Util.XmlSetAttribute(ref _rating._XMLData, _id, "value", value.ToString());
             }
         }
         #endregion
@@ -178,8 +169,7 @@ namespace SyleTo.WebControls
         /// </summary>
         public RatingSegment Add(int Value)
         {
-            RatingSegment newSegment = Add("", Value);
-            return (newSegment);
+            return Add("", Value);
         }
 
         /// <summary>
