@@ -30,8 +30,8 @@ namespace SyleTo.WebControls
 
                 // A null node means no segment has this id, so the indexer returns null instead of
                 // throwing.
-                XmlNode n = Util.XmlGetNode(ref this._rating._XMLData, id);
-                if (n == null)
+                XmlNode node = Util.XmlGetNode(ref this._rating._XMLData, id);
+                if (node == null)
                     return null;
                 else
                 {
@@ -51,7 +51,7 @@ namespace SyleTo.WebControls
                 RatingSegment segment = null;
                 int i = 0;
                 string id = "";
-                XmlNodeReader node = null;
+                XmlNodeReader reader = null;
                 // A negative index gives null rather than an exception; an index past the last
                 // identified segment also ends with null.
                 if (index < 0)
@@ -60,15 +60,15 @@ namespace SyleTo.WebControls
                 // breaks early or Read throws.
                 try
                 {
-                    node = new XmlNodeReader(this._rating._XMLData.DocumentElement);
+                    reader = new XmlNodeReader(this._rating._XMLData.DocumentElement);
                     // Segments are counted in document order, and only elements with a non-empty
                     // id attribute count, so an index is the position among identified segments
                     // and not the child position.
-                    while (node.Read())
+                    while (reader.Read())
                     {
-                        if (node.NodeType == XmlNodeType.Element && node.Name != "")
+                        if (reader.NodeType == XmlNodeType.Element && reader.Name != "")
                         {
-                            id = node.GetAttribute("id");
+                            id = reader.GetAttribute("id");
                             if (id != "" && id != null)
                             {
                                 if (index == i)
@@ -83,10 +83,10 @@ namespace SyleTo.WebControls
                 }
                 finally
                 {
-                    if (node != null)
+                    if (reader != null)
                     {
-                        node.Close();
-                        node = null;
+                        reader.Close();
+                        reader = null;
                     }
                 }
                 return segment;
@@ -96,8 +96,7 @@ namespace SyleTo.WebControls
         #region Add methods:
         public RatingSegment Add(int Value)
         {
-            RatingSegment rs = Add("", Value);
-            return rs;
+            return Add("", Value);
         }
         public RatingSegment Add(string NewID, int Value)
         {
@@ -108,8 +107,8 @@ namespace SyleTo.WebControls
             if (NewID == "")
                 NewID = Util.GenerateNodeID(ref this._rating._XMLData, "sgm");
             
-            SyleToElement ase = new SyleToElement(ref this._rating._XMLData);
-            ase.Add(NewID, "", SyleToElement.Types.Item, "");
+            SyleToElement element = new SyleToElement(ref this._rating._XMLData);
+            element.Add(NewID, "", SyleToElement.Types.Item, "");
 
             // The value is set on the wrapper only after the element has been added under the new
             // id.
