@@ -58,9 +58,8 @@ namespace SyleTo.WebControls {
 				else return false;
 			}
 			set {
-				bool newValue = value;
 				// Stored as lowercase "true" or "false", the form the getter compares against.
-				Util.XmlSetAttribute(ref _XMLData, _id, "AutoPostBackOnItemClick", newValue.ToString().ToLower());
+				Util.XmlSetAttribute(ref _XMLData, _id, "AutoPostBackOnItemClick", value.ToString().ToLower());
 			}
 		}
 		
@@ -71,12 +70,10 @@ namespace SyleTo.WebControls {
 		/// <value>The default is empty string.</value> 
 		public string ClientSideOnItemClick {
 			get {
-				string	res			= Util.XmlGetAttributeValue(ref _XMLData, _id, "ClientSideOnItemClick");
-				return res;
+				return Util.XmlGetAttributeValue(ref _XMLData, _id, "ClientSideOnItemClick");
 			}
 			set {
-				string newValue		= Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref _XMLData, _id, "ClientSideOnItemClick", newValue);
+				Util.XmlSetAttribute(ref _XMLData, _id, "ClientSideOnItemClick", Util.RemoveEscapeSymbols(value));
 			}
 		}
 
@@ -85,12 +82,10 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		public string href {
 			get {
-				string	res			= Util.XmlGetAttributeValue(ref _XMLData, _id, "href");
-				return res;
+				return Util.XmlGetAttributeValue(ref _XMLData, _id, "href");
 			}
 			set {
-				string newValue		= Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref _XMLData, _id, "href", newValue);
+				Util.XmlSetAttribute(ref _XMLData, _id, "href", Util.RemoveEscapeSymbols(value));
 			}
 		}
 
@@ -118,12 +113,10 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		public string icon {
 			get {
-				string	res			= Util.XmlGetAttributeValue(ref _XMLData, _id, "icon");
-				return res;
+				return Util.XmlGetAttributeValue(ref _XMLData, _id, "icon");
 			}
 			set {
-				string newValue		= Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref _XMLData, _id, "icon", newValue);
+				Util.XmlSetAttribute(ref _XMLData, _id, "icon", Util.RemoveEscapeSymbols(value));
 			}
 		}
 
@@ -176,12 +169,10 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		public string title {
 			get {
-				string	res			= Util.XmlGetAttributeValue(ref _XMLData, _id, "title");
-				return res;
+				return Util.XmlGetAttributeValue(ref _XMLData, _id, "title");
 			}
 			set {
-				string newValue		= Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref _XMLData, _id, "title", newValue);
+				Util.XmlSetAttribute(ref _XMLData, _id, "title", Util.RemoveEscapeSymbols(value));
 			}
 		}
 
@@ -191,12 +182,10 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		public string target {
 			get {
-				string	res			= Util.XmlGetAttributeValue(ref _XMLData, _id, "target");
-				return res;
+				return Util.XmlGetAttributeValue(ref _XMLData, _id, "target");
 			}
 			set {
-				string newValue		= Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref _XMLData, _id, "target", newValue);
+				Util.XmlSetAttribute(ref _XMLData, _id, "target", Util.RemoveEscapeSymbols(value));
 			}
 		}
 
@@ -209,9 +198,8 @@ namespace SyleTo.WebControls {
 				return GeType();
 			}
 			set {
-				Types	newValue	= value;
 				// Any value outside Item, Separator and Disabled is written as the "unknown" tag.
-				string	_name		= GetName(newValue);
+				string	_name		= GetName(value);
 				XmlNode _node		= Util.XmlGetNode(ref _XMLData, _id);
 				if (_node == null) {throw new Exception(new MessageCollection().GetMessageText("ER:CM033", _id));}
 				XmlNode	_parent		= _node.ParentNode;
@@ -228,8 +216,6 @@ namespace SyleTo.WebControls {
 		 * Public Methods
 		 ******************************************************/
 		internal string Add(string NewID, string Title, Types Type, string ParentID) {
-			string _ret				= "";
-			
 			if (_XMLData == null) {
 				throw new Exception(new MessageCollection().GetMessageText("ER:CM031"));
 			}
@@ -258,13 +244,10 @@ namespace SyleTo.WebControls {
 
 			Util.XmlAddNode(ref _XMLData, _name, NewID, Title, ParentID);
 			Util.XmlCheckDuplicatedIDs(ref _XMLData);
-			_ret					= NewID;
-			return _ret;
+			return NewID;
 		}
 
 		internal string AddSibling(string NewID, string Title, Types Type, bool Before) {
-			string _ret				= "";
-			
 			if (_XMLData == null) {
 				throw new Exception(new MessageCollection().GetMessageText("ER:CM031"));
 			}
@@ -280,12 +263,10 @@ namespace SyleTo.WebControls {
 			// the public wrappers always pass false, which puts it after.
 			Util.XmlAddSiblingNode(ref _XMLData, _name, NewID, Title, _id, Before);
 			Util.XmlCheckDuplicatedIDs(ref _XMLData);
-			_ret					= NewID;
-			return _ret;
+			return NewID;
 		}
 
 		internal string Clone(string NewID, string ParentID, bool AsSibling) {
-			string _ret				= "";
 			if (_XMLData == null) {
 				throw new Exception(new MessageCollection().GetMessageText("ER:CM031"));
 			}
@@ -314,21 +295,17 @@ namespace SyleTo.WebControls {
 				_parent.AppendChild(tmp);
 			}
 			Util.XmlCheckDuplicatedIDs(ref _XMLData);
-			_ret					= NewID;
-			return _ret;
+			return NewID;
 		}
 
 		private string GenerateElementID(Types Type) {
-			string _ret				= "";
-            
             // Disabled is the default, and the checks below override it for the other three types.
             string _prefix			= SyleToControl._ELEMENT_ID_PREFIXES.dis.ToString();
 			if (Type == Types.Item) _prefix = SyleToControl._ELEMENT_ID_PREFIXES.itm.ToString();
 			if (Type == Types.Separator) _prefix = SyleToControl._ELEMENT_ID_PREFIXES.spr.ToString();
 			if (Type == Types.Unknown) _prefix = SyleToControl._ELEMENT_ID_PREFIXES.unk.ToString();
             
-			_ret					= Util.GenerateNodeID(ref _XMLData, _prefix);
-			return _ret;
+			return Util.GenerateNodeID(ref _XMLData, _prefix);
 		}
 
 		private string GetName(Types Type) {
@@ -569,8 +546,7 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		public bool HasNext {
 			get {
-				bool	res			= HasSibling(true);
-				return res;
+				return HasSibling(true);
 			}
 		}
 
@@ -579,8 +555,7 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		public bool HasPrevious {
 			get {
-				bool	res			= HasSibling(false);
-				return res;
+				return HasSibling(false);
 			}
 		}
 
@@ -590,12 +565,10 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		public string iconOver {
 			get {
-				string	res			= Util.XmlGetAttributeValue(ref _combobox._XMLData, _id, "iconOver");
-				return res;
+				return Util.XmlGetAttributeValue(ref _combobox._XMLData, _id, "iconOver");
 			}
 			set {
-				string newValue		= Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref _combobox._XMLData, _id, "iconOver", newValue);
+				Util.XmlSetAttribute(ref _combobox._XMLData, _id, "iconOver", Util.RemoveEscapeSymbols(value));
 			}
 		}
 
@@ -636,8 +609,7 @@ namespace SyleTo.WebControls {
 				return res;
 			}
 			set {
-				bool newValue		= value;
-				if (newValue) {
+				if (value) {
 					_combobox.vs_SelItemId	= _id;
 				}
 				else {
@@ -655,8 +627,7 @@ namespace SyleTo.WebControls {
 		/// <param name="Type">A value of type <see cref="SyleToElement.Types"/> that defines the type of the element to be added.</param>
 		/// <returns>A new <see cref="ComboBoxElement"/> object that is added after the current element.</returns>
 		public ComboBoxElement Add(Types Type) {
-			ComboBoxElement _ret	= Add("", Type);
-			return _ret;
+			return Add("", Type);
 		}
 
 		/// <summary>
@@ -668,8 +639,7 @@ namespace SyleTo.WebControls {
 		public ComboBoxElement Add(string NewID, Types Type) {
 			// The new element always goes after the current one.
 			string res				= AddSibling(NewID, "", Type, false);
-			ComboBoxElement tmp		= new ComboBoxElement(_combobox, res);
-			return tmp;
+			return new ComboBoxElement(_combobox, res);
 		}
 
 		/// <summary>
@@ -678,8 +648,7 @@ namespace SyleTo.WebControls {
 		/// <param name="Title">The title of the item to be added.</param>
 		/// <returns>A new <see cref="ComboBoxElement"/> object that is added after the current element.</returns>
 		public ComboBoxElement AddItem(string Title) {
-			ComboBoxElement _ret	= AddItem("", Title);
-			return _ret;
+			return AddItem("", Title);
 		}
 
 		/// <summary>
@@ -690,8 +659,7 @@ namespace SyleTo.WebControls {
 		/// <returns>A new <see cref="ComboBoxElement"/> object that is added after the current element.</returns>
 		public ComboBoxElement AddItem(string NewID, string Title) {
 			string res				= AddSibling(NewID, Title, Types.Item, false);
-			ComboBoxElement tmp		= new ComboBoxElement(_combobox, res);
-			return tmp;
+			return new ComboBoxElement(_combobox, res);
 		}
 
 		/// <summary>
@@ -699,8 +667,7 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		/// <returns>A new <see cref="ComboBoxElement"/> object that is added after the current element.</returns>
 		public ComboBoxElement AddSeparator() {
-			ComboBoxElement _ret	= AddSeparator("");
-			return _ret;
+			return AddSeparator("");
 		}
 
 		/// <summary>
@@ -710,8 +677,7 @@ namespace SyleTo.WebControls {
 		/// <returns>A new <see cref="ComboBoxElement"/> object that is added after the current element.</returns>
 		public ComboBoxElement AddSeparator(string NewID) {
 			string res				= AddSibling(NewID, "", Types.Separator, false);
-			ComboBoxElement tmp		= new ComboBoxElement(_combobox, res);
-			return tmp;
+			return new ComboBoxElement(_combobox, res);
 		}
 
 		/// <summary>
@@ -719,8 +685,7 @@ namespace SyleTo.WebControls {
 		/// </summary>
 		/// <returns>A new <see cref="ComboBoxElement"/> object that is cloned.</returns>
 		public ComboBoxElement Clone() {
-			ComboBoxElement _ret	= Clone("");
-			return _ret;
+			return Clone("");
 		}
 
 		/// <summary>
@@ -732,8 +697,7 @@ namespace SyleTo.WebControls {
 		public ComboBoxElement Clone(string NewID) {
 			// The clone is placed directly after this element and carries its children.
 			string res				= Clone(NewID, "", true);
-			ComboBoxElement tmp		= new ComboBoxElement(_combobox, res);
-			return tmp;
+			return new ComboBoxElement(_combobox, res);
 		}
 	}
 
@@ -760,15 +724,13 @@ namespace SyleTo.WebControls {
 		/// <remarks>This property returns zero if the <see cref="SyleToElementCollection"/> object is empty.</remarks>
 		public int Count {
 			get {
-				int	res				= 0;
 				if (_XMLData == null) {
 					throw new Exception(new MessageCollection().GetMessageText("ER:CM031"));
 				}
 				if (_XMLData.DocumentElement == null) {
 					throw new Exception(new MessageCollection().GetMessageText("ER:CM031"));
 				}
-				res						= Util.XmlGetNodeCount(ref _XMLData);
-				return res;
+				return Util.XmlGetNodeCount(ref _XMLData);
 			}
 		}
 
@@ -852,8 +814,7 @@ namespace SyleTo.WebControls {
 				if (_node == null) {
 					return null;
 				}
-				ComboBoxElement element		= new ComboBoxElement(_combobox, id);
-				return element;
+				return new ComboBoxElement(_combobox, id);
 			}
 		}
 
@@ -922,8 +883,7 @@ namespace SyleTo.WebControls {
 		///		}
 		///}</code></example>
 		public ComboBoxElement Add(SyleToElement.Types Type) {
-			ComboBoxElement _ret	= Add("", Type);
-			return _ret;
+			return Add("", Type);
 		}
 
 		/// <summary>
@@ -945,8 +905,7 @@ namespace SyleTo.WebControls {
 	        SyleToElement	IE				= new SyleToElement(ref _combobox._XMLData);
 			// An empty ParentID adds the element directly under the root, at the end.
 			string res						= IE.Add(NewID, "", Type, "");
-			ComboBoxElement _ret			= new ComboBoxElement(_combobox, res);
-			return _ret;
+			return new ComboBoxElement(_combobox, res);
 		}
 
 		/// <summary>
@@ -963,8 +922,7 @@ namespace SyleTo.WebControls {
 		///		}
 		///}</code></example>
 		public ComboBoxElement AddItem(string Title) {
-			ComboBoxElement _ret	= AddItem("", Title);
-			return _ret;
+			return AddItem("", Title);
 		}
 
 		/// <summary>
@@ -984,8 +942,7 @@ namespace SyleTo.WebControls {
 		public ComboBoxElement AddItem(string NewID, string Title) {
 			SyleToElement	IE				= new SyleToElement(ref _combobox._XMLData);
 			string			res				= IE.Add(NewID, Title, SyleToElement.Types.Item, "");
-			ComboBoxElement _ret			= new ComboBoxElement(_combobox, res);
-			return _ret;
+			return new ComboBoxElement(_combobox, res);
 		}
 
 		/// <summary>
@@ -1001,8 +958,7 @@ namespace SyleTo.WebControls {
 		///		}
 		///}</code></example>
 		public ComboBoxElement AddSeparator() {
-			ComboBoxElement _ret	= AddSeparator("");
-			return _ret;
+			return AddSeparator("");
 		}
 
 		/// <summary>
@@ -1021,8 +977,7 @@ namespace SyleTo.WebControls {
 		public ComboBoxElement AddSeparator(string NewID) {
 			SyleToElement	IE				= new SyleToElement(ref _combobox._XMLData);
 			string			res				= IE.Add(NewID, "", SyleToElement.Types.Separator, "");
-			ComboBoxElement _ret			= new ComboBoxElement(_combobox, res);
-			return _ret;
+			return new ComboBoxElement(_combobox, res);
 		}
     }
 }
