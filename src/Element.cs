@@ -334,8 +334,8 @@ namespace SyleTo.WebControls {
 			}
 			if (_neighbour != null) {
 				// get value of id attribute
-				XmlAttribute nd		= _neighbour.Attributes["id"];
-				if (nd!=null) _ret	= nd.Value;
+				XmlAttribute idAttr	= _neighbour.Attributes["id"];
+				if (idAttr!=null) _ret	= idAttr.Value;
 				// A neighbour without an id attribute is reported as an empty string, the same as
 				// having no neighbour at all.
 				if (_ret == null) _ret = "";
@@ -356,10 +356,9 @@ namespace SyleTo.WebControls {
 
 		internal bool HasSibling(bool NextSibling) {
 			bool	_ret			= false;
-			string _nextSiblingID	= "";
- 			_nextSiblingID			= GetNeighbourID(NextSibling, false);
+			string _siblingID		= GetNeighbourID(NextSibling, false);
 			// A sibling that has no id attribute counts as no sibling.
-			if (_nextSiblingID != "") _ret = true;
+			if (_siblingID != "") _ret = true;
 			return _ret;
 		}
 
@@ -425,8 +424,8 @@ namespace SyleTo.WebControls {
 			
 			// Moving under the parent the element already has does nothing. An element whose
 			// parent has no id attribute is always moved.
-			XmlAttribute nd			= _node.ParentNode.Attributes["id"];
-			if (nd!=null && ParentID == nd.Value) return;
+			XmlAttribute idAttr		= _node.ParentNode.Attributes["id"];
+			if (idAttr!=null && ParentID == idAttr.Value) return;
 
 			// An element cannot become its own parent.
 			if (_id == ParentID) throw new Exception(new MessageCollection().GetMessageText("ER:CM037", _id));
@@ -902,9 +901,9 @@ namespace SyleTo.WebControls {
 		///		}
 		///}</code></example>
 		public ComboBoxElement Add(string NewID, SyleToElement.Types Type) {
-	        SyleToElement	IE				= new SyleToElement(ref _combobox._XMLData);
+	        SyleToElement	element			= new SyleToElement(ref _combobox._XMLData);
 			// An empty ParentID adds the element directly under the root, at the end.
-			string res						= IE.Add(NewID, "", Type, "");
+			string res						= element.Add(NewID, "", Type, "");
 			return new ComboBoxElement(_combobox, res);
 		}
 
@@ -940,8 +939,8 @@ namespace SyleTo.WebControls {
 		///		}
 		///}</code></example>
 		public ComboBoxElement AddItem(string NewID, string Title) {
-			SyleToElement	IE				= new SyleToElement(ref _combobox._XMLData);
-			string			res				= IE.Add(NewID, Title, SyleToElement.Types.Item, "");
+			SyleToElement	element			= new SyleToElement(ref _combobox._XMLData);
+			string			res				= element.Add(NewID, Title, SyleToElement.Types.Item, "");
 			return new ComboBoxElement(_combobox, res);
 		}
 
@@ -975,8 +974,8 @@ namespace SyleTo.WebControls {
 		///		}
 		///}</code></example>
 		public ComboBoxElement AddSeparator(string NewID) {
-			SyleToElement	IE				= new SyleToElement(ref _combobox._XMLData);
-			string			res				= IE.Add(NewID, "", SyleToElement.Types.Separator, "");
+			SyleToElement	element			= new SyleToElement(ref _combobox._XMLData);
+			string			res				= element.Add(NewID, "", SyleToElement.Types.Separator, "");
 			return new ComboBoxElement(_combobox, res);
 		}
     }
