@@ -641,18 +641,18 @@ namespace SyleTo.WebControls
 		/// <summary>
 		/// Processes an event raised when the form is posted to the server.
 		/// </summary>
-		/// <param name="Agr">The event argument.</param>
-		public void RaisePostBackEvent(string Agr)
+		/// <param name="eventArgument">The event argument.</param>
+		public void RaisePostBackEvent(string eventArgument)
 		{
 			ProcessData();
 			RowSelectedPB = false;
 
-			if (Agr.IndexOf("RwCl4sg23bvvcaof_") == 0)
+			if (eventArgument.IndexOf("RwCl4sg23bvvcaof_") == 0)
 			{
 				RowSelectedPB = true;
 				if (OnRowClick != null)
 				{
-					string _Arguments = Agr.Replace("RwCl4sg23bvvcaof_", "");
+					string _Arguments = eventArgument.Replace("RwCl4sg23bvvcaof_", "");
 					string _RowID = "";
 					string _Parameter = "";
 					string[] _Parts = _Arguments.Split(new char[] {'_'});
@@ -685,9 +685,9 @@ namespace SyleTo.WebControls
 				}
 			}
 
-			if (Agr.IndexOf("PgNm6vbvwoghers6df_") == 0 && PageNumberChanged != null)
+			if (eventArgument.IndexOf("PgNm6vbvwoghers6df_") == 0 && PageNumberChanged != null)
 			{
-				string _PageValue = Agr.Replace("PgNm6vbvwoghers6df_", "");
+				string _PageValue = eventArgument.Replace("PgNm6vbvwoghers6df_", "");
 				int _PageNumber = 0;
 				try
 				{
@@ -702,9 +702,9 @@ namespace SyleTo.WebControls
 				PageNumberChanged(this, _Args);
 			}
 
-			if (Agr.IndexOf("SrtCl9xnbboe342fjssvsd_") == 0)
+			if (eventArgument.IndexOf("SrtCl9xnbboe342fjssvsd_") == 0)
 			{
-				string _ColumnValue = Agr.Replace("SrtCl9xnbboe342fjssvsd_", "");
+				string _ColumnValue = eventArgument.Replace("SrtCl9xnbboe342fjssvsd_", "");
 				int _ColumnIndex = 0;
 				try
 				{
@@ -722,9 +722,9 @@ namespace SyleTo.WebControls
 				}
 			}
 
-			if (Agr.IndexOf("RwDl23mnndytbxs5ye_") == 0 && DeleteCommand != null)
+			if (eventArgument.IndexOf("RwDl23mnndytbxs5ye_") == 0 && DeleteCommand != null)
 			{
-				string _RowID = Agr.Replace("RwDl23mnndytbxs5ye_", "");
+				string _RowID = eventArgument.Replace("RwDl23mnndytbxs5ye_", "");
 				DataGridEventArgs _Args = new DataGridEventArgs();
 				if (KeyFieldName == "")
 				{
@@ -743,9 +743,9 @@ namespace SyleTo.WebControls
 				DeleteCommand(this, _Args);
 			}
 
-			if (Agr.IndexOf("RwUpd58gggvxrwte697k_") == 0 && UpdateCommand != null)
+			if (eventArgument.IndexOf("RwUpd58gggvxrwte697k_") == 0 && UpdateCommand != null)
 			{
-				string _RowID = Agr.Replace("RwUpd58gggvxrwte697k_", "");
+				string _RowID = eventArgument.Replace("RwUpd58gggvxrwte697k_", "");
 				DataGridEventArgs _Args = new DataGridEventArgs();
 				if (KeyFieldName == "")
 				{
@@ -764,42 +764,42 @@ namespace SyleTo.WebControls
 				UpdateCommand(this, _Args);
 			}
 
-			if (Agr.IndexOf("RwIns29cgsyjvcxxgsru864g_x") == 0 && InsertCommand != null)
+			if (eventArgument.IndexOf("RwIns29cgsyjvcxxgsru864g_x") == 0 && InsertCommand != null)
 			{
 				DataGridEventArgs _Args = new DataGridEventArgs();
 				InsertCommand(this, _Args);
 			}
 
-			if (Agr.IndexOf("XLSre673ngbspiiyer5_") == 0)
+			if (eventArgument.IndexOf("XLSre673ngbspiiyer5_") == 0)
 			{
-				string _Parameter = Agr.Replace("XLSre673ngbspiiyer5_", "");
+				string _Parameter = eventArgument.Replace("XLSre673ngbspiiyer5_", "");
 				if (ExportData("GetXLS", _Parameter))
 				{
 					_ContinueResponse = false;
 				}
 			}
 
-			if (Agr.IndexOf("HTMxcrdw2870nmfgr_") == 0)
+			if (eventArgument.IndexOf("HTMxcrdw2870nmfgr_") == 0)
 			{
-				string _Parameter = Agr.Replace("HTMxcrdw2870nmfgr_", "");
+				string _Parameter = eventArgument.Replace("HTMxcrdw2870nmfgr_", "");
 				if (ExportData("GetHTML", _Parameter))
 				{
 					_ContinueResponse = false;
 				}
 			}
 
-			if (Agr.IndexOf("CUSTzojwavdf56525dby_") == 0)
+			if (eventArgument.IndexOf("CUSTzojwavdf56525dby_") == 0)
 			{
-				string _Parameter = Agr.Replace("CUSTzojwavdf56525dby_", "");
+				string _Parameter = eventArgument.Replace("CUSTzojwavdf56525dby_", "");
 				if (ExportData("GetCUSTOM", _Parameter))
 				{
 					_ContinueResponse = false;
 				}
 			}
 
-			if (CellEditingEnabled && Agr.IndexOf("ClVlCh53gft523nf375gf") == 0 && CellValueChanged != null)
+			if (CellEditingEnabled && eventArgument.IndexOf("ClVlCh53gft523nf375gf") == 0 && CellValueChanged != null)
 			{
-				string _Arguments = Agr.Replace("ClVlCh53gft523nf375gf_", "");
+				string _Arguments = eventArgument.Replace("ClVlCh53gft523nf375gf_", "");
 				string _RowID = "";
 				GridRow _Row = null;
 				try
@@ -852,11 +852,11 @@ namespace SyleTo.WebControls
 				_Row.Cells[_ColumnName].Value = _CellValue;
 			}
 
-			if (Agr.IndexOf("SlVlCh53bir523nf45bv") == 0 && CallTheServer != null)
+			if (eventArgument.IndexOf("SlVlCh53bir523nf45bv") == 0 && CallTheServer != null)
 			{
 				DataGridEventArgs _Args = new DataGridEventArgs();
 				GridRow _Row = null;
-				string _Arguments = Agr.Replace("SlVlCh53bir523nf45bv_", "");
+				string _Arguments = eventArgument.Replace("SlVlCh53bir523nf45bv_", "");
 				string[] _Parts = _Arguments.Split(new char[] {';'});
 
 				string _RowID = "";
