@@ -3993,22 +3993,22 @@ namespace SyleTo.WebControls
 		{
 			System.Text.StringBuilder _sb = new System.Text.StringBuilder();
 
-			XmlDocument XmldocBBB = new XmlDocument();
-			XmldocBBB.XmlResolver = null;
-			XmlAttribute CntMnuAttributeBBB = null;
+			XmlDocument CntMnuXmlDoc = new XmlDocument();
+			CntMnuXmlDoc.XmlResolver = null;
+			XmlAttribute CntMnuAttribute = null;
 			int	CntMnuIconWidth = 0;
 			int	CntMnuIconHeight = 0;
-			XmlAttribute CntMnuIconWidthBBB = null;
-			XmlAttribute CntMnuIconHeightBBB = null;
+			XmlAttribute CntMnuIconWidthAttribute = null;
+			XmlAttribute CntMnuIconHeightAttribute = null;
 			bool CntMnuNoIcon = false;
 
-			XmldocBBB.LoadXml(XmlCode);
-			XmlNodeList _XmlItems = XmldocBBB.SelectNodes("//item");
+			CntMnuXmlDoc.LoadXml(XmlCode);
+			XmlNodeList _XmlItems = CntMnuXmlDoc.SelectNodes("//item");
 			if (_XmlItems.Count > 0)
 			{_sb.Append("<div class=\"" + this.CSSClassesPrefix + "ContextMenuDIV\"><table border=\"0\" cellpadding=\"0\" cellspacing=\"0\">");
 			}
 	
-			XmlNodeList _XmlCntMenuChild = XmldocBBB.SelectSingleNode("//ContextMenu").ChildNodes;
+			XmlNodeList _XmlCntMenuChild = CntMnuXmlDoc.SelectSingleNode("//ContextMenu").ChildNodes;
 
 			foreach(XmlNode _Node in _XmlCntMenuChild)
 			{
@@ -4020,71 +4020,71 @@ namespace SyleTo.WebControls
 						{
 							_sb.Append("<tr><td class=\"" + this.CSSClassesPrefix + "ContextMenuItemTD\" onmouseover=\"dg.CnMnItmOver(this);\" onmouseout=\"dg.CnMnItmOut(this);\"");
 						
-							CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("id");
-							if (CntMnuAttributeBBB == null)
+							CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("id");
+							if (CntMnuAttribute == null)
 							{
-								CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("Id");
+								CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("Id");
 							}
-							if (CntMnuAttributeBBB == null)
+							if (CntMnuAttribute == null)
 							{
-								CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("ID");
+								CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("ID");
 							}
-							if (CntMnuAttributeBBB != null)
+							if (CntMnuAttribute != null)
 							{
-								_sb.Append(" id=\"" + CntMnuAttributeBBB.Value + "\"");
+								_sb.Append(" id=\"" + CntMnuAttribute.Value + "\"");
 							}
 
-							CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("onclick");
-							if (CntMnuAttributeBBB == null)
+							CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("onclick");
+							if (CntMnuAttribute == null)
 							{
-								CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("onClick");
+								CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("onClick");
 							}
-							if (CntMnuAttributeBBB == null)
+							if (CntMnuAttribute == null)
 							{
-								CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("OnClick");
+								CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("OnClick");
 							}
-							if (CntMnuAttributeBBB != null)
+							if (CntMnuAttribute != null)
 							{
-								_sb.Append(" onclick=\"" + CntMnuAttributeBBB.Value + "\"");
+								_sb.Append(" onclick=\"" + CntMnuAttribute.Value + "\"");
 							}
 						
 							_sb.Append(">");
 						
-							CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("icon");
-							if (CntMnuAttributeBBB == null)
+							CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("icon");
+							if (CntMnuAttribute == null)
 							{
-								CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("Icon");
+								CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("Icon");
 							}
-							if (CntMnuAttributeBBB != null)
+							if (CntMnuAttribute != null)
 							{
-								_sb.Append("<img src=\"" + this._SkinFolderComplete + CntMnuAttributeBBB.Value + "\" hspace=\"2\" vspace=\"0\" border=\"0\" align=\"absmiddle\" alt=\"\"");
+								_sb.Append("<img src=\"" + this._SkinFolderComplete + CntMnuAttribute.Value + "\" hspace=\"2\" vspace=\"0\" border=\"0\" align=\"absmiddle\" alt=\"\"");
 						
-								CntMnuIconWidthBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("iconWidth");
-								CntMnuIconHeightBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("iconHeight");
+								CntMnuIconWidthAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("iconWidth");
+								CntMnuIconHeightAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("iconHeight");
 						
 								CntMnuNoIcon = false;
-								if (CntMnuIconWidthBBB == null || CntMnuIconHeightBBB == null)
+								if (CntMnuIconWidthAttribute == null || CntMnuIconHeightAttribute == null)
 								{
 									CntMnuNoIcon = true;
 								}
 								if (!CntMnuNoIcon)
 								{
-									if (CntMnuIconWidthBBB != null)
+									if (CntMnuIconWidthAttribute != null)
 									{
-										if (CntMnuIconWidthBBB.Value.Trim() == "")
+										if (CntMnuIconWidthAttribute.Value.Trim() == "")
 										{
 											CntMnuNoIcon = true;
 										}
 									}
-									if (CntMnuIconHeightBBB != null)
+									if (CntMnuIconHeightAttribute != null)
 									{
-										if (CntMnuIconHeightBBB.Value.Trim() == "")
+										if (CntMnuIconHeightAttribute.Value.Trim() == "")
 										{
 											CntMnuNoIcon = true;
 										}
 									}
 								}							
-								if (CntMnuAttributeBBB.Value.Trim() == "")
+								if (CntMnuAttribute.Value.Trim() == "")
 								{
 									CntMnuNoIcon = false;
 								}
@@ -4092,18 +4092,18 @@ namespace SyleTo.WebControls
 								{
 									try
 									{
-										Util.GetImageSize(this._SkinFolderComplete + CntMnuAttributeBBB.Value, out CntMnuIconWidth, out CntMnuIconHeight);
+										Util.GetImageSize(this._SkinFolderComplete + CntMnuAttribute.Value, out CntMnuIconWidth, out CntMnuIconHeight);
 									} 
 									catch (Exception e)
 									{
-										myMessagesHeap.Add("ER:CM004", null, this.SkinFolder + CntMnuAttributeBBB.Value, e.Message);
+										myMessagesHeap.Add("ER:CM004", null, this.SkinFolder + CntMnuAttribute.Value, e.Message);
 										break;
 									}	
 								}
 								else
 								{
-									CntMnuIconWidth = int.Parse(CntMnuIconWidthBBB.Value.Trim());
-									CntMnuIconHeight = int.Parse(CntMnuIconHeightBBB.Value.Trim());
+									CntMnuIconWidth = int.Parse(CntMnuIconWidthAttribute.Value.Trim());
+									CntMnuIconHeight = int.Parse(CntMnuIconHeightAttribute.Value.Trim());
 								}
 						
 								_sb.Append(" width=\"" + CntMnuIconWidth.ToString() + "\"");
@@ -4111,14 +4111,14 @@ namespace SyleTo.WebControls
 								_sb.Append(" />");
 							}
 						
-							CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("title");
-							if (CntMnuAttributeBBB == null)
+							CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("title");
+							if (CntMnuAttribute == null)
 							{
-								CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("Title");
+								CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("Title");
 							}
-							if (CntMnuAttributeBBB != null)
+							if (CntMnuAttribute != null)
 							{
-								_sb.Append("&nbsp;" + CntMnuAttributeBBB.Value);
+								_sb.Append("&nbsp;" + CntMnuAttribute.Value);
 							}
 							
 							
@@ -4130,18 +4130,18 @@ namespace SyleTo.WebControls
 							_sb.Append("<tr><td class=\"" + this.CSSClassesPrefix + "ContextMenuSeparatorTD\"");
 
 						
-							CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("id");
-							if (CntMnuAttributeBBB == null)
+							CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("id");
+							if (CntMnuAttribute == null)
 							{
-								CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("Id");
+								CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("Id");
 							}
-							if (CntMnuAttributeBBB == null)
+							if (CntMnuAttribute == null)
 							{
-								CntMnuAttributeBBB = (XmlAttribute) _Node.Attributes.GetNamedItem("ID");
+								CntMnuAttribute = (XmlAttribute) _Node.Attributes.GetNamedItem("ID");
 							}
-							if (CntMnuAttributeBBB != null)
+							if (CntMnuAttribute != null)
 							{
-								_sb.Append(" id=\"" + CntMnuAttributeBBB.Value + "\"");
+								_sb.Append(" id=\"" + CntMnuAttribute.Value + "\"");
 							}
 
 							_sb.Append(">");
