@@ -2409,11 +2409,11 @@ namespace SyleTo.WebControls
 
 			if (BottomBarButtons != null)
 			{
-				IDictionaryEnumerator _BBBEnu = BottomBarButtons.GetEnumerator();
-				while (_BBBEnu.MoveNext())
+				IDictionaryEnumerator _ButtonEnumerator = BottomBarButtons.GetEnumerator();
+				while (_ButtonEnumerator.MoveNext())
 				{
-					_InstanceScript.Append("this." + _BBBEnu.Key.ToString() + "=new Image();");
-					_InstanceScript.Append("this." + _BBBEnu.Key + ".src='" + _BBBEnu.Value.ToString() + "';\r\n");
+					_InstanceScript.Append("this." + _ButtonEnumerator.Key.ToString() + "=new Image();");
+					_InstanceScript.Append("this." + _ButtonEnumerator.Key + ".src='" + _ButtonEnumerator.Value.ToString() + "';\r\n");
 				}
 			}
 
@@ -4168,35 +4168,35 @@ namespace SyleTo.WebControls
 			string _Attribute = "";
 			XmlAttribute _xmlTitle = null;
 			string _Title = "";
-			bool BBB_StatusBar = false;
+			bool _StatusBarAdded = false;
 
 			if (BottomBarStructureXMLDoc == null)
 			{return "";
 			}
 
-			XmlNodeList _XmlBBBChild = BottomBarStructureXMLDoc.SelectSingleNode("//BottomBar").ChildNodes;
+			XmlNodeList _XmlBottomBarChild = BottomBarStructureXMLDoc.SelectSingleNode("//BottomBar").ChildNodes;
 
-			string BBB_Width;
-			foreach(XmlNode _BBBNode in _XmlBBBChild)
+			string _SpacerWidth;
+			foreach(XmlNode _Node in _XmlBottomBarChild)
 			{
-				if (_BBBNode.Name.ToLower() == "spacer")
+				if (_Node.Name.ToLower() == "spacer")
 				{
-					BBB_Width = "0";
-					_xmlNext = (XmlAttribute) _BBBNode.Attributes.GetNamedItem("Width");
+					_SpacerWidth = "0";
+					_xmlNext = (XmlAttribute) _Node.Attributes.GetNamedItem("Width");
 					if (_xmlNext != null)
-					{BBB_Width = _xmlNext.Value.ToLower();
+					{_SpacerWidth = _xmlNext.Value.ToLower();
 					}
-					_sb.Append("<td class=\"" + this.CSSClassesPrefix + "BottomBarSpacerTD\" style=\"width:1%;padding-right:" + BBB_Width + "px;\">&nbsp;</td>");
+					_sb.Append("<td class=\"" + this.CSSClassesPrefix + "BottomBarSpacerTD\" style=\"width:1%;padding-right:" + _SpacerWidth + "px;\">&nbsp;</td>");
 				}
 
-				if (_BBBNode.Name.ToLower() == "button")
+				if (_Node.Name.ToLower() == "button")
 				{
-					_sb.Append(ProcessBottomBarButton(_BBBNode));
+					_sb.Append(ProcessBottomBarButton(_Node));
 				}
 
-				if (_BBBNode.Name.ToLower() == "info")
+				if (_Node.Name.ToLower() == "info")
 				{
-					_xmlNext = (XmlAttribute) _BBBNode.Attributes.GetNamedItem("Data");
+					_xmlNext = (XmlAttribute) _Node.Attributes.GetNamedItem("Data");
 					if (_xmlNext != null)
 					{
 						_Attribute = _xmlNext.Value.ToLower();
@@ -4205,12 +4205,12 @@ namespace SyleTo.WebControls
 								case "pages":
 								{
 									_Title = "";
-									_xmlTitle = (XmlAttribute) _BBBNode.Attributes.GetNamedItem("Title");
+									_xmlTitle = (XmlAttribute) _Node.Attributes.GetNamedItem("Title");
 									if (_xmlTitle != null) 
 									{_Title = _xmlTitle.Value;
 									}
 
-									NumPagesTemplate = _BBBNode.InnerXml.Trim();
+									NumPagesTemplate = _Node.InnerXml.Trim();
 									_sb.Append("<td id=\"$UniqueID$_PgrPgsTd\" class=\"" + this.CSSClassesPrefix + "BottomBarPagesTD\"" +
 										" style=\"white-space:nowrap;cursor:default;width:1%;\"" +
 										" title=\"" + _Title + "\">&nbsp;</td>");
@@ -4220,12 +4220,12 @@ namespace SyleTo.WebControls
 								case "rows":
 								{
 									_Title = "";
-									_xmlTitle = (XmlAttribute) _BBBNode.Attributes.GetNamedItem("Title");
+									_xmlTitle = (XmlAttribute) _Node.Attributes.GetNamedItem("Title");
 									if (_xmlTitle != null) 
 									{_Title = _xmlTitle.Value;
 									}
 
-									NumRowsTemplate = _BBBNode.InnerXml.Trim();
+									NumRowsTemplate = _Node.InnerXml.Trim();
 									_sb.Append("<td id=\"$UniqueID$_PgrItsTd\" class=\"" + this.CSSClassesPrefix + "BottomBarRowsTD\"" +
 										" style=\"white-space:nowrap;cursor:default;width:1%;\"" +
 										" title=\"" + _Title + "\">&nbsp;</td>");
@@ -4235,26 +4235,26 @@ namespace SyleTo.WebControls
 					}
 				}
 
-				if (_BBBNode.Name.ToLower() == "statusbar")
+				if (_Node.Name.ToLower() == "statusbar")
 				{		
 					_Title = "";
-					_xmlTitle = (XmlAttribute) _BBBNode.Attributes.GetNamedItem("Title");
+					_xmlTitle = (XmlAttribute) _Node.Attributes.GetNamedItem("Title");
 					if (_xmlTitle != null) 
 					{_Title = _xmlTitle.Value;
 					}
 					_sb.Append("<td id=\"$UniqueID$_PgrStBrTd\" class=\"" + this.CSSClassesPrefix + "BottomBarStatusBarTD\"" +
 						" style=\"white-space:nowrap;cursor:default;width:99%;\"" +
 						" title=\"" + _Title + "\">&nbsp;</td>");
-					BBB_StatusBar = true;
+					_StatusBarAdded = true;
 				}
 				
-				if (_BBBNode.Name.ToLower() == "separator")
+				if (_Node.Name.ToLower() == "separator")
 				{
 					_sb.Append("<td style=\"width:1px;\" class=\"" + this.CSSClassesPrefix + "BottomBarSeparatorTD\"><table border=\"0\" cellpadding=\"0\" cellspacing=\"0\"><tr><td style=\"width:1px;height:1px;\"></td></tr></table></td>");
 				}
 			}
 
-			if (!BBB_StatusBar)
+			if (!_StatusBarAdded)
 			{_sb.Append("<td style=\"white-space:nowrap;cursor:default;width:99%;\">&nbsp;</td>");
 			}
 
@@ -4365,22 +4365,22 @@ namespace SyleTo.WebControls
 
 			try
 			{			
-				XmlAttribute _BBBxmlTemp = null;
-				XmlNode _BBBxmlNode = null;
-				_BBBxmlNode = BottomBarStructureXMLDoc.SelectSingleNode("//BottomBar/Button[@Action='RowFilter']");
-				if (_BBBxmlNode != null)
+				XmlAttribute _xmlTitle = null;
+				XmlNode _xmlButton = null;
+				_xmlButton = BottomBarStructureXMLDoc.SelectSingleNode("//BottomBar/Button[@Action='RowFilter']");
+				if (_xmlButton != null)
 				{
-					_BBBxmlTemp = (XmlAttribute) _BBBxmlNode.Attributes.GetNamedItem("TitleNoFilter");
-					if (_BBBxmlTemp != null) 
-					{BtmFltrNo = _BBBxmlTemp.Value;
+					_xmlTitle = (XmlAttribute) _xmlButton.Attributes.GetNamedItem("TitleNoFilter");
+					if (_xmlTitle != null) 
+					{BtmFltrNo = _xmlTitle.Value;
 					}
-					_BBBxmlTemp = (XmlAttribute) _BBBxmlNode.Attributes.GetNamedItem("TitleFilterON");
-					if (_BBBxmlTemp != null) 
-					{BtmFltrON = _BBBxmlTemp.Value;
+					_xmlTitle = (XmlAttribute) _xmlButton.Attributes.GetNamedItem("TitleFilterON");
+					if (_xmlTitle != null) 
+					{BtmFltrON = _xmlTitle.Value;
 					}
-					_BBBxmlTemp = (XmlAttribute) _BBBxmlNode.Attributes.GetNamedItem("TitleFilterOFF");
-					if (_BBBxmlTemp != null) 
-					{BtmFltrOFF = _BBBxmlTemp.Value;
+					_xmlTitle = (XmlAttribute) _xmlButton.Attributes.GetNamedItem("TitleFilterOFF");
+					if (_xmlTitle != null) 
+					{BtmFltrOFF = _xmlTitle.Value;
 					}
 				}
 			}
@@ -4432,16 +4432,16 @@ namespace SyleTo.WebControls
 		{
 			string _RetData = "";
 
-			XmlAttribute _BBBNodeAttribute = null;
-			string _BBBNodeAttributeName = "";
+			XmlAttribute _NodeAttribute = null;
+			string _NodeAttributeName = "";
 
-			string _BBBAction = "";
-			string _BBBTitle = "";
-			string _BBBParameter = "";
-			string _BBBClientCode = "";
-			string _BBBIcon = "";
-			string _BBBIconOver = "";
-			string _BBBEventType = "";
+			string _Action = "";
+			string _Title = "";
+			string _Parameter = "";
+			string _ClientCode = "";
+			string _IconFile = "";
+			string _IconOverFile = "";
+			string _EventType = "";
 			string _AdditionalId = "";
 			string _Event = "onclick";
 			string _Id = "";
@@ -4450,50 +4450,50 @@ namespace SyleTo.WebControls
 			
 			for (int i = 0; i < node.Attributes.Count; i++)
 			{
-				_BBBNodeAttribute = node.Attributes[i];
+				_NodeAttribute = node.Attributes[i];
 				
-				_BBBNodeAttributeName = "Action";
-				if (_BBBNodeAttribute.Name.ToLower().Trim() ==  _BBBNodeAttributeName.ToLower())
+				_NodeAttributeName = "Action";
+				if (_NodeAttribute.Name.ToLower().Trim() ==  _NodeAttributeName.ToLower())
 				{
-					_BBBAction = _BBBNodeAttribute.Value.Trim();
+					_Action = _NodeAttribute.Value.Trim();
 				}
 				
-				_BBBNodeAttributeName = "Title";
-				if (_BBBNodeAttribute.Name.ToLower().Trim() ==  _BBBNodeAttributeName.ToLower())
+				_NodeAttributeName = "Title";
+				if (_NodeAttribute.Name.ToLower().Trim() ==  _NodeAttributeName.ToLower())
 				{
-					_BBBTitle = _BBBNodeAttribute.Value.Trim();
+					_Title = _NodeAttribute.Value.Trim();
 				}
 
-				_BBBNodeAttributeName = "Parameter";
-				if (_BBBNodeAttribute.Name.ToLower().Trim() ==  _BBBNodeAttributeName.ToLower())
+				_NodeAttributeName = "Parameter";
+				if (_NodeAttribute.Name.ToLower().Trim() ==  _NodeAttributeName.ToLower())
 				{
-					_BBBParameter = _BBBNodeAttribute.Value.Trim();
+					_Parameter = _NodeAttribute.Value.Trim();
 				}
 
-				_BBBNodeAttributeName = "ClientCode";
-				if (_BBBNodeAttribute.Name.ToLower().Trim() ==  _BBBNodeAttributeName.ToLower())
+				_NodeAttributeName = "ClientCode";
+				if (_NodeAttribute.Name.ToLower().Trim() ==  _NodeAttributeName.ToLower())
 				{
-					_BBBClientCode = _BBBNodeAttribute.Value.Trim();
+					_ClientCode = _NodeAttribute.Value.Trim();
 				}
 
-				_BBBNodeAttributeName = "Icon";
-				if (_BBBNodeAttribute.Name.ToLower().Trim() ==  _BBBNodeAttributeName.ToLower())
+				_NodeAttributeName = "Icon";
+				if (_NodeAttribute.Name.ToLower().Trim() ==  _NodeAttributeName.ToLower())
 				{
-					_BBBIcon = _BBBNodeAttribute.Value.Trim();
+					_IconFile = _NodeAttribute.Value.Trim();
 				}
 
-				_BBBNodeAttributeName = "IconOver";
-				if (_BBBNodeAttribute.Name.ToLower().Trim() ==  _BBBNodeAttributeName.ToLower())
+				_NodeAttributeName = "IconOver";
+				if (_NodeAttribute.Name.ToLower().Trim() ==  _NodeAttributeName.ToLower())
 				{
-					_BBBIconOver = _BBBNodeAttribute.Value.Trim();
+					_IconOverFile = _NodeAttribute.Value.Trim();
 				}
 
-				_BBBNodeAttributeName = "EventType";
-				if (_BBBNodeAttribute.Name.ToLower().Trim() ==  _BBBNodeAttributeName.ToLower())
+				_NodeAttributeName = "EventType";
+				if (_NodeAttribute.Name.ToLower().Trim() ==  _NodeAttributeName.ToLower())
 				{
-					_BBBEventType = _BBBNodeAttribute.Value.Trim();
+					_EventType = _NodeAttribute.Value.Trim();
 					_Event = "onclick";
-					if (_BBBEventType == "doubleclick")
+					if (_EventType == "doubleclick")
 					{_Event = "ondblclick";
 					}
 				}
@@ -4504,10 +4504,10 @@ namespace SyleTo.WebControls
 				BottomBarButtons = new Hashtable();
 			}									
 			
-			if (_BBBAction.ToLower() == "pagefirst")
+			if (_Action.ToLower() == "pagefirst")
 			{_AdditionalId = "";
 				_Id = this._InstanceUniqueIDCRC	+ "_PgF";
-				_BBBClientCode = "dg.nvtp('Fp');";
+				_ClientCode = "dg.nvtp('Fp');";
 				_Icon = GetImagePath("ButtonPageFirstDisabled.gif");
 				this.BottomBarButtons.Add("PgF", GetImagePath("ButtonPageFirst.gif"));
 				this.BottomBarButtons.Add("PgFd", GetImagePath("ButtonPageFirstDisabled.gif"));
@@ -4517,10 +4517,10 @@ namespace SyleTo.WebControls
 				{this.BottomBarButtons.Add("PgFo", GetImagePath("ButtonPageFirstActive.gif"));
 				}
 			} 
-			else if (_BBBAction.ToLower() == "pageprev")
+			else if (_Action.ToLower() == "pageprev")
 			{_AdditionalId = "";
 				_Id = this._InstanceUniqueIDCRC	+ "_PgP";
-				_BBBClientCode = "dg.nvtp('Pp');";
+				_ClientCode = "dg.nvtp('Pp');";
 				_Icon = GetImagePath("ButtonPagePreviousDisabled.gif");
 				this.BottomBarButtons.Add("PgP", GetImagePath("ButtonPagePrevious.gif"));
 				this.BottomBarButtons.Add("PgPd", GetImagePath("ButtonPagePreviousDisabled.gif"));
@@ -4530,10 +4530,10 @@ namespace SyleTo.WebControls
 				{this.BottomBarButtons.Add("PgPo", GetImagePath("ButtonPagePreviousActive.gif"));
 				}
 			} 
-			else if (_BBBAction.ToLower() == "pagenext")
+			else if (_Action.ToLower() == "pagenext")
 			{_AdditionalId = "";
 				_Id = this._InstanceUniqueIDCRC	+ "_PgN";
-				_BBBClientCode = "dg.nvtp('Np');";
+				_ClientCode = "dg.nvtp('Np');";
 				_Icon = GetImagePath("ButtonPageNextDisabled.gif");
 				this.BottomBarButtons.Add("PgN", GetImagePath("ButtonPageNext.gif"));
 				this.BottomBarButtons.Add("PgNd", GetImagePath("ButtonPageNextDisabled.gif"));
@@ -4543,10 +4543,10 @@ namespace SyleTo.WebControls
 				{this.BottomBarButtons.Add("PgNo", GetImagePath("ButtonPageNextActive.gif"));
 				}
 			} 
-			else if (_BBBAction.ToLower() == "pagelast")
+			else if (_Action.ToLower() == "pagelast")
 			{_AdditionalId = "";
 				_Id = this._InstanceUniqueIDCRC	+ "_PgL";
-				_BBBClientCode = "dg.nvtp('Lp');";
+				_ClientCode = "dg.nvtp('Lp');";
 				_Icon = GetImagePath("ButtonPageLastDisabled.gif");
 				this.BottomBarButtons.Add("PgL", GetImagePath("ButtonPageLast.gif"));
 				this.BottomBarButtons.Add("PgLd", GetImagePath("ButtonPageLastDisabled.gif"));
@@ -4556,11 +4556,11 @@ namespace SyleTo.WebControls
 				{this.BottomBarButtons.Add("PgLo", GetImagePath("ButtonPageLastActive.gif"));
 				}
 			} 
-			else if (_BBBAction.ToLower() == "rownew")
+			else if (_Action.ToLower() == "rownew")
 			{
 				_AdditionalId = "";
 				_Id = this._InstanceUniqueIDCRC	+ "_RwN";
-				_BBBClientCode = "dg.OpenFormForInsert();";
+				_ClientCode = "dg.OpenFormForInsert();";
 				_Icon = GetImagePath("ButtonRowNew.gif");
 				this.BottomBarButtons.Add("RwN", GetImagePath("ButtonRowNew.gif"));
 				if (SkinFolder == "" ||
@@ -4569,13 +4569,13 @@ namespace SyleTo.WebControls
 				{this.BottomBarButtons.Add("RwNo", GetImagePath("ButtonRowNewActive.gif"));
 				}
 			}
-			else if (_BBBAction.ToLower() == "exporttoexcel")
+			else if (_Action.ToLower() == "exporttoexcel")
 			{_AdditionalId = "";
 
-				string ParameterTXTP = "XLS";
+				string _IdPrefix = "XLS";
 				_Guid = Guid.NewGuid();
-				_Id = ParameterTXTP + Util.GetCRC16(_Guid.ToString().ToString());
-				_BBBClientCode = "dg.GetXLS('" + Util.EncodeValue(_BBBParameter) + "');";
+				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString().ToString());
+				_ClientCode = "dg.GetXLS('" + Util.EncodeValue(_Parameter) + "');";
 				
 				_Icon = GetImagePath("ButtonGetXLS.gif");
 				this.BottomBarButtons.Add(_Id, GetImagePath("ButtonGetXLS.gif"));
@@ -4585,13 +4585,13 @@ namespace SyleTo.WebControls
 				{this.BottomBarButtons.Add(_Id + "o", GetImagePath("ButtonGetXLSActive.gif"));
 				}
 			}
-			else if (_BBBAction.ToLower() == "exporttohtml")
+			else if (_Action.ToLower() == "exporttohtml")
 			{_AdditionalId = "";
 
-				string ParameterTXTP = "HTML";
+				string _IdPrefix = "HTML";
 				_Guid = Guid.NewGuid();
-				_Id = ParameterTXTP + Util.GetCRC16(_Guid.ToString().ToString());
-				_BBBClientCode = "dg.GetHTML('" + Util.EncodeValue(_BBBParameter) + "');";
+				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString().ToString());
+				_ClientCode = "dg.GetHTML('" + Util.EncodeValue(_Parameter) + "');";
 				_Icon = GetImagePath("ButtonGetHTML.gif");
 				this.BottomBarButtons.Add(_Id, GetImagePath("ButtonGetHTML.gif"));
 				if (SkinFolder == "" ||
@@ -4600,26 +4600,26 @@ namespace SyleTo.WebControls
 				{this.BottomBarButtons.Add(_Id + "o", GetImagePath("ButtonGetHTMLActive.gif"));
 				}
 			}
-			else if (_BBBAction.ToLower() == "exportcustom")
+			else if (_Action.ToLower() == "exportcustom")
 			{_AdditionalId = "";
 
-				string ParameterTXTP = "CUST";
+				string _IdPrefix = "CUST";
 				_Guid = Guid.NewGuid();
-				_Id = ParameterTXTP + Util.GetCRC16(_Guid.ToString().ToString());
-				_BBBClientCode = "dg.GetCUSTOM('" + Util.EncodeValue(_BBBParameter) + "');";
-				_Icon = _SkinFolderComplete  + _BBBIcon;
-				this.BottomBarButtons.Add(_Id, _SkinFolderComplete +  _BBBIcon);
+				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString().ToString());
+				_ClientCode = "dg.GetCUSTOM('" + Util.EncodeValue(_Parameter) + "');";
+				_Icon = _SkinFolderComplete  + _IconFile;
+				this.BottomBarButtons.Add(_Id, _SkinFolderComplete +  _IconFile);
 				if (SkinFolder != "" &&
-					Util.IsFileExists(_SkinFolderComplete + _BBBIconOver)
+					Util.IsFileExists(_SkinFolderComplete + _IconOverFile)
 					)
-				{this.BottomBarButtons.Add(_Id + "o", _SkinFolderComplete + _BBBIconOver);
+				{this.BottomBarButtons.Add(_Id + "o", _SkinFolderComplete + _IconOverFile);
 				}
 			}
-			else if (_BBBAction.ToLower() == "rowfilter")
+			else if (_Action.ToLower() == "rowfilter")
 			{_AdditionalId = this._InstanceUniqueIDCRC	+ "_RwFltrTD";
 				
 				_Id = this._InstanceUniqueIDCRC	+ "_RwFltr";
-				_BBBClientCode = "dg.ActDctFlt();";
+				_ClientCode = "dg.ActDctFlt();";
 				_Icon = GetImagePath("ButtonRowFilterDisabled.gif");
 				this.BottomBarButtons.Add("RwFltOn", GetImagePath("ButtonRowFilterOn.gif"));
 				this.BottomBarButtons.Add("RwFltOf", GetImagePath("ButtonRowFilterOff.gif"));
@@ -4635,19 +4635,19 @@ namespace SyleTo.WebControls
 				{this.BottomBarButtons.Add("RwFltOfo", GetImagePath("ButtonRowFilterOffActive.gif"));
 				}
 			}
-			else if (_BBBAction.ToLower() == "custom")
+			else if (_Action.ToLower() == "custom")
 			{_AdditionalId = "";
 				
-				string ParameterTXTP = "CB";
+				string _IdPrefix = "CB";
 				_Guid = Guid.NewGuid();
-				_Id = ParameterTXTP + Util.GetCRC16(_Guid.ToString().ToString());
-				_Icon = _SkinFolderComplete + _BBBIcon;
-				this.BottomBarButtons.Add(_Id, _SkinFolderComplete + _BBBIcon);
+				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString().ToString());
+				_Icon = _SkinFolderComplete + _IconFile;
+				this.BottomBarButtons.Add(_Id, _SkinFolderComplete + _IconFile);
 				if (SkinFolder != "" &&
-					Util.IsFileExists(_SkinFolderComplete + _BBBIconOver)
+					Util.IsFileExists(_SkinFolderComplete + _IconOverFile)
 					)
 				{
-					this.BottomBarButtons.Add(_Id + "o", _SkinFolderComplete + _BBBIconOver);
+					this.BottomBarButtons.Add(_Id + "o", _SkinFolderComplete + _IconOverFile);
 				}
 			}
 
@@ -4659,8 +4659,8 @@ namespace SyleTo.WebControls
 			_RetData = _RetData +
 				" class=\"" + this.CSSClassesPrefix + "BottomBarButtonTD\"" +
 				" style=\"width:1%;\"" +  
-				" " + _Event + "=\"" + _BBBClientCode + "\"" +
-				" title=\"" + _BBBTitle + "\">";
+				" " + _Event + "=\"" + _ClientCode + "\"" +
+				" title=\"" + _Title + "\">";
 
 			_RetData = _RetData +
 				"<img id=\"" + _Id + "\"" +
@@ -4670,7 +4670,7 @@ namespace SyleTo.WebControls
 				" style=\"display:block;\"" +
 				" width=\"" + this.BarImagesWidth.ToString() + "\"" +
 				" height=\"" + this.BarImagesHeight.ToString() + "\"" +
-				" alt=\"" + _BBBTitle + "\"" +
+				" alt=\"" + _Title + "\"" +
 				"/>";
 			
 			_RetData = _RetData + "</td>";
