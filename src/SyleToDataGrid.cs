@@ -2619,8 +2619,8 @@ namespace SyleTo.WebControls
 				if (_ExpressionBC != "")
 				{
 					// "--" ---> restore "NULL" filter
-					string _BBBExpressionSign = _ExpressionBC.Substring(0, 1);
-					if (_BBBExpressionSign == "-")
+					string _ExpressionSign = _ExpressionBC.Substring(0, 1);
+					if (_ExpressionSign == "-")
 					{
 						_DataView.RowFilter = "";
 					}
@@ -2786,12 +2786,12 @@ namespace SyleTo.WebControls
 				try
 				{
 					string _TAD = Column.TemplateCode;
-					string BBBRowID = RowID;
+					string _RowIDDecoded = RowID;
 					if (KeyFieldName != "")
 					{
-						BBBRowID = GetRowIDDecoded(RowID);
+						_RowIDDecoded = GetRowIDDecoded(RowID);
 					}
-					_TAD = Regex.Replace(_TAD, @"\$RowID\$", BBBRowID);
+					_TAD = Regex.Replace(_TAD, @"\$RowID\$", _RowIDDecoded);
 					_TAD = Regex.Replace(_TAD, @"\$CellValue\$", dt);
 					_TAD = Regex.Replace(_TAD, @"\$ComponentID\$", this._InstanceID);
 					_TAD = Regex.Replace(_TAD, @"\$ColumnName\$", Column.ColumnName);
@@ -3381,14 +3381,14 @@ namespace SyleTo.WebControls
 		private string GetColumnNameByCRC(string CRC)
 		{
 			string _Field = "";
-			string _FieldBBB = "";
+			string _ColumnName = "";
 
 			for (int i = 0; i < Columns.Count; i++)
 			{
-				_FieldBBB = Columns[i].ColumnName;
-				if (Util.GetStringCRC(_FieldBBB, CRC_PREF_COLUMN) == CRC)
+				_ColumnName = Columns[i].ColumnName;
+				if (Util.GetStringCRC(_ColumnName, CRC_PREF_COLUMN) == CRC)
 				{
-					_Field = _FieldBBB;
+					_Field = _ColumnName;
 					break;
 				}
 			}
@@ -3632,7 +3632,7 @@ namespace SyleTo.WebControls
 		/// <param name="RowID">The ID of a row.</param>
 		private int GetPageNumber(string RowID)
 		{
-			int pageBBB = 1;
+			int _PageNumber = 1;
 
 			if (RowID == "")
 			{return 1;
@@ -3679,9 +3679,9 @@ namespace SyleTo.WebControls
 			double ceil = 0;
 			ceil = System.Math.Ceiling((double) (_BuiltInRowCount + 1) /
 				(double) this.PageSize);
-			pageBBB = int.Parse(ceil.ToString());
+			_PageNumber = int.Parse(ceil.ToString());
 			
-			return pageBBB;
+			return _PageNumber;
 		}
 
 		private string GetPageData(int Page, bool ExportToXLS)
@@ -3807,10 +3807,10 @@ namespace SyleTo.WebControls
 
 					if (CanBeExported)
 					{
-						string BBB_Template = "";
-						BBB_Template = Columns[_ColIndex].Template.ToLower();
+						string _Template = "";
+						_Template = Columns[_ColIndex].Template.ToLower();
 						
-						if (BBB_Template.LastIndexOf(".ascx") > -1)
+						if (_Template.LastIndexOf(".ascx") > -1)
 						{
 							if (this.ASCXTemplates == null)
 							{
@@ -3818,8 +3818,8 @@ namespace SyleTo.WebControls
 							}
 							if (!this.ASCXTemplates.ContainsKey(Columns[_ColIndex].ColumnName))
 							{
-								BBB_Template = Columns[_ColIndex].Template.Trim();
-								this.ASCXTemplates.Add(Columns[_ColIndex].ColumnName, BBB_Template);
+								_Template = Columns[_ColIndex].Template.Trim();
+								this.ASCXTemplates.Add(Columns[_ColIndex].ColumnName, _Template);
 							}
 						}
 
@@ -3848,12 +3848,12 @@ namespace SyleTo.WebControls
 						{
 							if (Columns[_ColIndex].FormatOrder == SyleTo.WebControls.GridColumn.FormatOrderValues.FormatString_Template)
 							{					
-								object _BBBdata = _RowCells[Columns[_ColIndex].ColumnName];
+								object _CellValue = _RowCells[Columns[_ColIndex].ColumnName];
 								if (Columns[_ColIndex].LineNumbers)
 								{
-									_BBBdata = _IndexPC;
+									_CellValue = _IndexPC;
 								}
-								_Data = CellFormatData(_BBBdata, Columns[_ColIndex]);
+								_Data = CellFormatData(_CellValue, Columns[_ColIndex]);
 								if (Columns[_ColIndex].Template != "") 
 								{								
 									_Data = CellApplyTemplate(_Data, _RowID_final, Columns[_ColIndex], _RowCells, Rows[_RowIndex]);
@@ -3867,10 +3867,10 @@ namespace SyleTo.WebControls
 									_Data = CellApplyTemplate(_Data, _RowID_final, Columns[_ColIndex], _RowCells, Rows[_RowIndex]);
 								}
 
-								GridCell BBB_Cell = Rows[_RowIndex].Cells[_ColIndex];
-								Type BBB_CT = BBB_Cell.Value.GetType();
-								object BBB_ReconvertedValue = System.Convert.ChangeType(_Data, BBB_CT);
-								_Data = CellFormatData(BBB_ReconvertedValue, Columns[_ColIndex]);
+								GridCell _Cell = Rows[_RowIndex].Cells[_ColIndex];
+								Type _CellType = _Cell.Value.GetType();
+								object _ReconvertedValue = System.Convert.ChangeType(_Data, _CellType);
+								_Data = CellFormatData(_ReconvertedValue, Columns[_ColIndex]);
 							}							
 						}
 
@@ -4391,10 +4391,10 @@ namespace SyleTo.WebControls
 
 		private void LoadViewState()
 		{
-			string _BBBViewState = "";
+			string _PageNumber = "";
 			
-			LoadViewStateVariable(out _BBBViewState, "pn_", "1");
-			this.vs_PageNumber = int.Parse(_BBBViewState);
+			LoadViewStateVariable(out _PageNumber, "pn_", "1");
+			this.vs_PageNumber = int.Parse(_PageNumber);
 			
 			LoadViewStateVariable(out this.vs_SortColumnId, "sci_", "");
 			LoadViewStateVariable(out this.vs_SelRowId, "sri_", "");
@@ -4402,26 +4402,26 @@ namespace SyleTo.WebControls
 			LoadViewStateVariable(out this.vs_ColumnWidths, "cws_", ",");
 			LoadViewStateVariable(out this.vs_SortingCalled, "scld_", "0");
 			
-			string _BBBViewState2 = "";
-			LoadViewStateVariable(out _BBBViewState2, "hscr_", "0");
-			this.vs_HorScroll = int.Parse(_BBBViewState2.ToString());
+			string _HorScroll = "";
+			LoadViewStateVariable(out _HorScroll, "hscr_", "0");
+			this.vs_HorScroll = int.Parse(_HorScroll.ToString());
 
-			string _BBBViewState3 = "";
-			LoadViewStateVariable(out _BBBViewState3, "vscr_", "0");
-			this.vs_VerScroll = int.Parse(_BBBViewState3.ToString());
+			string _VerScroll = "";
+			LoadViewStateVariable(out _VerScroll, "vscr_", "0");
+			this.vs_VerScroll = int.Parse(_VerScroll.ToString());
 
 			if (this.SetWidthFromViewState)
 			{
-				string _BBBViewState4 = "";
-				LoadViewStateVariable(out _BBBViewState4, "grws_", "0");
-				this.vs_GridWidth = int.Parse(_BBBViewState4.ToString());
+				string _GridWidth = "";
+				LoadViewStateVariable(out _GridWidth, "grws_", "0");
+				this.vs_GridWidth = int.Parse(_GridWidth.ToString());
 			}
 
 			if (this.SetHeightFromViewState)
 			{
-				string _BBBViewState5 = "";
-				LoadViewStateVariable(out _BBBViewState5, "grht_", "0");
-				this.vs_GridHeight = int.Parse(_BBBViewState5.ToString());
+				string _GridHeight = "";
+				LoadViewStateVariable(out _GridHeight, "grht_", "0");
+				this.vs_GridHeight = int.Parse(_GridHeight.ToString());
 			}
 
 			LoadViewStateVariable(out this.vs_RowFilter, "fltr_", "");
@@ -4708,18 +4708,18 @@ namespace SyleTo.WebControls
 		{
 			if (SkinFolder != "")
 			{
-				string _BBBImageName = "";
+				string _ImageName = "";
 				try
 				{
-					_BBBImageName = "ButtonPageFirst.gif";
-					Util.GetImageSize(_SkinFolderComplete + _BBBImageName, out this.BarImagesWidth, out this.BarImagesHeight);
-					_BBBImageName = "SortArrowAsc.gif";
-					Util.GetImageSize(_SkinFolderComplete + _BBBImageName, out this.SortImagesWidth, out this.SortImagesHeight);
+					_ImageName = "ButtonPageFirst.gif";
+					Util.GetImageSize(_SkinFolderComplete + _ImageName, out this.BarImagesWidth, out this.BarImagesHeight);
+					_ImageName = "SortArrowAsc.gif";
+					Util.GetImageSize(_SkinFolderComplete + _ImageName, out this.SortImagesWidth, out this.SortImagesHeight);
 				} 
 				catch (Exception er)
 				{
 					myMessagesHeap.Add("ER:CM0121", null, "SkinFolder", null);
-					myMessagesHeap.Add("ER:CM0082", null, SkinFolder + _BBBImageName, er.Message);
+					myMessagesHeap.Add("ER:CM0082", null, SkinFolder + _ImageName, er.Message);
 				}	
 			}
 		}
@@ -4803,26 +4803,26 @@ namespace SyleTo.WebControls
 			FinalOrderIndexes = new int[Columns.Count];
 			for (int i = 0; i < _FinalColumnOrderIndexes.Length; i ++)
 			{
-				int IndexOfMinBBB = GetIndexOfMin(ref _FinalColumnOrderIndexes);
-				_FinalColumnOrderIndexes[IndexOfMinBBB] = 100000; 
-				FinalOrderIndexes[i] = IndexOfMinBBB;	
+				int _IndexOfMin = GetIndexOfMin(ref _FinalColumnOrderIndexes);
+				_FinalColumnOrderIndexes[_IndexOfMin] = 100000; 
+				FinalOrderIndexes[i] = _IndexOfMin;	
 			}
 		}
 
 		private void SetDefaultDataSource()
 		{
-			DataTable _DataTableBBB = new DataTable("TableDefault");
-			_DataTableBBB.Columns.Add(new DataColumn("Column0"));
-			_DataTableBBB.Columns.Add(new DataColumn("Column1"));
-			_DataTableBBB.Columns.Add(new DataColumn("Column2"));
+			DataTable _DataTable = new DataTable("TableDefault");
+			_DataTable.Columns.Add(new DataColumn("Column0"));
+			_DataTable.Columns.Add(new DataColumn("Column1"));
+			_DataTable.Columns.Add(new DataColumn("Column2"));
 			object[] _ArrayRow = new object[3];
 			_ArrayRow[0] = "abc";
 			_ArrayRow[1] = "abc";
 			_ArrayRow[2] = "abc";
-			_DataTableBBB.Rows.Add(_ArrayRow);
-			_DataTableBBB.Rows.Add(_ArrayRow);
-			_DataTableBBB.Rows.Add(_ArrayRow);
-			DataSource = _DataTableBBB;
+			_DataTable.Rows.Add(_ArrayRow);
+			_DataTable.Rows.Add(_ArrayRow);
+			_DataTable.Rows.Add(_ArrayRow);
+			DataSource = _DataTable;
 		}
 
 		/// <summary>
