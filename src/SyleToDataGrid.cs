@@ -2327,7 +2327,7 @@ namespace SyleTo.WebControls
 			_InstanceScript.Append("this.PKs='';\r\n");
 			_InstanceScript.Append("this.AutCls='';\r\n");
 			
-			int _PageNumV2 = 0;
+			int _RequestedPageNum = 0;
 			
 			if (SEOEnabled)
 			{
@@ -2336,7 +2336,7 @@ namespace SyleTo.WebControls
 				{
 					try
 					{
-						_PageNumV2 = int.Parse(objPageNum.ToString());
+						_RequestedPageNum = int.Parse(objPageNum.ToString());
 					}
 					catch{}
 				}
@@ -2353,10 +2353,10 @@ namespace SyleTo.WebControls
 					try
 					{
 						_PageData = GetPageData(i, false);
-						if (SEOEnabled && _PageNumV2 > 0)
+						if (SEOEnabled && _RequestedPageNum > 0)
 						{
 							_NoScript.Length = 0;
-							GetPageData(_PageNumV2, false);
+							GetPageData(_RequestedPageNum, false);
 						}
 					}
 					catch(Exception e)
@@ -2433,25 +2433,25 @@ namespace SyleTo.WebControls
 			
 			if (EditForm.Path != "")
 			{
-				int _TopLeft = 0;
+				int _Position = 0;
 				
-				_TopLeft = (int) EditForm.PositionInsert;
-				_InstanceScript.Append("this.EFInP=" + _TopLeft.ToString() + ";\r\n");
+				_Position = (int) EditForm.PositionInsert;
+				_InstanceScript.Append("this.EFInP=" + _Position.ToString() + ";\r\n");
 
-				_TopLeft = (int) EditForm.PositionUpdate;
-				_InstanceScript.Append("this.EFUpP=" + _TopLeft.ToString() + ";\r\n");
+				_Position = (int) EditForm.PositionUpdate;
+				_InstanceScript.Append("this.EFUpP=" + _Position.ToString() + ";\r\n");
 			}
 
-			string vs_asynchronousPostBack = "0";
+			string _IsPostBack = "0";
 			try
 			{
 				if (BasePage.IsPostBack) 
-				{vs_asynchronousPostBack = "1";
+				{_IsPostBack = "1";
 				}
 			} 
 			catch {}
 
-			_InstanceScript.Append("this.AFPB='" + vs_asynchronousPostBack + "';\r\n");
+			_InstanceScript.Append("this.AFPB='" + _IsPostBack + "';\r\n");
 
 			_InstanceScript.Append("this.hhr='" + HighlightHoveredRow.ToString().ToLower() + "';\r\n");
 			_InstanceScript.Append("this.hsr='" + HighlightSelectedRow.ToString().ToLower() + "';\r\n");
@@ -2601,7 +2601,7 @@ namespace SyleTo.WebControls
 		/// </summary>
 		public void ApplyRowFilter()
 		{
-			string _ExpressionBC = "";
+			string _FilterExpression = "";
 
 			try
 			{
@@ -2610,28 +2610,28 @@ namespace SyleTo.WebControls
 					throw new Exception(myMessagesHeap.GetMessageText("ER:DG022"));
 				}
 
-				_ExpressionBC = RowFilter;
+				_FilterExpression = RowFilter;
 				if (vs_RowFilter != "")
 				{
-					_ExpressionBC = vs_RowFilter;
+					_FilterExpression = vs_RowFilter;
 				}
 
-				if (_ExpressionBC != "")
+				if (_FilterExpression != "")
 				{
 					// "--" ---> restore "NULL" filter
-					string _ExpressionSign = _ExpressionBC.Substring(0, 1);
+					string _ExpressionSign = _FilterExpression.Substring(0, 1);
 					if (_ExpressionSign == "-")
 					{
 						_DataView.RowFilter = "";
 					}
 					else
 					{
-						_DataView.RowFilter = _ExpressionBC;
+						_DataView.RowFilter = _FilterExpression;
 					}
 				}
 				else
 				{
-					_DataView.RowFilter = _ExpressionBC;
+					_DataView.RowFilter = _FilterExpression;
 				}
 
 				if (_DataView.RowFilter == "")
@@ -2649,11 +2649,11 @@ namespace SyleTo.WebControls
 					{
 						this.Rows[i]._VisibleByFilter = false;
 					}
-					DataColumn _DataColumn3 = GetColumnWithID();
+					DataColumn _IDColumn = GetColumnWithID();
 					for (i = 0; i < _DataView.Count; i++)
 					{
 						string _RowID = "";
-						_RowID = _DataView[i].Row[_DataColumn3.ColumnName].ToString().Trim();
+						_RowID = _DataView[i].Row[_IDColumn.ColumnName].ToString().Trim();
 						this.Rows[_RowID]._VisibleByFilter = true;
 					}
 				}
@@ -2696,10 +2696,10 @@ namespace SyleTo.WebControls
 			}
 		}	
 
-		private string CellApplyTemplate(string dt, string RowID, GridColumn Column, Hashtable myCells, GridRow myRow)
+		private string CellApplyTemplate(string CellValue, string RowID, GridColumn Column, Hashtable myCells, GridRow myRow)
 		{
 			string _CellData;
-			_CellData = dt;
+			_CellData = CellValue;
 
 			IDictionaryEnumerator _IDictionaryEnumerator = null;
 
@@ -2754,16 +2754,16 @@ namespace SyleTo.WebControls
 
 			if (Column.TemplateCode == "")
 			{
-				string _COX = "";
+				string _TemplateCode = "";
 				try
-				{_COX = Util.GetTextFileFromURL(Column.Template);
+				{_TemplateCode = Util.GetTextFileFromURL(Column.Template);
 				}
 				catch (Exception e)
 				{
 					throw new Exception("Unable to open the column's template file '" + Column.Template + "'. Exception Details: " + e.Message);
 				}
 
-				_COX = Util.ClearTemplateCode(_COX);
+				_TemplateCode = Util.ClearTemplateCode(_TemplateCode);
 				
 				if (Column._CustomVariables != null)
 				{
@@ -2774,42 +2774,42 @@ namespace SyleTo.WebControls
 						_RegExpr2 = _IDictionaryEnumerator.Key.ToString();
 						_RegExpr2 = _RegExpr2.Replace("$", "\\$");
 						_RegExpr2 = _RegExpr2.Replace("\\\\$", "\\$");
-						_COX = Regex.Replace(_COX, _RegExpr2, _IDictionaryEnumerator.Value.ToString());
+						_TemplateCode = Regex.Replace(_TemplateCode, _RegExpr2, _IDictionaryEnumerator.Value.ToString());
 					}
 				}
 				
-				Column.TemplateCode = _COX;
+				Column.TemplateCode = _TemplateCode;
 			}
 
 			if (Column.TemplateCode != "")
 			{
 				try
 				{
-					string _TAD = Column.TemplateCode;
+					string _CellTemplate = Column.TemplateCode;
 					string _RowIDDecoded = RowID;
 					if (KeyFieldName != "")
 					{
 						_RowIDDecoded = GetRowIDDecoded(RowID);
 					}
-					_TAD = Regex.Replace(_TAD, @"\$RowID\$", _RowIDDecoded);
-					_TAD = Regex.Replace(_TAD, @"\$CellValue\$", dt);
-					_TAD = Regex.Replace(_TAD, @"\$ComponentID\$", this._InstanceID);
-					_TAD = Regex.Replace(_TAD, @"\$ColumnName\$", Column.ColumnName);
-					_TAD = Regex.Replace(_TAD, @"\~", this._ApplicationPath);
+					_CellTemplate = Regex.Replace(_CellTemplate, @"\$RowID\$", _RowIDDecoded);
+					_CellTemplate = Regex.Replace(_CellTemplate, @"\$CellValue\$", CellValue);
+					_CellTemplate = Regex.Replace(_CellTemplate, @"\$ComponentID\$", this._InstanceID);
+					_CellTemplate = Regex.Replace(_CellTemplate, @"\$ColumnName\$", Column.ColumnName);
+					_CellTemplate = Regex.Replace(_CellTemplate, @"\~", this._ApplicationPath);
 					
 					_IDictionaryEnumerator = myCells.GetEnumerator();
 					while (_IDictionaryEnumerator.MoveNext())
 					{
-						_TAD = Regex.Replace(_TAD, @"\$" + _IDictionaryEnumerator.Key + @"\$", _IDictionaryEnumerator.Value.ToString());
+						_CellTemplate = Regex.Replace(_CellTemplate, @"\$" + _IDictionaryEnumerator.Key + @"\$", _IDictionaryEnumerator.Value.ToString());
 					}
 
-					if (_TAD.IndexOf("<xsl:template") > -1)
+					if (_CellTemplate.IndexOf("<xsl:template") > -1)
 					{
-						_CellData = Util.ParseXSLCode(_TAD);
+						_CellData = Util.ParseXSLCode(_CellTemplate);
 					}
 					else
 					{
-						_CellData = _TAD;
+						_CellData = _CellTemplate;
 					}
 				}
 				catch(Exception e)
@@ -3763,11 +3763,11 @@ namespace SyleTo.WebControls
 				
 				if (SEOEnabled)
 				{
-					string _PN_D = _RowID_final;
+					string _RowIDDecoded = _RowID_final;
 					if (KeyFieldName != "")
-					{_PN_D = GetRowIDDecoded(_RowID_final);
+					{_RowIDDecoded = GetRowIDDecoded(_RowID_final);
 					}
-					string _RowURL = "?RowID=" + _PN_D;
+					string _RowURL = "?RowID=" + _RowIDDecoded;
 					_NoScript.Append("<a href=\"" + _RowURL + "\">R</a>");
 				}
 
@@ -3833,11 +3833,11 @@ namespace SyleTo.WebControls
 						
 						string _Data = "";
 
-						int _IndexPC = j + 1;
+						int _LineNumber = j + 1;
 
 						if (Columns[_ColIndex].LineNumbers)
 						{
-							_Data = _IndexPC.ToString();
+							_Data = _LineNumber.ToString();
 						}
 						else
 						{
@@ -3851,7 +3851,7 @@ namespace SyleTo.WebControls
 								object _CellValue = _RowCells[Columns[_ColIndex].ColumnName];
 								if (Columns[_ColIndex].LineNumbers)
 								{
-									_CellValue = _IndexPC;
+									_CellValue = _LineNumber;
 								}
 								_Data = CellFormatData(_CellValue, Columns[_ColIndex]);
 								if (Columns[_ColIndex].Template != "") 
@@ -4265,30 +4265,30 @@ namespace SyleTo.WebControls
 
 		internal DataColumn GetColumnWithID()
 		{
-			DataColumn _DataColumn3 = null;
+			DataColumn _IDColumn = null;
 			if (KeyFieldName != "")
 			{			
-				_DataColumn3 = _DataView.Table.Columns[KeyFieldName];
-				if (_DataColumn3 == null)
+				_IDColumn = _DataView.Table.Columns[KeyFieldName];
+				if (_IDColumn == null)
 				{
 					throw new Exception("The primary key column name '" + KeyFieldName + "' is invalid or cannot be found.");
 				}
 			}
 			else
 			{
-				_DataColumn3 = _DataView.Table.Columns[SyleToDataGrid.COLUMN_NAME_ROW_ID];
+				_IDColumn = _DataView.Table.Columns[SyleToDataGrid.COLUMN_NAME_ROW_ID];
 			}
-			return _DataColumn3;
+			return _IDColumn;
 		}
 
 		private string GetRowIDDecoded(string RowID)
 		{
 			string _RowIDrestored = "";
-			string _RowIDbbb = "";
+			string _RowIDEncoded = "";
 			for (int i = 0; i < Rows.Count; i ++)
 			{
-				_RowIDbbb = GetRowIDEncoded(Rows[i].RowID);
-				if (_RowIDbbb == RowID)
+				_RowIDEncoded = GetRowIDEncoded(Rows[i].RowID);
+				if (_RowIDEncoded == RowID)
 				{
 					_RowIDrestored = Rows[i].RowID;
 					break;
@@ -4911,14 +4911,14 @@ namespace SyleTo.WebControls
 				_DataView.Sort = _DataTableSortMethod;
 
 				// get the position of each row in the sorted view
-				System.Collections.Generic.Dictionary<string, int> _IndexedXColIdx = new System.Collections.Generic.Dictionary<string, int>();
-				DataColumn _DataColumn3 = GetColumnWithID();
+				System.Collections.Generic.Dictionary<string, int> _RowIndexes = new System.Collections.Generic.Dictionary<string, int>();
+				DataColumn _IDColumn = GetColumnWithID();
 				int i = 0;
 				string _RowID = "";
 				for (i = 0; i < _DataView.Count; i++)
 				{
-					_RowID = _DataView[i].Row[_DataColumn3.ColumnName].ToString().Trim();
-					_IndexedXColIdx.Add(_RowID, i);
+					_RowID = _DataView[i].Row[_IDColumn.ColumnName].ToString().Trim();
+					_RowIndexes.Add(_RowID, i);
 				}
 
 				// refresh row indexes
@@ -4926,11 +4926,11 @@ namespace SyleTo.WebControls
 				for (i = 0; i < this._Rows.Count; i++)
 				{
 					_Row = this._Rows[i];
-					_Row.RowIndex = _IndexedXColIdx[_Row.RowID];
+					_Row.RowIndex = _RowIndexes[_Row.RowID];
 				}
 				
 				// help the GC module
-				_IndexedXColIdx = null; 
+				_RowIndexes = null; 
 
 				// sort all rows
 				RowComparer _RowComparer = new RowComparer();
