@@ -3075,22 +3075,22 @@ namespace SyleTo.WebControls
 		private bool ExportData(string Command, string Parameter)
 		{
 			bool ret = false;
-			System.Web.HttpResponse wp = System.Web.HttpContext.Current.Response;
-			string xlsData = "";
+			System.Web.HttpResponse response = System.Web.HttpContext.Current.Response;
+			string exportData = "";
 			string FileName = "";
 			string ContentType = "text/plain";
 			byte[] CustomBytes = null;
 
 			if (Command == "GetXLS")
 			{				
-				xlsData = GetXLStoExport(true);
+				exportData = GetXLStoExport(true);
 				FileName = EXPORT_FILE_NAME_XLS;
 				ContentType = "application/vnd.ms-excel";
 
 				if (ExportToExcel != null)
 				{
 					DataGridEventArgs e = new DataGridEventArgs();
-					e.ExportData = xlsData;
+					e.ExportData = exportData;
 					e._ExportDataChangedByUser = false;
 					e.ExportFileName = FileName;
 					e.ExportShowHeader = true;
@@ -3101,11 +3101,11 @@ namespace SyleTo.WebControls
 					if (!e._ExportDataChangedByUser)
 					{
 						ProcessData();
-						xlsData = GetXLStoExport(e.ExportShowHeader);
+						exportData = GetXLStoExport(e.ExportShowHeader);
 					}
 					else
 					{
-						xlsData = e.ExportData;
+						exportData = e.ExportData;
 					}
 					ContentType = e.ExportContentType;
 					FileName = e.ExportFileName;
@@ -3115,14 +3115,14 @@ namespace SyleTo.WebControls
 			
 			if (Command == "GetHTML")
 			{	
-				xlsData = GetHTMLtoExport(true);
+				exportData = GetHTMLtoExport(true);
 				FileName = EXPORT_FILE_NAME_HTML;
 				ContentType = "application/octet-stream";
 
 				if (ExportToHTML != null)
 				{
 					DataGridEventArgs e = new DataGridEventArgs();
-					e.ExportData = xlsData;
+					e.ExportData = exportData;
 					e._ExportDataChangedByUser = false;
 					e.ExportFileName = FileName;
 					e.ExportShowHeader = true;
@@ -3133,11 +3133,11 @@ namespace SyleTo.WebControls
 					if (!e._ExportDataChangedByUser)
 					{
 						ProcessData();
-						xlsData = GetHTMLtoExport(e.ExportShowHeader);
+						exportData = GetHTMLtoExport(e.ExportShowHeader);
 					}
 					else
 					{
-						xlsData = e.ExportData;
+						exportData = e.ExportData;
 					}
 					ContentType = e.ExportContentType;
 					FileName = e.ExportFileName;
@@ -3147,14 +3147,14 @@ namespace SyleTo.WebControls
 
 			if (Command == "GetCUSTOM")
 			{	
-				xlsData = "File is empty.";
+				exportData = "File is empty.";
 				FileName = EXPORT_FILE_NAME_CUSTOM;
 				ContentType = "application/octet-stream";
 
 				if (ExportCustom != null)
 				{
 					DataGridEventArgs e = new DataGridEventArgs();
-					e.ExportData = xlsData;
+					e.ExportData = exportData;
 					e._ExportDataChangedByUser = false;
 					e.ExportFileName = FileName;
 					e.ExportShowHeader = true;
@@ -3168,7 +3168,7 @@ namespace SyleTo.WebControls
 					}
 					else
 					{
-						xlsData = e.ExportData;
+						exportData = e.ExportData;
 					}
 					CustomBytes = 	e.ExportBytes;
 					ContentType = e.ExportContentType;
@@ -3179,44 +3179,44 @@ namespace SyleTo.WebControls
 			
 			if (ret)
 			{
-				if (xlsData == "")
-				{xlsData = " ";
+				if (exportData == "")
+				{exportData = " ";
 				}
 
-				wp.Buffer = false; 
-				wp.Clear();
-				wp.ClearContent();
-				wp.AddHeader("Content-Disposition", "attachment;filename=" + FileName);
-				wp.ContentType = ContentType;
+				response.Buffer = false; 
+				response.Clear();
+				response.ClearContent();
+				response.AddHeader("Content-Disposition", "attachment;filename=" + FileName);
+				response.ContentType = ContentType;
 
-				bool _DataChangedByUser = true;
+				bool _WritePreamble = true;
 				byte[] UnicodePreamble = System.Text.Encoding.Unicode.GetPreamble();
 				if (CustomBytes == null)
 				{
-					CustomBytes = System.Text.Encoding.Unicode.GetBytes(xlsData);
+					CustomBytes = System.Text.Encoding.Unicode.GetBytes(exportData);
 				}
 				else
 				{
-					_DataChangedByUser = false;
+					_WritePreamble = false;
 				}
 				int contentLength = CustomBytes.Length;
-				if (_DataChangedByUser && xlsData != "")
+				if (_WritePreamble && exportData != "")
 				{
 					contentLength = contentLength + UnicodePreamble.Length;
 				}
-				wp.AddHeader("Content-Length", contentLength.ToString());
-				wp.AddHeader("Accept-Header", contentLength.ToString());
-				wp.AddHeader("Accept-Ranges", "bytes");  
-				if (xlsData != "")
+				response.AddHeader("Content-Length", contentLength.ToString());
+				response.AddHeader("Accept-Header", contentLength.ToString());
+				response.AddHeader("Accept-Ranges", "bytes");  
+				if (exportData != "")
 				{
-					if (_DataChangedByUser)
+					if (_WritePreamble)
 					{
-						wp.BinaryWrite(System.Text.Encoding.Unicode.GetPreamble());
+						response.BinaryWrite(System.Text.Encoding.Unicode.GetPreamble());
 					}
 				}
-				wp.BinaryWrite(CustomBytes);
-				wp.Flush(); 
-				wp.Close(); 
+				response.BinaryWrite(CustomBytes);
+				response.Flush(); 
+				response.Close(); 
 			}
 
 			return ret;
