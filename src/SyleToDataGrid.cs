@@ -3354,28 +3354,28 @@ namespace SyleTo.WebControls
 
 			int _TotalCols = Columns.CountVisible;
 
-			int _Col = 0;
-			double _bOUND = Math.Ceiling(this._Width.Value / _TotalCols);
-			_Col = int.Parse(_bOUND.ToString()) - 1;
-			if (_Col < 12)
-			{_Col = 12;
+			int _ColWidth = 0;
+			double _EqualWidth = Math.Ceiling(this._Width.Value / _TotalCols);
+			_ColWidth = int.Parse(_EqualWidth.ToString()) - 1;
+			if (_ColWidth < 12)
+			{_ColWidth = 12;
 			}
-			if (_Col > 1024)
-			{_Col = 1024;
+			if (_ColWidth > 1024)
+			{_ColWidth = 1024;
 			}
 
 			if (Index == _TotalCols - 1)
 			{
-				_Col = int.Parse(this._Width.Value.ToString()) - (_Col * (_TotalCols - 1));
-				if (_Col < 12)
-				{_Col = 12;
+				_ColWidth = int.Parse(this._Width.Value.ToString()) - (_ColWidth * (_TotalCols - 1));
+				if (_ColWidth < 12)
+				{_ColWidth = 12;
 				}
-				if (_Col > 1024)
-				{_Col = 1024;
+				if (_ColWidth > 1024)
+				{_ColWidth = 1024;
 				}
 			}
 
-			return _Col;
+			return _ColWidth;
 		}
 
 		private string GetColumnNameByCRC(string CRC)
