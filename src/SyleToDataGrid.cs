@@ -3357,21 +3357,21 @@ namespace SyleTo.WebControls
 			int _ColWidth = 0;
 			double _EqualWidth = Math.Ceiling(this._Width.Value / _TotalCols);
 			_ColWidth = int.Parse(_EqualWidth.ToString()) - 1;
-			if (_ColWidth < 12)
-			{_ColWidth = 12;
+			if (_ColWidth < GridColumn.COLUMN_WIDTH_MIN)
+			{_ColWidth = GridColumn.COLUMN_WIDTH_MIN;
 			}
-			if (_ColWidth > 1024)
-			{_ColWidth = 1024;
+			if (_ColWidth > GridColumn.COLUMN_WIDTH_MAX)
+			{_ColWidth = GridColumn.COLUMN_WIDTH_MAX;
 			}
 
 			if (Index == _TotalCols - 1)
 			{
 				_ColWidth = int.Parse(this._Width.Value.ToString()) - (_ColWidth * (_TotalCols - 1));
-				if (_ColWidth < 12)
-				{_ColWidth = 12;
+				if (_ColWidth < GridColumn.COLUMN_WIDTH_MIN)
+				{_ColWidth = GridColumn.COLUMN_WIDTH_MIN;
 				}
-				if (_ColWidth > 1024)
-				{_ColWidth = 1024;
+				if (_ColWidth > GridColumn.COLUMN_WIDTH_MAX)
+				{_ColWidth = GridColumn.COLUMN_WIDTH_MAX;
 				}
 			}
 
