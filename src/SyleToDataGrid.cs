@@ -366,7 +366,7 @@ namespace SyleTo.WebControls
 					vs_SelRowId = _SelectedRow.RowID;
 					if (KeyFieldName != "")
 					{
-						vs_SelRowId = GetRowIDEncoded(_SelectedRow.RowID.ToString());
+						vs_SelRowId = GetRowIDEncoded(_SelectedRow.RowID);
 					}
 				}
 				_OutputCode += GetViewStateHiddenField("sri_", vs_SelRowId);
@@ -2391,7 +2391,7 @@ namespace SyleTo.WebControls
 			
 				while (_CSSClassEnumerator.MoveNext())
 				{
-					string _RowID = (string) _CSSClassEnumerator.Key.ToString();
+					string _RowID = _CSSClassEnumerator.Key.ToString();
 					if (KeyFieldName != "")
 					{
 						_RowID = GetRowIDEncoded(_RowID);
@@ -2922,17 +2922,17 @@ namespace SyleTo.WebControls
 				else
 				{
 
-					if ((object) this.DataSource is DataView)
+					if (this.DataSource is DataView)
 					{
 						this._DataView = (DataView) this.DataSource;
 					}
 					else 
-					if ((object) this.DataSource is DataTable)
+					if (this.DataSource is DataTable)
 					{
 						this._DataView = new DataView((DataTable) this.DataSource);
 					}
 					else 
-					if ((object) this.DataSource is DataSet)
+					if (this.DataSource is DataSet)
 					{
 						this._DataView = new DataView(((DataSet) this.DataSource).Tables[0]);
 					}
@@ -3668,7 +3668,7 @@ namespace SyleTo.WebControls
 			int i = 0;
 			for (; i < Rows.Count; i++)
 			{
-				if ((object) Rows[i] == (object) _TargetGridRow)
+				if (Rows[i] == _TargetGridRow)
 				{break;
 				}
 				if (Rows[i].Visible && Rows[i].VisibleByFilter)
@@ -4404,24 +4404,24 @@ namespace SyleTo.WebControls
 			
 			string _HorScroll = "";
 			LoadViewStateVariable(out _HorScroll, "hscr_", "0");
-			this.vs_HorScroll = int.Parse(_HorScroll.ToString());
+			this.vs_HorScroll = int.Parse(_HorScroll);
 
 			string _VerScroll = "";
 			LoadViewStateVariable(out _VerScroll, "vscr_", "0");
-			this.vs_VerScroll = int.Parse(_VerScroll.ToString());
+			this.vs_VerScroll = int.Parse(_VerScroll);
 
 			if (this.SetWidthFromViewState)
 			{
 				string _GridWidth = "";
 				LoadViewStateVariable(out _GridWidth, "grws_", "0");
-				this.vs_GridWidth = int.Parse(_GridWidth.ToString());
+				this.vs_GridWidth = int.Parse(_GridWidth);
 			}
 
 			if (this.SetHeightFromViewState)
 			{
 				string _GridHeight = "";
 				LoadViewStateVariable(out _GridHeight, "grht_", "0");
-				this.vs_GridHeight = int.Parse(_GridHeight.ToString());
+				this.vs_GridHeight = int.Parse(_GridHeight);
 			}
 
 			LoadViewStateVariable(out this.vs_RowFilter, "fltr_", "");
@@ -4574,7 +4574,7 @@ namespace SyleTo.WebControls
 
 				string _IdPrefix = "XLS";
 				_Guid = Guid.NewGuid();
-				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString().ToString());
+				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString());
 				_ClientCode = "dg.GetXLS('" + Util.EncodeValue(_Parameter) + "');";
 				
 				_Icon = GetImagePath("ButtonGetXLS.gif");
@@ -4590,7 +4590,7 @@ namespace SyleTo.WebControls
 
 				string _IdPrefix = "HTML";
 				_Guid = Guid.NewGuid();
-				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString().ToString());
+				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString());
 				_ClientCode = "dg.GetHTML('" + Util.EncodeValue(_Parameter) + "');";
 				_Icon = GetImagePath("ButtonGetHTML.gif");
 				this.BottomBarButtons.Add(_Id, GetImagePath("ButtonGetHTML.gif"));
@@ -4605,7 +4605,7 @@ namespace SyleTo.WebControls
 
 				string _IdPrefix = "CUST";
 				_Guid = Guid.NewGuid();
-				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString().ToString());
+				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString());
 				_ClientCode = "dg.GetCUSTOM('" + Util.EncodeValue(_Parameter) + "');";
 				_Icon = _SkinFolderComplete  + _IconFile;
 				this.BottomBarButtons.Add(_Id, _SkinFolderComplete +  _IconFile);
@@ -4640,7 +4640,7 @@ namespace SyleTo.WebControls
 				
 				string _IdPrefix = "CB";
 				_Guid = Guid.NewGuid();
-				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString().ToString());
+				_Id = _IdPrefix + Util.GetCRC16(_Guid.ToString());
 				_Icon = _SkinFolderComplete + _IconFile;
 				this.BottomBarButtons.Add(_Id, _SkinFolderComplete + _IconFile);
 				if (SkinFolder != "" &&
