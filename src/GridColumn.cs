@@ -190,8 +190,7 @@ namespace SyleTo.WebControls
 			get { return _CssClass; }
 			set
 			{
-				string val = Util.RemoveEscapeSymbols(value);
-				_CssClass = val;
+				_CssClass = Util.RemoveEscapeSymbols(value);
 			}
 		}
 
@@ -305,8 +304,7 @@ namespace SyleTo.WebControls
 			get { return _HeaderText; }
 			set
 			{
-				string val = Util.RemoveEscapeSymbols(value);
-				_HeaderText = val;
+				_HeaderText = Util.RemoveEscapeSymbols(value);
 			}
 		}
 
@@ -595,10 +593,8 @@ namespace SyleTo.WebControls
 			}
 			catch(Exception ex)
 			{
-				string eq = "Invalid usage of the " + CallerMethod + " method with the " + ColumnName +
-							" column (" + _DataType.ToString() + "). Exception Details: " + ex.Message;
-
-				throw new Exception(eq);
+				throw new Exception("Invalid usage of the " + CallerMethod + " method with the " + ColumnName +
+							" column (" + _DataType.ToString() + "). Exception Details: " + ex.Message);
 			}
 
 			return result;

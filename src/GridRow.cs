@@ -92,8 +92,7 @@ namespace SyleTo.WebControls
 			get	{ return _CssClass; }
 			set
 			{
-				string val = Util.RemoveEscapeSymbols(value);
-				_CssClass = val;
+				_CssClass = Util.RemoveEscapeSymbols(value);
 				// The grid is told about the class change straight away so its per-row CSS record
 				// stays current.
 				_datagrid.AddRemoveRowCssClass(this);

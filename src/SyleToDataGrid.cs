@@ -3325,10 +3325,7 @@ namespace SyleTo.WebControls
 					string _Width = "";
 					if (Columns[_Index].Width != Unit.Empty)
 					{
-						Unit BBB = Columns[_Index].Width;
-						double BBB_Double = BBB.Value;
-						int BBB_Integer = int.Parse(BBB_Double.ToString());
-						_Width = BBB_Integer.ToString();
+						_Width = int.Parse(Columns[_Index].Width.Value.ToString()).ToString();
 					}
 					else
 					{
@@ -4156,9 +4153,7 @@ namespace SyleTo.WebControls
 				_sb.Append("</table></div>");
 			}
 
-			string _HTMLcode = _sb.ToString();
-
-			return _HTMLcode;
+			return _sb.ToString();
 		}
 
 		private string GetBottomBar()
