@@ -132,20 +132,20 @@ namespace SyleTo.WebControls
 			
 				// Store the SelRowId in session 
 				// for internal posting and maintaining selected row item
-				string aux = RowID;
+				string selRowId = RowID;
 
 				if (_datagrid.KeyFieldName != "")
 				{
 					// With a key field the id is stored encoded. The check when rebuilding the
 					// rows must use the same encoding or the selection is lost.
-					aux = SyleToDataGrid.GetRowIDEncoded(RowID);
+					selRowId = SyleToDataGrid.GetRowIDEncoded(RowID);
 				}
 
 				if (_Selected)
 				{
-					_datagrid.vs_SelRowId = aux;
+					_datagrid.vs_SelRowId = selRowId;
 				}
-				else if (_datagrid.vs_SelRowId == aux)
+				else if (_datagrid.vs_SelRowId == selRowId)
 				{
 					// Unselecting another row leaves the selected one as it is.
 					_datagrid.vs_SelRowId = "";
