@@ -79,8 +79,7 @@ namespace SyleTo.WebControls
 				{
 					return null;
 				}
-				TreeViewElement _ret = new TreeViewElement(_treeview, id);
-				return _ret;
+				return new TreeViewElement(_treeview, id);
 			}
 		}
 
@@ -176,8 +175,7 @@ namespace SyleTo.WebControls
 		/// </param>
 		public TreeViewElement AddChild(TreeViewElement.Types Type, string ParentID)
 		{
-			TreeViewElement _ret = AddChild("", Type, ParentID);
-			return _ret;
+			return AddChild("", Type, ParentID);
 		}
 
 		/// <summary>
@@ -203,8 +201,7 @@ namespace SyleTo.WebControls
 			// rebuilt from the returned id.
 			SyleToElement _elem = new SyleToElement(ref _treeview._XMLData);
 			string _id = _elem.Add(NewID, "", Type, ParentID); 
-			TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-			return _ret;
+			return new TreeViewElement(_treeview, _id);
 		}
 
 		/// <summary>
@@ -218,8 +215,7 @@ namespace SyleTo.WebControls
 		/// </param>
 		public TreeViewElement AddRootItem(string Title)
 		{
-			TreeViewElement _ret = AddRootItem("", Title);
-			return _ret;
+			return AddRootItem("", Title);
 		}
 
 		/// <summary>
@@ -244,8 +240,7 @@ namespace SyleTo.WebControls
 			SyleToElement _elem = new SyleToElement(ref _treeview._XMLData);
 			// An empty parent id adds the element at root level.
 			string _id = _elem.Add(NewID, Title, TreeViewElement.Types.Item, "");
-			TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-			return _ret;
+			return new TreeViewElement(_treeview, _id);
 		}
 
 		/// <summary>
@@ -262,8 +257,7 @@ namespace SyleTo.WebControls
 		/// </param>
 		public TreeViewElement AddChildItem(string Title, string ParentID)
 		{
-			TreeViewElement _ret = AddChildItem("", Title, ParentID);
-			return _ret;
+			return AddChildItem("", Title, ParentID);
 		}
 
 		/// <summary>
@@ -290,8 +284,7 @@ namespace SyleTo.WebControls
 		{
 			SyleToElement _elem = new SyleToElement(ref _treeview._XMLData);
 			string _id = _elem.Add(NewID, Title, TreeViewElement.Types.Item, ParentID);
-			TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-			return _ret;
+			return new TreeViewElement(_treeview, _id);
 		}
 
 		/// <summary>
@@ -303,8 +296,7 @@ namespace SyleTo.WebControls
 		/// </remarks>
 		public TreeViewElement AddRootSeparator()
 		{
-			TreeViewElement _ret = AddRootSeparator("");
-			return(_ret); 
+			return AddRootSeparator("");
 		}
 
 		/// <summary>
@@ -325,8 +317,7 @@ namespace SyleTo.WebControls
 		{
             SyleToElement _elem = new SyleToElement(ref _treeview._XMLData);
 			string _id = _elem.Add(NewID, "", TreeViewElement.Types.Separator, "");
-			TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-			return _ret;
+			return new TreeViewElement(_treeview, _id);
 		}
 
 		/// <summary>
@@ -341,8 +332,7 @@ namespace SyleTo.WebControls
 		/// </param>
 		public TreeViewElement AddChildSeparator(string ParentID)
 		{
-			TreeViewElement _ret = AddChildSeparator("", ParentID);
-			return _ret;
+			return AddChildSeparator("", ParentID);
 		}
 
 		/// <summary>
@@ -366,8 +356,7 @@ namespace SyleTo.WebControls
 		{
             SyleToElement _elem = new SyleToElement(ref _treeview._XMLData);
 			string _id = _elem.Add(NewID, "", TreeViewElement.Types.Separator, ParentID);
-			TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-			return _ret;
+			return new TreeViewElement(_treeview, _id);
 		}
 
 		/// <summary>
@@ -381,8 +370,7 @@ namespace SyleTo.WebControls
 		/// </param>
 		public TreeViewElement AddToRoot(TreeViewElement.Types Type)
 		{
-			TreeViewElement _ret = AddToRoot("", Type);
-			return _ret;
+			return AddToRoot("", Type);
 		}
 
 		/// <summary>
@@ -403,8 +391,7 @@ namespace SyleTo.WebControls
 		{
 			SyleToElement _elem = new SyleToElement(ref _treeview._XMLData);
 			string _id = _elem.Add(NewID, "", Type, "");
-			TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-			return _ret;
+			return new TreeViewElement(_treeview, _id);
 		}
 	}
 }
