@@ -175,8 +175,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                bool _ret = HasSibling(true);
-                return _ret;
+                return HasSibling(true);
             }
         }
 
@@ -190,8 +189,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                bool _ret = HasSibling(false);
-                return _ret;
+                return HasSibling(false);
             }
         }
 
@@ -233,8 +231,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                string _val = Util.XmlGetAttributeValue(ref _treeview._XMLData, _id, "iconOpen");
-                return _val;
+                return Util.XmlGetAttributeValue(ref _treeview._XMLData, _id, "iconOpen");
             }
             set
             {
@@ -469,8 +466,7 @@ namespace SyleTo.WebControls
         {
             get
             {
-                string _val = Util.XmlGetAttributeValue(ref _treeview._XMLData, _id, "Template");
-                return _val;
+                return Util.XmlGetAttributeValue(ref _treeview._XMLData, _id, "Template");
             }
             set
             {
@@ -498,8 +494,7 @@ namespace SyleTo.WebControls
         /// </example>
         public TreeViewElement AddChild(Types Type)
         {
-            TreeViewElement _ret = AddChild("", Type);
-            return _ret;
+            return AddChild("", Type);
         }
 
         /// <summary>
@@ -529,8 +524,7 @@ namespace SyleTo.WebControls
             // The base call returns the id it actually used, which may be generated, so the
             // wrapper is built from the returned id rather than from NewID.
             string _id = base.Add(NewID, "", Type, this._id);
-            TreeViewElement _ret2 = new TreeViewElement(_treeview, _id); 
-            return _ret2;
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
@@ -568,8 +562,7 @@ namespace SyleTo.WebControls
         public TreeViewElement AddChildItem(string NewID, string Title)
         {
             string _id = base.Add(NewID, Title, Types.Item, this._id);
-            TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-            return _ret;
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
@@ -581,8 +574,7 @@ namespace SyleTo.WebControls
         /// </remarks>
         public TreeViewElement AddChildSeparator()
         {
-            TreeViewElement _ret = AddChildSeparator("");
-            return( _ret ); 
+            return AddChildSeparator("");
         }
 
         /// <summary>
@@ -602,8 +594,7 @@ namespace SyleTo.WebControls
         public TreeViewElement AddChildSeparator(string NewID)
         {
             string _id = base.Add(NewID, "", Types.Separator, this._id);
-            TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-            return _ret;
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
@@ -625,8 +616,7 @@ namespace SyleTo.WebControls
         /// </example>
         public TreeViewElement AddSibling(Types Type)
         {
-            TreeViewElement _ret = AddSibling("", Type);
-            return _ret;
+            return AddSibling("", Type);
         }
 
         /// <summary>
@@ -648,8 +638,7 @@ namespace SyleTo.WebControls
             // Passes false to the base call; the meaning of that flag is defined in the base
             // class.
             string _id = base.AddSibling(NewID, "", Type, false);
-            TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-            return _ret;
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
@@ -664,8 +653,7 @@ namespace SyleTo.WebControls
         /// </param>
         public TreeViewElement AddSiblingItem(string Title)
         {
-            TreeViewElement _ret = AddSiblingItem("", Title);
-            return _ret;
+            return AddSiblingItem("", Title);
         }
 
         /// <summary>
@@ -688,8 +676,7 @@ namespace SyleTo.WebControls
         public TreeViewElement AddSiblingItem(string NewID, string Title)
         {
             string _id = base.AddSibling(NewID, Title, Types.Item, false);
-            TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-            return _ret;
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
@@ -701,8 +688,7 @@ namespace SyleTo.WebControls
         /// </remarks>
         public TreeViewElement AddSiblingSeparator()
         {
-            TreeViewElement _ret = AddSiblingSeparator("");
-            return(_ret); 
+            return AddSiblingSeparator("");
         }
 
         /// <summary>
@@ -722,8 +708,7 @@ namespace SyleTo.WebControls
         public TreeViewElement AddSiblingSeparator(string NewID)
         {
             string _id = base.AddSibling(NewID, "", Types.Separator, false);
-            TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-            return _ret;
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
@@ -737,8 +722,7 @@ namespace SyleTo.WebControls
         /// </remarks>
         public TreeViewElement Clone()
         {
-            TreeViewElement _ret = Clone("");
-            return( _ret ); 
+            return Clone("");
         }
 
         /// <summary>
@@ -760,8 +744,7 @@ namespace SyleTo.WebControls
         {
             // An empty parent with true places the copy under this element's own parent.
             string _id = Clone(NewID, "", true); 
-            TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-            return _ret;
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
@@ -776,8 +759,7 @@ namespace SyleTo.WebControls
         /// </param>
         public TreeViewElement CloneToParent(string ParentID)
         {
-            TreeViewElement _ret = CloneToParent("", ParentID);
-            return _ret; 
+            return CloneToParent("", ParentID);
         }
 
         /// <summary>
@@ -791,8 +773,7 @@ namespace SyleTo.WebControls
         {
             // The copy goes under ParentID; false means the parent is not taken from this element.
             string _id = Clone(NewID, ParentID, false);
-            TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-            return _ret; 
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
@@ -805,8 +786,7 @@ namespace SyleTo.WebControls
         /// </remarks>
         public TreeViewElement CloneToRoot()
         {
-            TreeViewElement _ret = CloneToRoot(""); 
-            return( _ret ); 
+            return CloneToRoot("");
         }
 
         /// <summary>
@@ -829,8 +809,7 @@ namespace SyleTo.WebControls
         {
             // An empty parent with false places the copy at root level.
             string _id = Clone(NewID, "", false);
-            TreeViewElement _ret = new TreeViewElement(_treeview, _id);
-            return _ret;
+            return new TreeViewElement(_treeview, _id);
         }
 
         /// <summary>
