@@ -523,8 +523,8 @@ namespace SyleTo.WebControls
         {
             // The base call returns the id it actually used, which may be generated, so the
             // wrapper is built from the returned id rather than from NewID.
-            string _id = base.Add(NewID, "", Type, this._id);
-            return new TreeViewElement(_treeview, _id);
+            string _newId = base.Add(NewID, "", Type, this._id);
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
@@ -561,8 +561,8 @@ namespace SyleTo.WebControls
         /// </param>
         public TreeViewElement AddChildItem(string NewID, string Title)
         {
-            string _id = base.Add(NewID, Title, Types.Item, this._id);
-            return new TreeViewElement(_treeview, _id);
+            string _newId = base.Add(NewID, Title, Types.Item, this._id);
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
@@ -593,8 +593,8 @@ namespace SyleTo.WebControls
         /// </param>
         public TreeViewElement AddChildSeparator(string NewID)
         {
-            string _id = base.Add(NewID, "", Types.Separator, this._id);
-            return new TreeViewElement(_treeview, _id);
+            string _newId = base.Add(NewID, "", Types.Separator, this._id);
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
@@ -637,8 +637,8 @@ namespace SyleTo.WebControls
         {
             // Passes false to the base call; the meaning of that flag is defined in the base
             // class.
-            string _id = base.AddSibling(NewID, "", Type, false);
-            return new TreeViewElement(_treeview, _id);
+            string _newId = base.AddSibling(NewID, "", Type, false);
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
@@ -675,8 +675,8 @@ namespace SyleTo.WebControls
         /// </param>
         public TreeViewElement AddSiblingItem(string NewID, string Title)
         {
-            string _id = base.AddSibling(NewID, Title, Types.Item, false);
-            return new TreeViewElement(_treeview, _id);
+            string _newId = base.AddSibling(NewID, Title, Types.Item, false);
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
@@ -707,8 +707,8 @@ namespace SyleTo.WebControls
         /// </param>
         public TreeViewElement AddSiblingSeparator(string NewID)
         {
-            string _id = base.AddSibling(NewID, "", Types.Separator, false);
-            return new TreeViewElement(_treeview, _id);
+            string _newId = base.AddSibling(NewID, "", Types.Separator, false);
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
@@ -743,8 +743,8 @@ namespace SyleTo.WebControls
         public TreeViewElement Clone(string NewID)
         {
             // An empty parent with true places the copy under this element's own parent.
-            string _id = Clone(NewID, "", true); 
-            return new TreeViewElement(_treeview, _id);
+            string _newId = Clone(NewID, "", true); 
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
@@ -772,8 +772,8 @@ namespace SyleTo.WebControls
         public TreeViewElement CloneToParent(string NewID, string ParentID)
         {
             // The copy goes under ParentID; false means the parent is not taken from this element.
-            string _id = Clone(NewID, ParentID, false);
-            return new TreeViewElement(_treeview, _id);
+            string _newId = Clone(NewID, ParentID, false);
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
@@ -808,8 +808,8 @@ namespace SyleTo.WebControls
         public TreeViewElement CloneToRoot(string NewID)
         {
             // An empty parent with false places the copy at root level.
-            string _id = Clone(NewID, "", false);
-            return new TreeViewElement(_treeview, _id);
+            string _newId = Clone(NewID, "", false);
+            return new TreeViewElement(_treeview, _newId);
         }
 
         /// <summary>
