@@ -119,16 +119,16 @@ namespace SyleTo.WebControls
                 if (xnNode.HasChildNodes == true)
                 {
                     XmlNodeList xnlChildNodes = xnNode.ChildNodes;
-                    XmlNode xnTmp = null;
+                    XmlNode xnIdAttribute = null;
 
                     foreach (XmlNode xn in xnlChildNodes)
                     {
                         // getting child attribute ID
-                        xnTmp = xn.Attributes.GetNamedItem("id");
+                        xnIdAttribute = xn.Attributes.GetNamedItem("id");
                         // push new element into ArrayList
-                        if (xnTmp != null)
+                        if (xnIdAttribute != null)
                         {
-                            _ChildElements.Add(new TreeViewElement(_treeview, xnTmp.Value));
+                            _ChildElements.Add(new TreeViewElement(_treeview, xnIdAttribute.Value));
                         }
                     }
                 }
