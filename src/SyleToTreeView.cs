@@ -53,7 +53,7 @@ namespace SyleTo.WebControls
         private bool _LoadOnDemand;
         private bool _SEOEnabled;
         private bool _ShowLines;
-        private TreeViewEventHandler EH;
+        private TreeViewEventHandler _OnItemClick;
         /// <summary>
         /// Lists of node ids separated by commas, always starting and ending with ","; the empty
         /// list is ",". Searching for ","+id+"," then matches whole ids only; for example "1" is
@@ -465,8 +465,8 @@ public SyleToTreeView()
     [Description("Occurs on the server side when the item is clicked.")]
     public event TreeViewEventHandler OnItemClick
     {
-        add { EH = (TreeViewEventHandler) Delegate.Combine(EH, value); }
-        remove { EH = (TreeViewEventHandler) Delegate.Remove(EH, value); }
+        add { _OnItemClick = (TreeViewEventHandler) Delegate.Combine(_OnItemClick, value); }
+        remove { _OnItemClick = (TreeViewEventHandler) Delegate.Remove(_OnItemClick, value); }
     }
 
     /// <summary>
@@ -673,19 +673,19 @@ setTimeout('$UniqueID$i()',10);
     /// Implementation of interface IPostBackEventHandler.
     /// Do not use!
     /// </summary>
-    /// <param name="s">
+    /// <param name="eventArgument">
     /// </param>
-    public void RaisePostBackEvent(string s)
+    public void RaisePostBackEvent(string eventArgument)
     {
-        if (EH != null)
+        if (_OnItemClick != null)
         {
             TreeViewEventArgs myEventArgs = new TreeViewEventArgs();
             myEventArgs.ComponentID = ID;
-            myEventArgs.ItemID = s;
+            myEventArgs.ItemID = eventArgument;
             // Item lookup uses the id from the postback. When no element matches, the handler
             // receives a null TreeViewElement.
             myEventArgs.TreeViewElement = _Elements[myEventArgs.ItemID];
-            EH(this, myEventArgs);
+            _OnItemClick(this, myEventArgs);
         }
     }
 
