@@ -710,18 +710,18 @@ setTimeout('$UniqueID$i()',10);
     {
         try
         {
-            string s = "";
+            string result = "";
             _AjaxRequest = true;
             _CallbackEventArguments = eventArgument;
             _AJAXCommand = GetCallbackEventArgumentsVariable("AJX_CMD", "");
             LoadViewState();
             // AJAX starts.
-            HttpResponse r = HttpContext.Current.Response;
+            HttpResponse response = HttpContext.Current.Response;
             // Output buffering is turned off and the response cleared so that no page markup
             // written earlier goes out ahead of the callback result.
-            r.Buffer = false;
-            r.Clear();
-            r.ClearContent();
+            response.Buffer = false;
+            response.Clear();
+            response.ClearContent();
             // AJAX ends.
             if (_AJAXCommand == "GetItems")
             {
@@ -729,8 +729,7 @@ setTimeout('$UniqueID$i()',10);
                 TreeViewElement tve = Elements[itemid];
                 if (tve == null)
                 {
-                    string et = myMessagesHeap.GetMessageText("ER:CM0311");
-                    throw new Exception((et));
+                    throw new Exception(myMessagesHeap.GetMessageText("ER:CM0311"));
                 }
                 if (tve != null)
                 {
@@ -759,37 +758,37 @@ setTimeout('$UniqueID$i()',10);
                 }
                 int posstart = _HTMLData.IndexOf(StartTag)+StartTag.Length;
                 int posend = _HTMLData.IndexOf(EndTag);
-                s = _HTMLData.Substring(posstart, posend - posstart);
+                result = _HTMLData.Substring(posstart, posend - posstart);
                 // In the transformed output, markup is written with [ and ] in place of < and >,
                 // and a literal bracket is doubled. The order matters: single brackets become
                 // angle brackets first, then the doubled angle brackets that result ("<<", ">>")
                 // become literal brackets again. Example: "[b]x[[1]]" becomes "<b>x[1]".
                 string pattern = @"\[";
-                s = Regex.Replace(s, pattern, "<");
+                result = Regex.Replace(result, pattern, "<");
                 pattern = @"\]";
-                s = Regex.Replace(s, pattern, ">");
+                result = Regex.Replace(result, pattern, ">");
                 pattern = @"<<";
-                s = Regex.Replace(s, pattern, "[");
+                result = Regex.Replace(result, pattern, "[");
                 pattern = @">>";
-                s = Regex.Replace(s, pattern, "]");
+                result = Regex.Replace(result, pattern, "]");
                 // The title is decoded the same way because the client receives it next to the
                 // fragment.
-                string t = Elements[itemid].title;
+                string title = Elements[itemid].title;
                 pattern = @"\[";
-                t = Regex.Replace(t, pattern, "<");
+                title = Regex.Replace(title, pattern, "<");
                 pattern = @"\]";
-                t = Regex.Replace(t, pattern, ">");
+                title = Regex.Replace(title, pattern, ">");
                 pattern = @"<<";
-                t = Regex.Replace(t, pattern, "[");
+                title = Regex.Replace(title, pattern, "[");
                 pattern = @">>";
-                t = Regex.Replace(t, pattern, "]");
+                title = Regex.Replace(title, pattern, "]");
 
                 // Response format: fragment HTML, then the separator "%@%%7_**", then
                 // "itemid,title". The client splits the response on the separator and so relies on
                 // this layout.
-                s = s + @"%@%%7_**"+itemid+","+t;
+                result = result + @"%@%%7_**"+itemid+","+title;
                 
-                _AJAXCode = s;
+                _AJAXCode = result;
                 return;
             }
             // Any command other than "GetItems" reaches this point. The exception is caught below
@@ -798,9 +797,8 @@ setTimeout('$UniqueID$i()',10);
         }
         catch (Exception ex)
         {
-            string t = "Error! " + _COMPONENT_FULL_NAME +
+            _AJAXCode = "Error! " + _COMPONENT_FULL_NAME +
                            " cannot process CallBack request. \r\nException Details: " + ex.Message;
-            _AJAXCode = t;
         }
     }
 
