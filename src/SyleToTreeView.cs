@@ -837,12 +837,12 @@ private void AddInstanceJavaScript()
     // Turns milliseconds into animation steps for the client script at roughly 10 ms per step,
     // plus one. Example: 100 ms gives 100/10+1 = 11 steps; 0 gives 0, meaning no animation. The
     // setters limit the value to 0..1000, so the range is 0..101.
-    int i = (DurationExpand/10)+1;
-    if (DurationExpand == 0) { i = 0; }
-    _InstanceScript.Append("this.drexp=" + i.ToString() + ";\r\n");
-    i = (DurationCollapse/10)+1;
-    if (DurationCollapse == 0) { i=0; }
-    _InstanceScript.Append("this.drcll=" + i.ToString() + ";\r\n");
+    int steps = (DurationExpand/10)+1;
+    if (DurationExpand == 0) { steps = 0; }
+    _InstanceScript.Append("this.drexp=" + steps.ToString() + ";\r\n");
+    steps = (DurationCollapse/10)+1;
+    if (DurationCollapse == 0) { steps=0; }
+    _InstanceScript.Append("this.drcll=" + steps.ToString() + ";\r\n");
     _InstanceScript.Append("this.lod='" + LoadOnDemand.ToString().ToLower() + "';\r\n");
     XmlNode xn = null;
     XmlAttribute xa = null;
@@ -894,7 +894,7 @@ private void AddInstanceJavaScript()
     _InstanceScript.Append("this.ExpTop=new Image();this.ExpTop.src='" + GetImagePath(_ExpandTop, "ExpTop") + "';\r\n");
 }
 
-private void ChkGoUp(string id, int i)
+private void ChkGoUp(string id, int depth)
 {
     string cid = "";
     // Climbs from the node to its ancestors, and each "item" parent is re-marked as checked when
@@ -906,10 +906,10 @@ private void ChkGoUp(string id, int i)
     xn = xn.ParentNode;
     if (xn.Name == "item")
     {
-        i++;
+        depth++;
         // Guard on depth: after 1000 ancestor levels the walk stops, so any parent above that
         // level keeps its previous checked state.
-        if (i > 1000) { return; }
+        if (depth > 1000) { return; }
         pid = xn.Attributes.GetNamedItem("id").Value;
         if (xn.ChildNodes.Count > 0)
         {
@@ -948,11 +948,11 @@ private void ChkGoUp(string id, int i)
         
         // Recursion goes on even if the parent has no children at this level, so a call always
         // reaches the top of the item chain.
-        ChkGoUp(pid, i);
+        ChkGoUp(pid, depth);
     }
 }   
 
-private void ChkGoDn(string id, int i, bool chk)
+private void ChkGoDn(string id, int depth, bool chk)
 {
     string cid = "";
     // Sets the checked state of every descendant of the node to chk, depth first. The node itself
@@ -960,9 +960,9 @@ private void ChkGoDn(string id, int i, bool chk)
     XmlNode xn = Util.XmlGetNode(ref _XMLData, id);
     if (xn.ChildNodes.Count > 0)
     {
-        i++;
+        depth++;
         // Limit on depth so that a deeply nested or malformed structure cannot overflow the stack.
-        if (i > 100000) { return; }
+        if (depth > 100000) { return; }
         XmlNodeList lstn = xn.ChildNodes;
         for (int j = 0; j < lstn.Count; j++)
         {
@@ -976,7 +976,7 @@ private void ChkGoDn(string id, int i, bool chk)
             {
                 vs_CheckedNodes += ("i" + cid + ",");
             }
-            ChkGoDn(cid, i, chk);
+            ChkGoDn(cid, depth, chk);
         }
     }
 }
