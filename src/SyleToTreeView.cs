@@ -1002,28 +1002,28 @@ public override void DataBind()
     }
     try
     {
-        string tx = "";
+        string xmlText = "";
         if (DataSource is String)
         {
-            string s = "";
-            s = (string) DataSource;
-            s = s.Trim();
-            if (s == "")
+            string source = "";
+            source = (string) DataSource;
+            source = source.Trim();
+            if (source == "")
             {
                 myMessagesHeap.Add("ER:CM015");
                 return;
             }
             // A string containing one of these markers is taken to be XML content itself. Any
             // other string is treated as a URL and fetched.
-            if (s.IndexOf("<TreeView")>-1 || s.IndexOf("<site")>-1 || s.IndexOf("<?xml")>-1)
+            if (source.IndexOf("<TreeView")>-1 || source.IndexOf("<site")>-1 || source.IndexOf("<?xml")>-1)
             {
-                tx = s;
+                xmlText = source;
             }
             else
             {
                 try
                 {
-                    tx = Util.GetTextFileFromURL(s);
+                    xmlText = Util.GetTextFileFromURL(source);
                 }
                 catch (Exception ex)
                 {
@@ -1031,7 +1031,7 @@ public override void DataBind()
                     {
                         myMessagesHeap.Add("ER:CM0121", null, "StructureFileURL", null);
                     }
-                    myMessagesHeap.Add("ER:CM0081", null, s, ex.Message);
+                    myMessagesHeap.Add("ER:CM0081", null, source, ex.Message);
                     return;
                 }
             }
@@ -1041,7 +1041,7 @@ public override void DataBind()
                 // Setting the resolver to null stops loading from resolving external entities or
                 // DTDs named in the document.
                 _XMLData.XmlResolver = null;
-                _XMLData.LoadXml(tx);
+                _XMLData.LoadXml(xmlText);
             }
             catch (Exception ex)
             {
@@ -1052,16 +1052,16 @@ public override void DataBind()
         else if (DataSource is XmlDocument)
         {
             _XMLData = (XmlDocument)DataSource;
-            tx = _XMLData.OuterXml;
-            if (tx == "")
+            xmlText = _XMLData.OuterXml;
+            if (xmlText == "")
             {
                 Util.XmlInit(ref _XMLData, _COMPONENT_SHORT_NAME);
-                tx = _XMLData.OuterXml;
+                xmlText = _XMLData.OuterXml;
             }
             // Reloading from OuterXml makes _XMLData a fresh parse of the text, which is still the
             // same object as the caller's DataSource document. Later attribute and element changes
             // are therefore visible through that document.
-            _XMLData.LoadXml(tx);
+            _XMLData.LoadXml(xmlText);
             if (!_XMLData.HasChildNodes)
             {
                 myMessagesHeap.Add("ER:CM041");
@@ -1114,11 +1114,11 @@ public override void DataBind()
     catch (Exception ex)
     {
         myMessagesHeap.Add("ER:CM016", null, ex.Message, null);
-        string tx2 = myMessagesHeap.GetMessageText("ER:CM016", ex.Message);
-        tx2 = tx2.Replace("[[BR]]", " ");
+        string message = myMessagesHeap.GetMessageText("ER:CM016", ex.Message);
+        message = message.Replace("[[BR]]", " ");
         // The message is reported in myMessagesHeap and then thrown again. The OnLoad caller
         // catches and ignores the exception and relies on the message count instead.
-        throw new Exception(tx2);
+        throw new Exception(message);
     }
 }
 
