@@ -1142,13 +1142,13 @@ public override void DataBind()
         }
         try
         {
-            string s = "";
+            string html = "";
             // Preset Opened and Seected nodes.
             XmlAttribute attr;
             XmlNode BodyContainer = _XMLData.DocumentElement;
             XmlElement xe;
             XmlNodeReader xnr = null;
-            string xnrA = "";
+            string elementId = "";
             string CurentAttributeValue = "";
             try
             {
@@ -1157,31 +1157,31 @@ public override void DataBind()
                 {
                     if (xnr.NodeType == XmlNodeType.Element && xnr.Name != "")
                     {
-                        xnrA = xnr.GetAttribute("id");
-                        if (xnrA != null && xnrA != "")
+                        elementId = xnr.GetAttribute("id");
+                        if (elementId != null && elementId != "")
                         {
                             CurentAttributeValue = "";
                             // Copies the opened, selected and checked lists into the attributes of
                             // each element before the transform, so the XSLT draws the state from
                             // the latest postback. A node not in a list gets "" rather than
                             // "false", so the attribute is always present.
-                            if (vs_OpenedNodes.IndexOf("," + xnrA + ",") > -1)
+                            if (vs_OpenedNodes.IndexOf("," + elementId + ",") > -1)
                             {
                                 CurentAttributeValue = "true";
                             }
-                            Util.XmlSetAttribute(ref _XMLData, xnrA, "opened", CurentAttributeValue);
+                            Util.XmlSetAttribute(ref _XMLData, elementId, "opened", CurentAttributeValue);
                             CurentAttributeValue = "";
-                            if (vs_SelectedNodes.IndexOf("," + xnrA + ",") > -1)
+                            if (vs_SelectedNodes.IndexOf("," + elementId + ",") > -1)
                             {
                                 CurentAttributeValue = "true";
                             }
-                            Util.XmlSetAttribute(ref _XMLData, xnrA, "selected", CurentAttributeValue);
+                            Util.XmlSetAttribute(ref _XMLData, elementId, "selected", CurentAttributeValue);
                             CurentAttributeValue = "";
-                            if (vs_CheckedNodes.IndexOf(",i" + xnrA + ",") > -1 || vs_CheckedNodes.IndexOf(",_i" + xnrA + ",") > -1)
+                            if (vs_CheckedNodes.IndexOf(",i" + elementId + ",") > -1 || vs_CheckedNodes.IndexOf(",_i" + elementId + ",") > -1)
                             {
                                 CurentAttributeValue = "true";
                             }
-                            Util.XmlSetAttribute(ref _XMLData, xnrA, "checked", CurentAttributeValue);
+                            Util.XmlSetAttribute(ref _XMLData, elementId, "checked", CurentAttributeValue);
                         }
                     }
                 }
@@ -1241,14 +1241,14 @@ public override void DataBind()
             attr.Value = ClientSideOnItemClick;
             xe.Attributes.Append(attr);
             BodyContainer.AppendChild(xe);
-            string tv = "absolute";
+            string positionValue = "absolute";
             if (Position == PositionValues.Static)
             {
-                tv = "static";
+                positionValue = "static";
             }
             xe = _XMLData.CreateElement("Position");
             attr = _XMLData.CreateAttribute("val");
-            attr.Value = tv;
+            attr.Value = positionValue;
             xe.Attributes.Append(attr);
             BodyContainer.AppendChild(xe);
             xe = _XMLData.CreateElement("Left");
@@ -1422,10 +1422,10 @@ public override void DataBind()
 
 
 
-            s = Util.XMLplusXSLtoHTML(_XMLData, _DataParser);
+            html = Util.XMLplusXSLtoHTML(_XMLData, _DataParser);
             // Removes a marker the stylesheet leaves in front of closing div tags.
-            s = Regex.Replace(s, @"XX77AA99WW44UU77DD</div>", "</div>");
-            _HTMLData = s;
+            html = Regex.Replace(html, @"XX77AA99WW44UU77DD</div>", "</div>");
+            _HTMLData = html;
         }
         catch (Exception ex)
         {
