@@ -1482,7 +1482,7 @@ public override void DataBind()
 
 private string GetSeparatorHTML(XmlNode currentNode, int Level)
 {
-    string s = "";
+    string html = "";
     // Placeholder tokens inside these templates (width and background image) are left as they are
     // here. ProcessSeparators replaces them with the line width and the vertical line image.
     string bgOn = @"<td style=""width:N5DGF45UGNDB56FSJFVHpx;height:1px;background-image:url(WED738FGW347gSAeFS009873);background-repeat:repeat-y;""><table border=""0"" cellpadding=""0"" cellspacing=""0""><tr><td style=""width:1px;height:1px;"" /></tr></table></td>";
@@ -1494,51 +1494,51 @@ private string GetSeparatorHTML(XmlNode currentNode, int Level)
     // siblings (without one).
     for (int i = 0; i < Level; i++)
     {
-        bool localP = Util.XmlHasParentItem(xn);
-        bool localNS = Util.XmlHasSiblingItem(xn, false);
-        bool localPS = Util.XmlHasSiblingItem(xn, true);
-        if (localP)       // not S
+        bool hasParentItem = Util.XmlHasParentItem(xn);
+        bool hasPreviousItem = Util.XmlHasSiblingItem(xn, false);
+        bool hasNextItem = Util.XmlHasSiblingItem(xn, true);
+        if (hasParentItem)       // not S
         {
-            if (localPS)   // S,1
+            if (hasNextItem)   // S,1
             {
-                s = bgOn + s;
+                html = bgOn + html;
             }
             else // S,0
             {
-                s = bgOff + s;
+                html = bgOff + html;
             }
         }
         else // S
         {
-            if (localNS && localPS) // S,1
+            if (hasPreviousItem && hasNextItem) // S,1
             {
-                s = bgOn + s;
+                html = bgOn + html;
             }
             else // S,0
             {
-                s = bgOff + s;
+                html = bgOff + html;
             }
         }
         xn = xn.ParentNode;
     }
     // last cell
-    string w = "";
+    string widthStyle = "";
     // The optional "width" attribute of the separator is written in pixels on the last cell.
     // Without it the cell keeps only its CSS class.
     XmlAttribute attrW = (XmlAttribute) currentNode.Attributes.GetNamedItem("width");
     if (attrW != null)
     {
-        w = attrW.Value;
+        widthStyle = attrW.Value;
     }
-    if (w != "")
+    if (widthStyle != "")
     {
-        w = @" style=""width:" + w + @"px;""";
+        widthStyle = @" style=""width:" + widthStyle + @"px;""";
     }
-    s += (@"<td class=""" + CSSClassesPrefix + @"SeparatorTD""" + w + @"><table border=""0"" cellpadding=""0"" cellspacing=""0""><tr><td style=""width:1px;height:1px;"" /></tr></table></td>");
+    html += (@"<td class=""" + CSSClassesPrefix + @"SeparatorTD""" + widthStyle + @"><table border=""0"" cellpadding=""0"" cellspacing=""0""><tr><td style=""width:1px;height:1px;"" /></tr></table></td>");
 
-    s = @"<table border=""0"" cellspacing=""0"" cellpadding=""0""><tr>"+s;
-    s+= "</tr></table>";
-    return s;
+    html = @"<table border=""0"" cellspacing=""0"" cellpadding=""0""><tr>"+html;
+    html+= "</tr></table>";
+    return html;
 }
 
 private void LoadViewState()
