@@ -1610,21 +1610,21 @@ private void ProcessImages()
     _ExpandTop = "ExpandTop.gif";
     if (SkinFolder != "")
     {
-        string t = "";
+        string imageFile = "";
         try
         {
             // A skin can supply one "Expand.gif" in place of the separate top, middle, bottom and
             // single images. When it is present it replaces all eight toggle images.
-            t = "Expand.gif";
-            bool b = false;
+            imageFile = "Expand.gif";
+            bool expandImageExists = false;
             try
             {
-                b = Util.IsFileExists(_SkinFolderComplete + t);
+                expandImageExists = Util.IsFileExists(_SkinFolderComplete + imageFile);
             }
             catch
             {
             }
-            if (b)
+            if (expandImageExists)
             {
                 _CollapseBottom = "Collapse.gif";
                 _CollapseMiddle = "Collapse.gif";
@@ -1635,25 +1635,25 @@ private void ProcessImages()
                 _ExpandSingle = "Expand.gif";
                 _ExpandTop = "Expand.gif";
             }
-            t = _ExpandMiddle;
+            imageFile = _ExpandMiddle;
             // Image sizes come from the skin files, replacing the default of 18x18 (14x14 for
             // check boxes). Any failure is reported under the SkinFolder property.
-            Util.GetImageSize(_SkinFolderComplete + t, out OpenCloseImgWidth, out OpenCloseImgHeight);
+            Util.GetImageSize(_SkinFolderComplete + imageFile, out OpenCloseImgWidth, out OpenCloseImgHeight);
             if (ShowLines)
             {
-                t = "LineMiddle.gif";
-                Util.GetImageSize(_SkinFolderComplete + t, out LineImgWidth, out LineImgHeight);
+                imageFile = "LineMiddle.gif";
+                Util.GetImageSize(_SkinFolderComplete + imageFile, out LineImgWidth, out LineImgHeight);
             }
             if (CheckBoxes)
             {
-                t = "CheckBox.gif";
-                Util.GetImageSize(_SkinFolderComplete + t, out ChkBxWidth, out ChkBxHeight);
+                imageFile = "CheckBox.gif";
+                Util.GetImageSize(_SkinFolderComplete + imageFile, out ChkBxWidth, out ChkBxHeight);
             }
         }
         catch (Exception ex)
         {
             myMessagesHeap.Add("ER:CM0121", null, "SkinFolder", null);
-            myMessagesHeap.Add("ER:CM0082", null, SkinFolder + t, ex.Message);
+            myMessagesHeap.Add("ER:CM0082", null, SkinFolder + imageFile, ex.Message);
         }
     }
     // Without lines, the indentation cells take the size of the expand/collapse image so that the
