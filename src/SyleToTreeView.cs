@@ -1689,20 +1689,19 @@ private void ProcessTemplates()
 {
     for (int i = 0; i < Elements.Count; i++)
     {
-        TreeViewElement xn = Elements[i];
-        if (xn.Type == SyleToElement.Types.Item)
+        TreeViewElement tve = Elements[i];
+        if (tve.Type == SyleToElement.Types.Item)
         {
-            string tp = xn.Template.Trim();
-            if (tp != "")
+            string template = tve.Template.Trim();
+            if (template != "")
             {
                 try
                 {
-                    string s = GetTemplateFinalCode(tp, ID, xn.id, xn.title, "TreeViewItem", xn);
-                    xn.title = s;
+                    tve.title = GetTemplateFinalCode(template, ID, tve.id, tve.title, "TreeViewItem", tve);
                 }
                 catch (Exception ex)
                 {
-                    myMessagesHeap.Add("ER:CM046", null, tp, ex.Message);
+                    myMessagesHeap.Add("ER:CM046", null, template, ex.Message);
                 }
             }
 
