@@ -1742,8 +1742,7 @@ private void ProcessStructure()
     {
         return;
     }
-    XmlNodeList list = _XMLData.DocumentElement.ChildNodes;
-    ProcessSeparators(list, 1);
+    ProcessSeparators(_XMLData.DocumentElement.ChildNodes, 1);
     ProcessTemplates();
     if (myMessagesHeap.Count > 0)
     {
