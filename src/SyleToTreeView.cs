@@ -1773,15 +1773,15 @@ private void SetAutoProperties()
     {
         _ShowLines = false;
         if (SkinFolder == "") { _ShowLines = true; return; }
-        bool e = false;
+        bool lineImageExists = false;
         try
         {
-            e = Util.IsFileExists(_SkinFolderComplete + "LineMiddle.gif");
+            lineImageExists = Util.IsFileExists(_SkinFolderComplete + "LineMiddle.gif");
         }
         catch
         {
         }
-        if (e)
+        if (lineImageExists)
         {
             _ShowLines = true;
         }
