@@ -88,10 +88,8 @@ namespace SyleTo.WebControls
             }
             set
             {
-                string Val = value;
                 // Escape symbols are removed before the path is stored in the XML.
-                Val = Util.RemoveEscapeSymbols(Val);
-                Util.XmlSetAttribute(ref _rating._XMLData, _id, "image", Val);
+                Util.XmlSetAttribute(ref _rating._XMLData, _id, "image", Util.RemoveEscapeSymbols(value));
             }
         }
 
@@ -106,9 +104,7 @@ namespace SyleTo.WebControls
             }
             set
             {
-                string Val = value;
-                Val = Util.RemoveEscapeSymbols(Val);
-                Util.XmlSetAttribute(ref _rating._XMLData, _id, "imageActive", Val);
+                Util.XmlSetAttribute(ref _rating._XMLData, _id, "imageActive", Util.RemoveEscapeSymbols(value));
             }
         }
 
@@ -123,9 +119,7 @@ namespace SyleTo.WebControls
             }
             set
             {
-                string Val = value;
-                Val = Util.RemoveEscapeSymbols(Val);
-                Util.XmlSetAttribute(ref _rating._XMLData, _id, "imageDisabled", Val);
+                Util.XmlSetAttribute(ref _rating._XMLData, _id, "imageDisabled", Util.RemoveEscapeSymbols(value));
             }
         }
 
@@ -140,9 +134,7 @@ namespace SyleTo.WebControls
             }
             set
             {
-                string Val = value;
-                Val = Util.RemoveEscapeSymbols(Val);
-                Util.XmlSetAttribute(ref _rating._XMLData, _id, "imageDisabledActive", Val);
+                Util.XmlSetAttribute(ref _rating._XMLData, _id, "imageDisabledActive", Util.RemoveEscapeSymbols(value));
             }
         }
 

@@ -84,8 +84,7 @@ namespace SyleTo.WebControls
 			{
 				// Text values pass through RemoveEscapeSymbols before being written. A value read
 				// back can therefore differ from the one assigned.
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_ItemTD", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_ItemTD", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -98,8 +97,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_ItemHoveredTD", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_ItemHoveredTD", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -112,8 +110,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_ItemSelectedTD", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_ItemSelectedTD", Util.RemoveEscapeSymbols(value));
 			}
 		}	
 
@@ -126,8 +123,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_SubMenuDIV", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_SubMenuDIV", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -140,8 +136,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_SeparatorTD", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "CSS_SeparatorTD", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -219,8 +214,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "iconOver", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "iconOver", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -233,8 +227,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "image", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "image", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -247,8 +240,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "imageOver", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "imageOver", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -374,8 +366,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "roles", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "roles", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -483,8 +474,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "tooltip", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "tooltip", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		
@@ -497,8 +487,7 @@ namespace SyleTo.WebControls
 			}
 			set
 			{
-				string sValue = Util.RemoveEscapeSymbols(value);
-				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "Template", sValue);
+				Util.XmlSetAttribute(ref this._menu._XMLData, this._id, "Template", Util.RemoveEscapeSymbols(value));
 			}
 		}
 		

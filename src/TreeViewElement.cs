@@ -237,8 +237,7 @@ namespace SyleTo.WebControls
             {
                 // Only the escape-stripped value is stored, so reading it back may differ from
                 // what was set.
-                string _val = Util.RemoveEscapeSymbols(value);
-                Util.XmlSetAttribute(ref _treeview._XMLData, _id, "iconOpen", _val);
+                Util.XmlSetAttribute(ref _treeview._XMLData, _id, "iconOpen", Util.RemoveEscapeSymbols(value));
             }
         }
 
